@@ -1,0 +1,13 @@
+namespace ClipperLib
+{
+    public enum ClipType { ctIntersection, ctUnion, ctDifference, ctXor }
+    internal enum Direction { dRightToLeft, dLeftToRight }
+    internal enum EdgeSide { esLeft, esRight }
+    public enum EndType { etClosedPolygon, etClosedLine, etOpenButt, etOpenSquare, etOpenRound }
+    public enum JoinType { jtSquare, jtRound, jtMiter }
+    /// <summary>
+    /// pftEvenOdd is 0, so an unset fill type defaults to even-odd filling.
+    /// </summary>
+    public enum PolyFillType { pftEvenOdd, pftNonZero, pftPositive, pftNegative }
+    public enum PolyType { ptSubject, ptClip }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Picks the active seasonal festival from the date and serves its content.
+/// </summary>
+public class FestivalManager : Singleton<FestivalManager>
+{
+    [SerializeField] private List<FestivalContentObject> festivalContentObjects = new List<FestivalContentObject>();
+
+    [Header("Values")]
+    [SerializeField] private FestivalType festivalType;
+
+    [SerializeField] private FestivalContentObject currentFestivalContent;
+
+    public FestivalType GetFestivalType()
+    {
+        return festivalType;
+    }
+
+    public bool IsCurrentlyFestival()
+    {
+        // FestivalType.Null marks that no festival is running.
+        return festivalType != FestivalType.Null;
+    }
+
+    /// <summary>
+    /// This will cycle through all potential festivals, returning the content of the one matching the given type
+    /// </summary>
+    public FestivalContentObject GetFestvialContent(FestivalType _festivalType)
+    {
+        for (int i = 0; i < festivalContentObjects.Count; i++)
+        {
+            if (festivalContentObjects[i].GetFestivalType() == _festivalType)
+            {
+                return festivalContentObjects[i];
+            }
+        }
+        // null when no content object has this type, e.g. for FestivalType.Null.
+        return null;
+    }
+
+    public Color GetWaterColor()
+    {
+        // Throws when no festival content is set, so check IsCurrentlyFestival first.
+        return currentFestivalContent.GetWaterColor();
+    }
+
+    #region
+    public void SetFestivalType(FestivalType _festivalType)
+    {
+        festivalType = _festivalType;
+        // This will get the selected festival.
+        currentFestivalContent = GetFestvialContent(_festivalType);
+    }
+
+    public void SetupFestival(DateTime _today)
+    {
+        // The first matching entry wins, so list order decides overlaps; if none match, the type
+        // stays as it was.
+        for (int i = 0; i < festivalContentObjects.Count; i++)
+        {
+            // Month and day are bounded separately, so the same day range applies in every month;
+            // e.g. start 12/20, end 1/5 never matches because no month is at least 12 and at most
+            // 1.
+            if (_today.Month >= festivalContentObjects[i].GetStartMonth() && _today.Month <= festivalContentObjects[i].GetEndMonth() && _today.Day >= festivalContentObjects[i].GetStartDay() && _today.Day <= festivalContentObjects[i].GetEndDay())
+            {
+                SetFestivalType(festivalContentObjects[i].GetFestivalType());
+                return;
+            }
+        }
+    }
+    #endregion
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Idle is 0, so a default-initialized field reads as Idle.
+/// </summary>
+public enum WeaponState
+{
+    Idle,
+    Shoot
+}
