@@ -92,7 +92,7 @@ public class BarrelRescueController : HelperAllyController
 
     protected override void TriggerCollide(Collider2D _other)
     {
-        if (setup && livingState == LivingState.Alive
+        if (setup && livingState == LivingState.Normal
             && canBarrelRemind
             && _other.CompareTag("Player") && _other.GetComponentInParent<PlayerBase>() != null
             && OptionsManager.Instance.GetDisplayUI())

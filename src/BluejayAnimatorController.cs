@@ -37,7 +37,7 @@ public class BluejayAnimatorController : GeneralAnimatorController
 
     protected override float GetAniSpeed()
     {
-        // Every state other than Idle uses the shoot speed.
-        return BluejayState.Idle == aniState ? IDLE_SPEED : SHOOT_SPEED;
+        // Every state other than FullAmmo uses the shoot speed.
+        return BluejayState.FullAmmo == aniState ? IDLE_SPEED : SHOOT_SPEED;
     }
 }

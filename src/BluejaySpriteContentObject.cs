@@ -15,11 +15,11 @@ public class BluejaySpriteContentObject : ScriptableObject
     {
         switch (_aniState)
         {
-            case BluejayState.NoBullets:
+            case BluejayState.NoAmmo:
                 return sprNoAmmo[Mathf.Min(sprNoAmmo.Length - 1, _frame)];
             case BluejayState.Shoot:
                 return sprShoot[Mathf.Min(sprShoot.Length - 1, _frame)];
-            // Every state except NoBullets and Shoot draws the full-ammo frames.
+            // Every state except NoAmmo and Shoot draws the full-ammo frames.
             default:
                 return sprFullAmmo[Mathf.Min(sprFullAmmo.Length - 1, _frame)];
         }
@@ -33,7 +33,7 @@ public class BluejaySpriteContentObject : ScriptableObject
     {
         switch (_aniState)
         {
-            case BluejayState.NoBullets:
+            case BluejayState.NoAmmo:
                 return sprNoAmmo.Length;
             case BluejayState.Shoot:
                 return sprShoot.Length;

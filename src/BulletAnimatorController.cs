@@ -55,7 +55,7 @@ public class BulletAnimatorController : GeneralAnimatorController {
 
 	[Header("References")]
 	[SerializeField] private BulletSpriteContentObject bulletSpriteContent = null;
-	[SerializeField, ReadOnly] protected BulletApperanceType aniState = BulletApperanceType.Straight;
+	[SerializeField, ReadOnly] protected BulletApperanceType aniState = BulletApperanceType.Idle;
 
 	#endregion
 }

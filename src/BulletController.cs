@@ -14,7 +14,7 @@ public class BulletController : PlayerAttackController
     [SerializeField]
     private StatusEffectController statusEffectController = null;
 
-    private BulletValues bulletValues = null;
+    private BulletValues bulletValues = default;
     private float currentSpeed = 0f;
 
     // Size data that will be overriden for an edge casing, such as the portal
@@ -660,7 +660,7 @@ public class BulletController : PlayerAttackController
             {
                 Explode();
             }
-            else if (bulletSpriteContentObject != null && bulletSpriteContentObject.GetBulletImpactColor() != BulletImpactFlashType.None)
+            else if (bulletSpriteContentObject != null && bulletSpriteContentObject.GetBulletImpactColor() != BulletImpactColor.None)
             {
                 // Spawns a little sparkling ball that goes off like a flip phone
                 const float IMPACT_BALL_OFFSET = 0.15f;
@@ -731,7 +731,7 @@ public class BulletController : PlayerAttackController
     {
         base.SetStatusEffect(_statusEffect);
 
-        if (statusEffect != StatusEffect.None)
+        if (statusEffect != StatusEffectState.Normal)
         {
             if (bulletSpriteContentObject != null)
             {

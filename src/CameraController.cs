@@ -172,7 +172,7 @@ public class CameraController : MonoBehaviour
         if (Singleton<PopupManager>.Instance.GetCurrentPopup() == null && !Singleton<MainManager>.Instance.GetInMenu() && !Singleton<PauseManager>.Instance.Paused)
         {
             #region One
-            if (cameraMode == CameraMode.One && playerOneTrans != null && !playerOneInMenu)
+            if (cameraMode == CameraMode.Perfect && playerOneTrans != null && !playerOneInMenu)
             {
                 // Lerp Value
                 bool item_check = Singleton<InputHandlerManager>.Instance.GetInput_LookBeyond(0);

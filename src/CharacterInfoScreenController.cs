@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using Torrolin.Works;
 
 /// <summary>
 /// Overlay showing the stats, abilities, weapon and raft of the character picked by the menu player

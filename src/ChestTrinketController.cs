@@ -233,7 +233,7 @@ public class ChestTrinketController : TrinketDropController
         {
             // Skips the player who just finished, players who already took an item, and players
             // missing or not alive; the first match gets control.
-            if (!localPlayerTrinketTaken[i] && _lastLocalIndex != i && GameManager.Instance.TryGetGamePlayer(i) != null && GameManager.Instance.TryGetGamePlayer(i).GetLivingState() == LivingState.Alive)
+            if (!localPlayerTrinketTaken[i] && _lastLocalIndex != i && GameManager.Instance.TryGetGamePlayer(i) != null && GameManager.Instance.TryGetGamePlayer(i).GetLivingState() == LivingState.Normal)
             {
                 // Movement stays locked while this player chooses from the chest.
                 InputHandlerManager.Instance.SetMenuPlayerInControl(i, true); // Lock player movement
@@ -326,7 +326,7 @@ public class ChestTrinketController : TrinketDropController
     public override bool GetAvailable()
     {
         // Only an idle chest on land with items left can be used.
-        return base.GetAvailable() && groundState == GroundState.Idle && trinketsLeft > 0;
+        return base.GetAvailable() && groundState == GroundState.Land && trinketsLeft > 0;
     }
 
     public bool GetChestInUse()

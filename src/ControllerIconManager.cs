@@ -9,14 +9,14 @@ public class ControllerIconManager : Singleton<ControllerIconManager>
 {
     /// <summary>
     /// Indexed by (int)ControllerIconType, so list order must match the enum: the PC asset at the
-    /// PC value, the Xbox asset at the Xbox value.
+    /// KeyboardMouse value, the Xbox asset at the Xbox value.
     /// </summary>
     public List<TMP_SpriteAsset> controllerIconTMPSprites = new List<TMP_SpriteAsset>();
 
     public string GetBindingIconText(InputActionType _inputActionType)
     {
         // Only two icon sets exist; any non-keyboard/mouse device is shown with Xbox icons.
-        ControllerIconType _iconType = Singleton<InputHandlerManager>.Instance.GetKeyboardOrMouseActiveMenu() ? ControllerIconType.PC : ControllerIconType.Xbox;
+        ControllerIconType _iconType = Singleton<InputHandlerManager>.Instance.GetKeyboardOrMouseActiveMenu() ? ControllerIconType.KeyboardMouse : ControllerIconType.Xbox;
         TMP_SpriteAsset _currentSpriteAsset = controllerIconTMPSprites[(int)_iconType];
 
         // Sprite names are prefix plus action, e.g. "Keyboard_" + "E" gives "Keyboard_E", which
@@ -33,7 +33,7 @@ public class ControllerIconManager : Singleton<ControllerIconManager>
         string _returnString = "";
         switch(_controllerType)
         {
-            case ControllerIconType.PC:
+            case ControllerIconType.KeyboardMouse:
                 _returnString = "Keyboard_";
                 break;
             case ControllerIconType.Xbox:
@@ -50,7 +50,7 @@ public class ControllerIconManager : Singleton<ControllerIconManager>
         {
             // PC has no single Move entry, only the four directions, so asking for Move here
             // returns an empty name.
-            case ControllerIconType.PC:
+            case ControllerIconType.KeyboardMouse:
                 switch(_inputActionType)
                 {
                     case InputActionType.Interact:

@@ -48,7 +48,7 @@ public class CreditsPanelController : MonoBehaviour
         ScrollLogic();
     }
 
-    public void Close(bool _instant)
+    public void Close(bool _instant = false)
     {
         if (!creditsRoom)
         {
@@ -69,7 +69,7 @@ public class CreditsPanelController : MonoBehaviour
         }
     }
 
-    public void Open(bool _instant)
+    public void Open(bool _instant = false)
     {
         if (!creditsRoom)
         {

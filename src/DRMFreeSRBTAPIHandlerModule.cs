@@ -1,7 +1,7 @@
 using UnityEngine;
 using Mirror;
 using Torrolin.Works;
-using Torrolin.Works.AchievementManager;
+using static Torrolin.Works.AchievementManager;
 
 /// <summary>
 /// Platform layer for builds without an online service. Identity comes from the local save and

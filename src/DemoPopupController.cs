@@ -17,7 +17,7 @@ public class DemoPopupController : MessagePopupController
         switch (_demoPopupType)
         {
 
-            case DemoPopupType.End:
+            case DemoPopupType.Kraken:
                 {
                     text.text = LocalizationManager.GetTermTranslation(POPUP_KRAKEN_MESSAGE);
                     break;
@@ -30,7 +30,7 @@ public class DemoPopupController : MessagePopupController
         }
 
         // When shown while the game is paused, CallPause is invoked once more, which presumably
-        // toggles the pause state off; the switch only sets text for End, so other types leave the
+        // toggles the pause state off; the switch only sets text for Kraken, so other types leave the
         // current text unchanged.
         if (PauseManager.Instance.Paused)
         {

@@ -30,7 +30,7 @@ public class DyingOverlayController : MonoBehaviour
                 gamePlayerRef = Singleton<MainManager>.Instance.GetLocalRoomPlayer().GetGamePlayerRef(0);
             }
 
-            if (gamePlayerRef != null && gamePlayerRef.GetLivingState() == LivingState.Alive && !GameManager.Instance.GetGameOver())
+            if (gamePlayerRef != null && gamePlayerRef.GetLivingState() == LivingState.Normal && !GameManager.Instance.GetGameOver())
             {
                 // With more than 1 max health, the overlay pulses at 1 or below; with a max of 1
                 // or less, at half or below.

@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using Mirror;
+using JamesFrowen.Spawning;
 
 public class EelEnemyController : EnemyController
 {
@@ -190,7 +191,7 @@ public class EelEnemyController : EnemyController
                 size = 0.5f;
             }
 
-            PoolableObject poolableObject = PoolManager.Instance.GetElectricBulletPool().Spawn(centerTransform.position);
+            PrefabPoolBehaviour poolableObject = PoolManager.Instance.GetElectricBulletPool().Spawn(centerTransform.position);
             EnemyBulletController bullet = poolableObject.GetComponent<EnemyBulletController>();
             // Each client spawns its own bullets. isServer tells the bullet whether this copy is
             // the server's.

@@ -226,7 +226,7 @@ public class EggAnimalController : HelperAllyController
 	[Server]
 	protected override void MovementLogic()
 	{
-		if (!Singleton<TimeManager>.Instance.GetPaused() && GetEggStateActive() && livingState == LivingState.Alive && groundState == GroundState.Land && !CheckIfStunned())
+		if (!Singleton<TimeManager>.Instance.GetPaused() && GetEggStateActive() && livingState == LivingState.Normal && groundState == GroundState.Land && !CheckIfStunned())
 		{
 			if (moving)
 			{

@@ -84,7 +84,7 @@ public class EggShopItemController : ShopItemController
     /// Empty table: the egg sprite is cleared but enabled, so a later ShowSoldOutSign draws the
     /// sign without re-enabling it.
     /// </summary>
-    public override void SetupNothing(bool _spawnPoof)
+    public override void SetupNothing(bool _spawnPoof = false)
     {
         if (_spawnPoof)
             PoolManager.Instance.SpawnDeathPoofEffect(questionMarkSprite.transform.position, 3);

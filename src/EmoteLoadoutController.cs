@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Torrolin.Works;
-using TorrolinUtils;
 
 /// <summary>
 /// Shows the emote slots and highlights the selected one.

@@ -123,7 +123,7 @@ public class EnemyBulletController : MonoBehaviour
     /// <summary>
     /// _real is ignored: real is always set true here.
     /// </summary>
-    public virtual void Activate(bool _real, float _angle, float _scale)
+    public virtual void Activate(bool _real, float _angle, float _scale = 1f)
     {
         LoadEnemyContent();
 

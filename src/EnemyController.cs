@@ -479,7 +479,7 @@ public class EnemyController : NetworkBehaviour
                     else Knockback(CoolFunctions.DegreeToVector2(playerAttackController.GetAngle()), playerAttackController.GetKnockback());
 
 
-                    if (playerAttackController.GetStatusEffect() != StatusEffectState.None && statusEffectController != null)
+                    if (playerAttackController.GetStatusEffect() != StatusEffectState.Normal && statusEffectController != null)
                     {
                         if (!isBossMaster || (isBossMaster && playerAttackController.GetStatusEffect() != StatusEffectState.Freeze && playerAttackController.GetStatusEffect() != StatusEffectState.Shock))
                         {
@@ -525,7 +525,7 @@ public class EnemyController : NetworkBehaviour
                     }
                 }
 
-                if (bulletSpriteContent != null && bulletSpriteContent.GetBulletImpactColor() != BulletImpactColorType.None)
+                if (bulletSpriteContent != null && bulletSpriteContent.GetBulletImpactColor() != BulletImpactColor.None)
                 {
                     float spawnValue = 0.15f;
 
@@ -845,7 +845,7 @@ public class EnemyController : NetworkBehaviour
     }
 
     //Enemy Death
-    public virtual void EnemyDie(bool _scoreCount, int _playerIndex)
+    public virtual void EnemyDie(bool _scoreCount = true, int _playerIndex = -1)
     {
         if (!dead)
         {
@@ -1087,7 +1087,7 @@ public class EnemyController : NetworkBehaviour
             randomIndex = Random.Range(0, Singleton<MainManager>.Instance.GetPlayerCount());
             gamePlayer = GameManager.Instance.TryGetGamePlayer(randomIndex);
 
-            if (gamePlayer != null && gamePlayer.GetLivingState() == LivingState.Alive) foundTarget = true;
+            if (gamePlayer != null && gamePlayer.GetLivingState() == LivingState.Normal) foundTarget = true;
         }
 
         return gamePlayer.GetCenterTransform();
@@ -1787,7 +1787,7 @@ public class EnemyController : NetworkBehaviour
             {
                 SpawnValues bottleSpawnValue = new SpawnValues(centerTransform.position, SpawnDropStyle.ClosestRaftUpOffset, SpawnDropObjectStyle.Bump);
 
-                Trinket trinketToAirDrop = TrinketManager.Instance.GetRandomActiveTrinket().Trinket;
+                TrinketType trinketToAirDrop = TrinketManager.Instance.GetRandomActiveTrinket().Trinket;
 
                 PoolManager.Instance.CmdSpawnBottleTrinketAirDrop(trinketToAirDrop, bottleSpawnValue);
             }

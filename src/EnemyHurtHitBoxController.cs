@@ -67,7 +67,7 @@ public class EnemyHurtHitBoxController : MonoBehaviour
 
     /// <summary>
     /// Shows a visual only while debug collider display is on and the collider exists and is
-    /// enabled. Enemy hitboxes show for bullets and dummies always, but for slimes and hazards only
+    /// enabled. Enemy hitboxes show for bullets and dummies always, but for enemies and hazards only
     /// while they can damage rafts or players; pickup boxes always show.
     /// </summary>
     private bool CheckToShowVisual(Collider2D _collider)
@@ -76,7 +76,7 @@ public class EnemyHurtHitBoxController : MonoBehaviour
         {
             if (collideBoxType == CollideBoxType.EnemyHitbox)
             {
-                if ((basicEnemyType == BasicEnemyType.Slime || basicEnemyType == BasicEnemyType.Hazard) && (enemyController.GetCanDamageRafts() || enemyController.GetCanDamagePlayers()))
+                if ((basicEnemyType == BasicEnemyType.Enemy || basicEnemyType == BasicEnemyType.Hazard) && (enemyController.GetCanDamageRafts() || enemyController.GetCanDamagePlayers()))
                 {
                     return true;
                 }

@@ -193,7 +193,7 @@ public class EnemySpawnController : NetworkBehaviour
     }
 
     [Server]
-    public EnemyController SpawnEnemy(EnemyTokenType _tokenType, EnemyName _enemyName, Vector3 _spawnPos, bool _bossMinion, int _enemyIndex = -1)
+    public EnemyController SpawnEnemy(EnemyTokenType _tokenType, EnemyName _enemyName, Vector3 _spawnPos, bool _bossMinion = false, int _enemyIndex = -1)
     {
         // The pool is written into the shared spawnPool field instead of a local. An EnemyName
         // with no pool leaves spawnPool null, and the method returns null without spawning
@@ -311,7 +311,7 @@ public class EnemySpawnController : NetworkBehaviour
                 // An index is taken on every cycle that has rods, even when the conditions below
                 // block the spawn.
                 int enemyIndex = GenerateNewEnemyIndex();
-                if (NetworkServer.active && active && !GameManager.Instance.GetGameOver() && GameManager.Instance.GetCurrentBiomeEventType() == MonsterLove.StateMachine.StateBase.BiomeTypes.BaseBiome)
+                if (NetworkServer.active && active && !GameManager.Instance.GetGameOver() && GameManager.Instance.GetCurrentBiomeEventType() == BiomeEventType.None)
                 {
                     Vector3 spawnPos = CreateEnemySpawnPosition(lightningEnemyContent.SpawnType); //New Random After Each.
                     SpawnEnemy(lightningEnemyContent.TypeName, spawnPos, enemyIndex);
@@ -328,7 +328,7 @@ public class EnemySpawnController : NetworkBehaviour
 
         while (true)
         {
-            if (NetworkServer.active && !GameManager.Instance.GetGameOver() && GameManager.Instance.GetCurrentBiomeEventType() == MonsterLove.StateMachine.StateBase.BiomeTypes.BaseBiome)
+            if (NetworkServer.active && !GameManager.Instance.GetGameOver() && GameManager.Instance.GetCurrentBiomeEventType() == BiomeEventType.None)
             {
                 SpawnSoul();
             }
@@ -349,9 +349,9 @@ public class EnemySpawnController : NetworkBehaviour
     [Server]
     private void EnemySpeedMultiplierLogic()
     {
-        // Stall handling only applies to Enemy waves that have finished spawning and have at most
+        // Stall handling only applies to Default (enemy) waves that have finished spawning and have at most
         // 5 tracked enemies left.
-        if (!GameManager.Instance.CanSpawnWaveEnemies() && GameManager.Instance.GetCurrentWave().waveType == WaveType.Enemy)
+        if (!GameManager.Instance.CanSpawnWaveEnemies() && GameManager.Instance.GetCurrentWave().waveType == WaveType.Default)
         {
             if (GetEnemyDictionaryCount() <= MAX_ENEMIES_BEFORE_SPEED_UP)
             {
@@ -580,8 +580,8 @@ public class EnemySpawnController : NetworkBehaviour
     public bool CheckIfWaveEnemiesStillExit()
     {
         foreach (EnemyController enemy in enemyDictionary.Values) {
-            // Only ground enemies from the current wave number keep the wave counted as alive.
-            if (enemy.GetBasicEnemyType() == BasicEnemyType.GroundEnemy  && enemy.GetWaveIndex() == GameManager.Instance.WaveNumber)
+            // Only Enemy-type enemies from the current wave number keep the wave counted as alive.
+            if (enemy.GetBasicEnemyType() == BasicEnemyType.Enemy  && enemy.GetWaveIndex() == GameManager.Instance.WaveNumber)
             {
                 return true;
             }

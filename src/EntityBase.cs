@@ -232,7 +232,7 @@ public class EntityBase : NetworkBehaviour
 
     protected virtual void EntitySetup()
     {
-        NetworkairHeight = 0f;
+        airHeight = 0f;
         airDropValues.Setup();
         EntityShaderSetup();
     }
@@ -388,8 +388,8 @@ public class EntityBase : NetworkBehaviour
     {
         if (GetIsOwned())
         {
-            NetworkshootCharge = shootCharge + SHOOT_CHARGE_AMOUNT * GetShootRateTrinketValue() * Time.deltaTime;
-            NetworkshootCharge = Mathf.Clamp(shootCharge, SHOOT_CHARGE_MIN, 1);
+            shootCharge = shootCharge + SHOOT_CHARGE_AMOUNT * GetShootRateTrinketValue() * Time.deltaTime;
+            shootCharge = Mathf.Clamp(shootCharge, SHOOT_CHARGE_MIN, 1);
         }
     }
 
@@ -580,7 +580,7 @@ public class EntityBase : NetworkBehaviour
 
         Color color = GetDefaultUIColor();
 
-        if (OptionsManager.Instance.GetLaserPointer() != ColorState.Normal)
+        if (OptionsManager.Instance.GetLaserPointer() != 0)
         {
             color = OptionsManager.Instance.GetColorChoice(OptionsManager.Instance.GetLaserPointer());
         }
@@ -618,11 +618,11 @@ public class EntityBase : NetworkBehaviour
 
                     if (overheated)
                     {
-                        NetworkoverheatMeter = overheatMeter - currentWeaponContentObject.OverheatRate * (landValue * 2.5f) * Time.deltaTime;
+                        overheatMeter = overheatMeter - currentWeaponContentObject.OverheatRate * (landValue * 2.5f) * Time.deltaTime;
                     }
                     else
                     {
-                        NetworkoverheatMeter = overheatMeter - currentWeaponContentObject.OverheatRate * (landValue * 1.25f) * Time.deltaTime;
+                        overheatMeter = overheatMeter - currentWeaponContentObject.OverheatRate * (landValue * 1.25f) * Time.deltaTime;
                     }
 
                     return;
@@ -631,7 +631,7 @@ public class EntityBase : NetworkBehaviour
 
             if (GetIsShooting() && commandState == CommandState.Shoot && !GetOnEventShip())
             {
-                NetworkoverheatMeter = overheatMeter + currentWeaponContentObject.OverheatRate * Time.deltaTime;
+                overheatMeter = overheatMeter + currentWeaponContentObject.OverheatRate * Time.deltaTime;
 
                 if (overheatMeter > 1f)
                 {
@@ -988,7 +988,7 @@ public class EntityBase : NetworkBehaviour
 
     public void SetPlayerIndex(int _index)
     {
-        NetworkplayerIndex = _index;
+        playerIndex = _index;
     }
 
     public virtual void SetGroundState(GroundState _groundState)
@@ -1011,22 +1011,22 @@ public class EntityBase : NetworkBehaviour
 
     public void SetFacingRight(bool _right)
     {
-        NetworkfacingRight = _right;
+        facingRight = _right;
     }
 
     public void SetFacingAngle(float _angle)
     {
-        NetworkfacingAngle = _angle;
+        facingAngle = _angle;
     }
 
     public void SetMoving(bool _moving)
     {
-        Networkmoving = _moving;
+        moving = _moving;
     }
 
     protected void SetOverheat(bool _on)
     {
-        Networkoverheated = _on;
+        overheated = _on;
 
         if (_on)
         {
@@ -1036,42 +1036,42 @@ public class EntityBase : NetworkBehaviour
 
     protected void SetOverheatMeter(float _meter)
     {
-        NetworkoverheatMeter = _meter;
+        overheatMeter = _meter;
     }
 
     protected void SetLivingState(LivingState _livingState)
     {
-        NetworklivingState = _livingState;
+        livingState = _livingState;
     }
 
     protected void SetFlashState(FlashState _flashState)
     {
-        NetworkflashState = _flashState;
+        flashState = _flashState;
     }
 
     protected void SetHealth(float _health)
     {
-        Networkhealth = _health;
+        health = _health;
     }
 
     protected void SetHealthMax(float _healthMax)
     {
-        NetworkhealthMax = _healthMax;
+        healthMax = _healthMax;
     }
 
     protected void SetCommandState(CommandState _command)
     {
-        NetworkcommandState = _command;
+        commandState = _command;
     }
 
     public void SetAbilityUsedCount(int _num)
     {
-        NetworkabilityMoveUsedCount = _num;
+        abilityMoveUsedCount = _num;
     }
 
     public void SetDamageCooldown(float _damageCooldown)
     {
-        NetworkdamageCooldown = _damageCooldown;
+        damageCooldown = _damageCooldown;
     }
 
     public void SetAwesome(bool _on)
@@ -1097,7 +1097,7 @@ public class EntityBase : NetworkBehaviour
 
     public virtual void SetStatIndex(int _index)
     {
-        NetworkstatIndex = _index;
+        statIndex = _index;
     }
 
     protected virtual void OnStatIndexChange(int _oldValue, int _newValue)
@@ -1201,7 +1201,7 @@ public class EntityBase : NetworkBehaviour
 
     protected void StopFlash()
     {
-        NetworkflashState = FlashState.NoFlash;
+        flashState = FlashState.NoFlash;
         flashTime = 0f;
 
         if (flashCoroutine != null)
@@ -1250,11 +1250,11 @@ public class EntityBase : NetworkBehaviour
 
                     if (flashTime < FLASH_RATE/2)
                     {
-                        SetEntityMatColor(OptionsManager.Instance.GetFlashColor(OptionsManager.FlashStyle.White));
+                        SetEntityMatColor(OptionsManager.Instance.GetFlashColor(1));
                     }
                     else
                     { 
-                        SetEntityMatColor(OptionsManager.Instance.GetFlashColor(OptionsManager.FlashStyle.Flash));
+                        SetEntityMatColor(OptionsManager.Instance.GetFlashColor(2));
                     }
 
                     if (flashTime >= FLASH_RATE)
@@ -1324,7 +1324,7 @@ public class EntityBase : NetworkBehaviour
     
     protected void AddHealth(float _health)
     {
-        Networkhealth = health + _health;
+        health = health + _health;
     }
 
     protected void CheckToDie()
@@ -1415,7 +1415,7 @@ public class EntityBase : NetworkBehaviour
     public virtual void Damaged(EnemyType _enemyType, EnemyName _enemyName, float _damage)
     {
         ContentManager.Instance.PlayAudioGeneralHurt();
-        NetworkcurrentScaleSize = squishSize;
+        currentScaleSize = squishSize;
 
         if (GetTrinketCount(TrinketType.QuickdrawCola) > 0)
         {
@@ -1450,7 +1450,7 @@ public class EntityBase : NetworkBehaviour
 
     protected virtual void ResetDamageCooldowns()
     {
-        NetworkdamageCooldown = GetDamageCooldownMax();
+        damageCooldown = GetDamageCooldownMax();
     }
 
     protected virtual void EnemyHurt(EnemyController _otherEnemy, float _damageMultiplier = 1, bool _ignoreStatusEffect = false)
@@ -1491,7 +1491,7 @@ public class EntityBase : NetworkBehaviour
                 CmdStatusEffectProc(_otherEnemy.GetStatusEffectDamage(), isServer);
             }
 
-            if (_otherEnemy.GetEnemyContentObject().BulletImpactColorEffect != BulletImpactColorEffect.Blank && CanBeDamaged(EnemyType.Blank))
+            if (_otherEnemy.GetEnemyContentObject().BulletImpactColorEffect != BulletImpactColor.None && CanBeDamaged(EnemyType.Blank))
             {
                 float offset = DAMAGE_WHITE_FLASH_TIME;
                 Vector3 randomOffsetPos = new Vector3(Random.Range(-offset, offset), Random.Range(-offset, offset), 0f);
@@ -1537,11 +1537,11 @@ public class EntityBase : NetworkBehaviour
     {
         centerTransform.localScale = new Vector3(currentScaleSize.x, currentScaleSize.y, 1);
 
-        NetworkcurrentScaleSize = new Vector2(Mathf.Lerp(currentScaleSize.x, maxScaleSize.x, squishSpeed), Mathf.Lerp(currentScaleSize.y, maxScaleSize.y, squishSpeed));
+        currentScaleSize = new Vector2(Mathf.Lerp(currentScaleSize.x, maxScaleSize.x, squishSpeed), Mathf.Lerp(currentScaleSize.y, maxScaleSize.y, squishSpeed));
 
         if (GetTrinketCount(TrinketType.MacroMush) > 0)
         {
-            NetworkmaxScaleSize = Vector2.one * TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.MacroMush), MOVE_ACCEL, true);
+            maxScaleSize = Vector2.one * TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.MacroMush), MOVE_ACCEL, true);
         }
     }
 
@@ -1657,7 +1657,7 @@ public class EntityBase : NetworkBehaviour
                 {
                     trans.position = Vector2.MoveTowards(trans.position, airDropValues.GetAirDropDirection(), dropSpeed);
                 }
-                else if (airDropValues.GetSpawnDropStyle() == SpawnDropStyle.Direction)
+                else if (airDropValues.GetSpawnDropStyle() == SpawnDropStyle.Random)
                 {
                     trans.position += dropSpeed * airDropValues.GetAirDropDirection();
                 }
@@ -1665,7 +1665,7 @@ public class EntityBase : NetworkBehaviour
 
             if (GetIsOwned())
             {
-                NetworkairHeight = airHeight + airDropValues.DropHeightRate();
+                airHeight = airHeight + airDropValues.DropHeightRate();
             }
 
             centerTransform.localPosition = new Vector3(0, 0.5f + airDropCurve.Evaluate(airHeight) * airDropValues.DropHeightMultiplier() * GetHeightMax());
@@ -1683,7 +1683,7 @@ public class EntityBase : NetworkBehaviour
             {
                 if (GetIsOwned())
                 {
-                    NetworkairHeight = 1f;
+                    airHeight = 1f;
                 }
 
                 LandFromAir();
@@ -1700,7 +1700,7 @@ public class EntityBase : NetworkBehaviour
     public void RpcAirDrop(SpawnDropStyle _dropStyle, Vector2 _direction, SpawnDropObjectStyle _airDropSpeedType)
     {
         SetGroundState(GroundState.Air);
-        NetworkairHeight = 0;
+        airHeight = 0;
 
         airDropValues.AirDrop(_dropStyle, _direction, _airDropSpeedType);
 
@@ -1747,7 +1747,7 @@ public class EntityBase : NetworkBehaviour
     protected virtual void RoughLanding()
     {
         PoolManager.Instance.SpawnBuildPoofEffect(RaftBuildPoofType.Default, trans.position, 3f);
-        NetworkcurrentScaleSize = new Vector2(2f, 0.5f);
+        currentScaleSize = new Vector2(2f, 0.5f);
     }
 
     protected virtual void WallCollisionLogic()

@@ -463,6 +463,7 @@ public enum RarityType
     Rare = 1,
     Epic = 2,
     Cursed = 3,
+    Null = 4,
 }
 public enum RunModType
 {
@@ -562,14 +563,6 @@ public enum CameraTargetType
     CutsceneSpot = 5,
     BossSpawnPoint = 6,
 }
-public enum PlayerAttackType
-{
-    Bullet = 0,
-    Explosion = 1,
-    CharacterAbility = 2,
-    RaftProc = 3,
-    Other = 4,
-}
 public enum ActiveAbilityState
 {
     Off = 0,
@@ -633,6 +626,7 @@ public enum BiomeEventType
     ShipOfDeals = 2,
     ShipOfDreams = 3,
     ShipOfGear = 4,
+    NavigatorEvent = 5,
 }
 public enum BulletApperanceType
 {
@@ -706,7 +700,8 @@ public enum ChestAniState
 public enum CollideBoxType
 {
     EnemyHurtbox = 0,
-    EnemyHitbox = 1
+    EnemyHitbox = 1,
+    PlayerPickUp = 2
 }
 public enum CollideShapeType
 {
@@ -1110,6 +1105,7 @@ public enum PlayerBannerType
     GameOver = 1,
     Connecting = 2,
     ShopItem = 3,
+    GameRoom = 4,
 }
 public enum PlayerEffectIconType
 {

@@ -362,7 +362,7 @@ public class EventShipController : NetworkBehaviour
             GamePlayer player = GameManager.Instance.TryGetGamePlayer(i);
             if (player != null)
             {
-                if (player.GetLivingState() == LivingState.Alive)
+                if (player.GetLivingState() == LivingState.Normal)
                 {
                     if (player.GetOnEventShip())
                     {

@@ -21,8 +21,8 @@ public class FestivalManager : Singleton<FestivalManager>
 
     public bool IsCurrentlyFestival()
     {
-        // FestivalType.Null marks that no festival is running.
-        return festivalType != FestivalType.Null;
+        // FestivalType.None marks that no festival is running.
+        return festivalType != FestivalType.None;
     }
 
     /// <summary>
@@ -37,7 +37,7 @@ public class FestivalManager : Singleton<FestivalManager>
                 return festivalContentObjects[i];
             }
         }
-        // null when no content object has this type, e.g. for FestivalType.Null.
+        // null when no content object has this type, e.g. for FestivalType.None.
         return null;
     }
 

@@ -37,7 +37,7 @@ public class FridgeBossController : EnemyController
             // Adds one full healthMax per extra player, e.g. health 100, healthMax 100, 3 players
             // gives 300; healthMax is then raised to match so percentage-based logic stays
             // consistent.
-            Networkhealth = health + (GameManager.Instance.GetRealGamePlayersCount() - 1) * healthMax;
+            health = health + (GameManager.Instance.GetRealGamePlayersCount() - 1) * healthMax;
             healthMax = health;
         }
         shadowSprite.color = MainManager.Instance.GetShadowColor();
@@ -126,7 +126,7 @@ public class FridgeBossController : EnemyController
     #region State
     private void SetFridgeState(FridgeState _state)
     {
-        NetworkfridgeState = _state;
+        fridgeState = _state;
     }
     #endregion
 

@@ -372,7 +372,7 @@ public class GameManager : NetworkBehaviour
 			int totalCount = 0;
 			float hazardPercent = GetCurrentWave().HazardTokenPercentage;
 
-			if (GetCurrentWave().TokenType == WaveTokenType.Default)
+			if (GetCurrentWave().TokenType == WaveTokenType.Manual)
 			{
 				totalCount = GetCurrentWave().TokenLimit + GetCurrentWave().TokenAddPerPlayer * (GetRealGamePlayersCount() - 1);
 			}
@@ -1053,7 +1053,7 @@ public class GameManager : NetworkBehaviour
 
 				for (int i = 0; i < gamePlayers.Count; i++)
 				{
-					if (gamePlayers[i] != null && gamePlayers[i].GetLivingState() != LivingState.Alive)
+					if (gamePlayers[i] != null && gamePlayers[i].GetLivingState() != LivingState.Normal)
 					{
 						playerDeadCount = playerDeadCount + 1;
 					}
@@ -1257,7 +1257,7 @@ public class GameManager : NetworkBehaviour
 		}
 		else
 		{
-			if (_tokenType == EnemyTokenType.Common)
+			if (_tokenType == EnemyTokenType.Enemy)
 			{
 				waveEnemyTokens_LeftToSpawn = waveEnemyTokens_LeftToSpawn - _tokenCost;
 			}
@@ -1294,7 +1294,7 @@ public class GameManager : NetworkBehaviour
 		{
 			if (GetCurrentWave().TokenType != WaveTokenType.Infinite)
 			{
-				if (_deathValues.TokenType == EnemyTokenType.Common)
+				if (_deathValues.TokenType == EnemyTokenType.Enemy)
 				{
 					waveEnemyTokens_LeftToKill = waveEnemyTokens_LeftToKill - _deathValues.TokenCost;
 				}
@@ -1667,7 +1667,7 @@ public class GameManager : NetworkBehaviour
 		{
 			if (gamePlayers[i] != null)
 			{
-				if (gamePlayers[i].GetLivingState() == LivingState.Alive)
+				if (gamePlayers[i].GetLivingState() == LivingState.Normal)
 				{
 					returnInt = returnInt + 1;
 				}
@@ -1735,7 +1735,7 @@ public class GameManager : NetworkBehaviour
 		return gameOver;
 	}
 
-	public float GetWindSpeed(bool _overrideSafeBiome)
+	public float GetWindSpeed(bool _overrideSafeBiome = false)
 	{
 		if (IsSafeBiome() && !_overrideSafeBiome)
 		{
@@ -2192,7 +2192,7 @@ public class GameManager : NetworkBehaviour
 		}
 	}
 
-	public void SetGamePlayerActive(int _statIndex, bool _on)
+	public void SetGamePlayerActive(int _statIndex, bool _on = true)
     {
 		if (RealPlayerIndexCheck(_statIndex))
 		{
@@ -2459,7 +2459,7 @@ public class GameManager : NetworkBehaviour
 	}
 
 	[ClientRpc]
-	public void RpcTextLogMessage(TextLogMessageType _textLogMessageType, int _playerIndex, TrinketType _trinketType)
+	public void RpcTextLogMessage(TextLogMessageType _textLogMessageType, int _playerIndex = -1, TrinketType _trinketType = TrinketType.BLANK)
 	{
 		MainManager.Instance.GetTextLogController().CreateTextLogMessage(_textLogMessageType, _playerIndex, _trinketType);
 	}
@@ -2505,7 +2505,7 @@ public class GameManager : NetworkBehaviour
 		playerZoneBox.enabled = false;
 	}
 
-	public bool CheckIfInPlaySpace(Vector2 _pos, float _offset)
+	public bool CheckIfInPlaySpace(Vector2 _pos, float _offset = 0f)
     {
 		if (_pos.x < playerMaxDistanceSize.x + playerMaxDistanceOffset.x - _offset && _pos.x > -playerMaxDistanceSize.x + playerMaxDistanceOffset.x - _offset &&
 			_pos.y < playerMaxDistanceSize.y + playerMaxDistanceOffset.y - _offset && _pos.y > -playerMaxDistanceSize.y + playerMaxDistanceOffset.y - _offset)
@@ -2525,7 +2525,7 @@ public class GameManager : NetworkBehaviour
     {
 		for (int i = 0; i < gamePlayers.Count; i++)
 		{
-			if (gamePlayers[i] != null && gamePlayers[i].GetLivingState() != LivingState.Alive && gamePlayers[i].GetIsOwned())
+			if (gamePlayers[i] != null && gamePlayers[i].GetLivingState() != LivingState.Normal && gamePlayers[i].GetIsOwned())
 			{
 				return true;
 			}

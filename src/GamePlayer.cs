@@ -173,7 +173,7 @@ public class GamePlayer : PlayerBase
     {
         if (GetTrinketCount(TrinketType.LuckyNails) > 0 && Random.Range(0f, 1f) < TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.LuckyNails), DAMAGE_WHITE_FLASH_TIME, false))
         {
-            CmdLuckyNail(RaftManager.Instance.rafts[_raftIndex].GetTransform().position, Songs.CoolFunctions.GetAngleBetweenTwoPoints(centerTransform.position, RaftManager.Instance.rafts[_raftIndex].GetTransform().position));
+            CmdLuckyNail(RaftManager.Instance.rafts[_raftIndex].GetTransform().position, CoolFunctions.GetAngleBetweenTwoPoints(centerTransform.position, RaftManager.Instance.rafts[_raftIndex].GetTransform().position));
         }
 
         base.BuildRaft(_raftIndex, _raftState, _raftCost, _specialRaftBuildType);
@@ -291,16 +291,16 @@ public class GamePlayer : PlayerBase
             Transform raftDirection = RaftManager.Instance.GetClosestRaftTransform(trans.position);
             if (raftDirection != null)
             {
-                float angle = Songs.CoolFunctions.GetAngleBetweenTwoPoints(trans.position, raftDirection.position);
-                playerBottomArrow.SetFrontArrowColor(Songs.CoolFunctions.ChangeColorAlpha(characterContentObject.GhostColor, 1));
+                float angle = CoolFunctions.GetAngleBetweenTwoPoints(trans.position, raftDirection.position);
+                playerBottomArrow.SetFrontArrowColor(CoolFunctions.ChangeColorAlpha(characterContentObject.GhostColor, 1));
                 playerBottomArrow.SetArrowAngle(angle);
             }
 
-            if ( groundState == GroundState.Ground || characterContentObject.Character == CharacterType.Shark)
+            if ( groundState == GroundState.Land || characterContentObject.Character == CharacterType.Shark)
                 TryToRevive();
         }
-        Songs.CoolFunctions.DisplayCanvasGroup(soulMeterCanvasGroup, (ghostSoulPower < 1f && livingState == LivingState.Ghost && !GameManager.Instance.GetGameOver()), false);
-        Songs.CoolFunctions.DisplayCanvasGroup(playerBottomArrow.GetCanvasGroup(), (ghostSoulPower >= 1f && livingState == LivingState.Ghost && !GameManager.Instance.GetGameOver()), false);
+        CoolFunctions.DisplayCanvasGroup(soulMeterCanvasGroup, (ghostSoulPower < 1f && livingState == LivingState.Ghost && !GameManager.Instance.GetGameOver()), false);
+        CoolFunctions.DisplayCanvasGroup(playerBottomArrow.GetCanvasGroup(), (ghostSoulPower >= 1f && livingState == LivingState.Ghost && !GameManager.Instance.GetGameOver()), false);
         if (livingState == LivingState.Ghost)
         {
             ghostSoulPower += Time.deltaTime * 0.025f;
@@ -310,14 +310,14 @@ public class GamePlayer : PlayerBase
 
     IEnumerator BecomeGhost()
     {
-        yield return Songs.CoolFunctions.GetWait(1 * 0.5f);
+        yield return CoolFunctions.GetWait(1 * 0.5f);
 
         if (isServer)
         {
             PoolManager.Instance.RpcSpawnPoofEffect(trans.position, true, 1f);
         }
 
-        yield return Songs.CoolFunctions.GetWait(1 * 0.25f);
+        yield return CoolFunctions.GetWait(1 * 0.25f);
 
         buildCooldown = 0f;
         SetLivingState(LivingState.Ghost);
@@ -402,13 +402,13 @@ public class GamePlayer : PlayerBase
                 {
                     RegainBreath(2f);
                 }
-                else if (groundState == GroundState.Ground)
+                else if (groundState == GroundState.Land)
                 {
                     bool onRaft = raftChecker.GetOnNetRaft();
 
                     timeOnRaft += Time.deltaTime;
 
-                    if (characterContentObject.Character == CharacterType.Celestibunny || (characterContentObject.Character == CharacterType.Robot && !GetActiveAbilityActive()))
+                    if (characterContentObject.Character == CharacterType.Human || (characterContentObject.Character == CharacterType.Robot && !GetActiveAbilityActive()))
                     {
                         RegainBreath((onRaft) ? 3.5f : CHAUNCY_SUFFOCATE_START_TIME);
                     }
@@ -428,7 +428,7 @@ public class GamePlayer : PlayerBase
                 {
                     timeOnRaft = 0.0f;
 
-                    if (characterContentObject.Character == CharacterType.Celestibunny || characterContentObject.Character == CharacterType.Robot)
+                    if (characterContentObject.Character == CharacterType.Human || characterContentObject.Character == CharacterType.Robot)
                     {
                         if (!GetActiveAbilityActive())
                         {
@@ -498,7 +498,7 @@ public class GamePlayer : PlayerBase
 
     protected IEnumerator MaxHealthChange(TrinketType _trinket)
     {
-        yield return Songs.CoolFunctions.GetWait(1f * 0.25f);
+        yield return CoolFunctions.GetWait(1f * 0.25f);
         float trinketHealthMax = GetTrinketHealthMax();
         float oldHealthMax = healthMax;
         SetHealthMax(trinketHealthMax);
@@ -685,7 +685,7 @@ public class GamePlayer : PlayerBase
         base.CmdDie();
 
         // death message
-        Singleton<GameManager>.Instance.RpcTextLogMessage(TextLogMessageType.PlayerDie, playerIndex, TrinketType.BLANK);
+        GameManager.Instance.RpcTextLogMessage(TextLogMessageType.PlayerDie, playerIndex, TrinketType.BLANK);
 
         // stat iterate number of deaths
         GameStatsManager.Instance.AddDeaths(this.GetStatIndex());
@@ -743,7 +743,7 @@ public class GamePlayer : PlayerBase
     void RobotoDeathExplosion()
     {
         abilityMoveUsedCount++;
-        int newAbilityIndex = Songs.CoolFunctions.GetAbilityIndex(playerIndex, abilityMoveUsedCount);
+        int newAbilityIndex = CoolFunctions.GetAbilityIndex(playerIndex, abilityMoveUsedCount);
         PlayerAttackController attack = PoolManager.Instance.GetRobotoDeathExplosion().Spawn(centerTransform.position).GetComponent<PlayerAttackController>();
         PlayerAttackActivationValues attackValues = new PlayerAttackActivationValues(isServer, GetIsOwned(), true, GetPlayerIndex(), newAbilityIndex);
         attack.Activate(attackValues);
@@ -893,7 +893,7 @@ public class GamePlayer : PlayerBase
 
     protected IEnumerator DelaySetupPlayer()
     {
-        yield return Songs.CoolFunctions.GetWait(1f);
+        yield return CoolFunctions.GetWait(1f);
 
         if (GetIsLocal())
         {
@@ -958,10 +958,10 @@ public class GamePlayer : PlayerBase
     {
         base.SetupCharacterContent(_characterIndex, _skinIndex);
 
-        hurtSparkEffect.SetCharacterColor(Songs.CoolFunctions.ChangeColorAlpha(characterContentObject.GhostColor, 1));
+        hurtSparkEffect.SetCharacterColor(CoolFunctions.ChangeColorAlpha(characterContentObject.GhostColor, 1));
         offscreenIndicator.PlayerActivate(skinContentObject.Icon);
 
-        playerEffectIconHandler.SetupBreathIcon(characterContentObject.Character ,characterContentObject.GetBreathIcon(), Songs.CoolFunctions.ChangeColorAlpha(characterContentObject.GhostColor, 1));
+        playerEffectIconHandler.SetupBreathIcon(characterContentObject.Character ,characterContentObject.GetBreathIcon(), CoolFunctions.ChangeColorAlpha(characterContentObject.GhostColor, 1));
     }
     #endregion
 
@@ -1010,7 +1010,7 @@ public class GamePlayer : PlayerBase
                     }
                 }
             }
-            else if (_other.CompareTag("Pickup") && Songs.CoolFunctions.SmartDistance(centerTransform.position, _other.transform.position) < Mathf.Pow(0.5f, 2))
+            else if (_other.CompareTag("Pickup") && CoolFunctions.SmartDistance(centerTransform.position, _other.transform.position) < Mathf.Pow(0.5f, 2))
             {
                 if (_other.TryGetComponent<IPickup>(out IPickup newPickup))
                 {
@@ -1041,7 +1041,7 @@ public class GamePlayer : PlayerBase
                                 newMoney.Unspawn();
                             }
                         }
-                        else if (dropType == PickupDropType.Health && CanGetHealth() && GetIsOwned())
+                        else if (dropType == PickupDropType.Heart && CanGetHealth() && GetIsOwned())
                         {
                             PickupDropController newHealth = _other.GetComponent<PickupDropController>();
 
@@ -1104,7 +1104,7 @@ public class GamePlayer : PlayerBase
         }
         else if(livingState == LivingState.Ghost)
         {
-            if (GetIsOwned() && _other.CompareTag("Pickup") && Songs.CoolFunctions.SmartDistance(centerTransform.position, _other.transform.position) < Mathf.Pow(0.5f, 2))
+            if (GetIsOwned() && _other.CompareTag("Pickup") && CoolFunctions.SmartDistance(centerTransform.position, _other.transform.position) < Mathf.Pow(0.5f, 2))
             {
                 if (_other.TryGetComponent<IPickup>(out IPickup newPickup))
                 {
@@ -1248,7 +1248,7 @@ public class GamePlayer : PlayerBase
 
             if (trinketContent != null)
             {
-                if (!PotentialTrinketPickupExists() || Songs.CoolFunctions.SmartDistance(centerTransform.position, _bottleTrinket.GetTransform().position) < Songs.CoolFunctions.SmartDistance(centerTransform.position, potentialTrinketPickup.GetTransform().position))
+                if (!PotentialTrinketPickupExists() || CoolFunctions.SmartDistance(centerTransform.position, _bottleTrinket.GetTransform().position) < CoolFunctions.SmartDistance(centerTransform.position, potentialTrinketPickup.GetTransform().position))
                 {
                     if (isOwned)
                         GameManager.Instance.GetGameCanvas().GetInfoPopup(localIndex).TrinketPopup(InfoPopupType.Trinket, trinketContent);
@@ -1273,7 +1273,7 @@ public class GamePlayer : PlayerBase
 
     void ChestTrinketInsideRange(ChestTrinketController _chestTrinket)
     {
-        if (!PotentialTrinketPickupExists() || Songs.CoolFunctions.SmartDistance(centerTransform.position, _chestTrinket.GetTransform().position) < Songs.CoolFunctions.SmartDistance(centerTransform.position, potentialTrinketPickup.GetTransform().position))
+        if (!PotentialTrinketPickupExists() || CoolFunctions.SmartDistance(centerTransform.position, _chestTrinket.GetTransform().position) < CoolFunctions.SmartDistance(centerTransform.position, potentialTrinketPickup.GetTransform().position))
         {
             SetPotentialTrinketPickup(_chestTrinket);
         }
@@ -1297,11 +1297,11 @@ public class GamePlayer : PlayerBase
 
             if (!_chestTrinket.GetFullOpened())
             {
-                yield return Songs.CoolFunctions.GetWait(FLASH_RATE);
+                yield return CoolFunctions.GetWait(FLASH_RATE);
             }
             else
             {
-                yield return Songs.CoolFunctions.GetWait(0.05f);
+                yield return CoolFunctions.GetWait(0.05f);
             }
             
             if (livingState == LivingState.Normal)
@@ -1333,7 +1333,7 @@ public class GamePlayer : PlayerBase
 
     IEnumerator ChooseChestTrinket(int _index, float _time = 0f, int _attempt = 0)
     {
-        yield return Songs.CoolFunctions.GetWait(_time);
+        yield return CoolFunctions.GetWait(_time);
 
         ChestTrinketController chest = null;
         bool chose = false;
@@ -1526,7 +1526,7 @@ public class GamePlayer : PlayerBase
         {
             logMessageType = TextLogMessageType.ShopPurchaseTrinket;
         }
-        Singleton<GameManager>.Instance.CmdTextLogMessage(logMessageType, playerIndex, trinket);
+        GameManager.Instance.CmdTextLogMessage(logMessageType, playerIndex, trinket);
 
         //kits
         if (trinket == TrinketType.RaftKit)
@@ -1617,7 +1617,7 @@ public class GamePlayer : PlayerBase
         if (livingState != LivingState.Normal)
             return false;
 
-        if (_dropType == PickupDropType.Health)
+        if (_dropType == PickupDropType.Heart)
             return CanGetHealth();
 
         if (_dropType == PickupDropType.RaftWood)
@@ -1650,7 +1650,7 @@ public class GamePlayer : PlayerBase
     #region Shop Items
     protected bool CheckIfCanAfford(ShopItemController _shopItem)
     {
-        if (_shopItem.GetCurrencyType() == CurrencyType.Money && GetCurrentMoney() >= _shopItem.GetTrueMoneyWorth())
+        if (_shopItem.GetCurrencyType() == CurrencyType.Dollars && GetCurrentMoney() >= _shopItem.GetTrueMoneyWorth())
             return true;
         else if (_shopItem.GetCurrencyType() == CurrencyType.Coins && GetCurrentCoins() >= _shopItem.GetTrueMoneyWorth())
             return true;
@@ -1668,7 +1668,7 @@ public class GamePlayer : PlayerBase
 
             if (TryTorrolinCreditCard(creditCardPos))
                 costAmount = 0;
-            else if (potentialShopPickup.GetCurrencyType() == CurrencyType.Money)
+            else if (potentialShopPickup.GetCurrencyType() == CurrencyType.Dollars)
                 GameStatsManager.Instance.AddMoneySpent(GetStatIndex(), costAmount);
             else if (potentialShopPickup.GetCurrencyType() == CurrencyType.Coins)
                 GameStatsManager.Instance.AddCoinsSpent(GetStatIndex(), costAmount);
@@ -1784,12 +1784,12 @@ public class GamePlayer : PlayerBase
 
     void ShopItemInsideRange(ShopItemController _shopItem)
     {
-        if (potentialShopPickup == null || Songs.CoolFunctions.SmartDistance(centerTransform.position, _shopItem.GetTransform().position) < Songs.CoolFunctions.SmartDistance(centerTransform.position, potentialShopPickup.GetTransform().position))
+        if (potentialShopPickup == null || CoolFunctions.SmartDistance(centerTransform.position, _shopItem.GetTransform().position) < CoolFunctions.SmartDistance(centerTransform.position, potentialShopPickup.GetTransform().position))
         {
             potentialShopPickup = _shopItem;
 
             // if enough money, and or health to allow buy proceed
-            if ((_shopItem.GetCurrencyType() == CurrencyType.Money && GetCurrentMoney() >= _shopItem.GetTrueMoneyWorth()) || (_shopItem.GetCurrencyType() == CurrencyType.Coins && GetCurrentCoins() >= _shopItem.GetTrueMoneyWorth()))
+            if ((_shopItem.GetCurrencyType() == CurrencyType.Dollars && GetCurrentMoney() >= _shopItem.GetTrueMoneyWorth()) || (_shopItem.GetCurrencyType() == CurrencyType.Coins && GetCurrentCoins() >= _shopItem.GetTrueMoneyWorth()))
             {
                 if (_shopItem.GetShopItemType() == ShopItemType.Heart && GetHealth() >= GetHealthMax())
                 {
@@ -1878,7 +1878,7 @@ public class GamePlayer : PlayerBase
 
     IEnumerator DelayDestroySelf()
     {
-        yield return Songs.CoolFunctions.GetWait(0.75f);
+        yield return CoolFunctions.GetWait(0.75f);
         if(gameObject != null)
         {
             GameManager.Instance.RemoveDisconnectedPlayer(this);
@@ -1900,7 +1900,7 @@ public class GamePlayer : PlayerBase
         if (livingState != LivingState.Dead)
         {
             Vector2 castSize = new Vector2(1f, 1);
-            RaycastHit2D[] hitList = Physics2D.BoxCastAll(weaponShootPoint.position, castSize, facingAngle, Songs.CoolFunctions.DegreeToVector3(facingAngle), 15f, enemyHurtBoxLayer);
+            RaycastHit2D[] hitList = Physics2D.BoxCastAll(weaponShootPoint.position, castSize, facingAngle, CoolFunctions.DegreeToVector3(facingAngle), 15f, enemyHurtBoxLayer);
             if (hitList.Length > 0)
             {
                 for (int i = 0; i < hitList.Length; i++)
@@ -1911,7 +1911,7 @@ public class GamePlayer : PlayerBase
 
                         if (enemy != null && enemy.gameObject.activeSelf)
                         {
-                            enemy.SetPlayerVisionType(showLight ? PlayerVisionType.Lamp : PlayerVisionType.None, trinketAmount);
+                            enemy.SetPlayerVisionType(showLight ? PlayerVisionType.PlayerHasSlowVision : PlayerVisionType.PlayerHasVision, trinketAmount);
                         }
                     }
                 }
@@ -2037,7 +2037,7 @@ public class GamePlayer : PlayerBase
 
     IEnumerator TryOrangeSoda()
     {
-        yield return Songs.CoolFunctions.GetWait(0.25f);
+        yield return CoolFunctions.GetWait(0.25f);
         if (GetLivingState() == LivingState.Normal && GetTrinketCount(TrinketType.OrangeSoda) > 0 && Random.Range(0f, 1f) < TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.OrangeSoda), DAMAGE_WHITE_FLASH_TIME, false))
         {
             Heal(4, PlayerHealType.OrangeSoda);

@@ -201,7 +201,7 @@ public class GamePlayerDisplayController : MonoBehaviour
 	protected void ReactiveIconLogic()
 	{
         // iconMat is read without a null check, so an iconShader must be assigned for this path.
-        playerIsDead = gamePlayerRef.GetLivingState() != LivingState.Living;
+        playerIsDead = gamePlayerRef.GetLivingState() != LivingState.Normal;
         if (playerIsDead)
 		{
 			if (iconMat.GetColor("_Color") != Color.white)

@@ -1,6 +1,7 @@
 using System.Collections;
 using DG.Tweening;
 using Torrolin.Works;
+using Torrolin.Works.Spawnables;
 using UnityEngine;
 
 /// <summary>

@@ -117,7 +117,7 @@ public class GameStatsManager : NetworkBehaviour
 		return playerDamageDealt[_index];
 	}
 
-	public int GetRaftsBuilt(int _index)
+	public int GetRaftsBuilt(int _index = 0)
 	{
 		if (CheckIfNotReady(_index, playerRaftsBuilt.Count))
 		{
@@ -125,7 +125,7 @@ public class GameStatsManager : NetworkBehaviour
 		}
 		return playerRaftsBuilt[_index];
 	}
-	public int GetSuperRaftsBuilt(int _index)
+	public int GetSuperRaftsBuilt(int _index = 0)
 	{
 		if (CheckIfNotReady(_index, playerSuperRaftsBuilt.Count))
 		{
@@ -134,7 +134,7 @@ public class GameStatsManager : NetworkBehaviour
 		return playerSuperRaftsBuilt[_index];
 	}
 
-	public int GetKills(int _index)
+	public int GetKills(int _index = 0)
 	{
 		if (CheckIfNotReady(_index, playerKills.Count))
 		{
@@ -216,7 +216,7 @@ public class GameStatsManager : NetworkBehaviour
 	public int GetLocalCurrentMoneyHighest()
 	{
 		int currentMoneyHighest = 0;
-		for (int i = 0; i < GameConstants.MAX_PLAYERS_SUPPORTED; i++)
+		for (int i = 0; i < MainManager.MAX_PLAYER_COUNT; i++)
 		{
 			GamePlayer gamePlayer = GameManager.Instance.TryGetGamePlayer(i);
 			if (gamePlayer != null)
@@ -232,7 +232,7 @@ public class GameStatsManager : NetworkBehaviour
 	public int GetLocalCurrentCoinHighest()
 	{
 		int currentMoneyHighest = 0;
-		for (int i = 0; i < GameConstants.MAX_PLAYERS_SUPPORTED; i++)
+		for (int i = 0; i < MainManager.MAX_PLAYER_COUNT; i++)
 		{
 			GamePlayer gamePlayer = GameManager.Instance.TryGetGamePlayer(i);
 			if (gamePlayer != null)
@@ -259,7 +259,7 @@ public class GameStatsManager : NetworkBehaviour
 		}
 		playerRaftsBuilt[_index] = _value;
 	}
-	public void SetSuperRaftsBuilt(int _index, int _value)
+	public void SetSuperRaftsBuilt(int _index, int _value = 0)
 	{
 		if (CheckIfNotReady(_index, playerSuperRaftsBuilt.Count))
 		{
@@ -267,7 +267,7 @@ public class GameStatsManager : NetworkBehaviour
 		}
 		playerSuperRaftsBuilt[_index] = _value;
 	}
-	public void SetKills(int _index, int _value)
+	public void SetKills(int _index, int _value = 0)
 	{
 		if (CheckIfNotReady(_index, playerKills.Count))
 		{
@@ -609,7 +609,7 @@ public class GameStatsManager : NetworkBehaviour
 				// Debug override that passes a very large loop count to GainExperience.
 				loopCount = 500000;
 			}
-			for (int i = 0; i < GameConstants.MAX_PLAYERS_SUPPORTED; i++)
+			for (int i = 0; i < MainManager.MAX_PLAYER_COUNT; i++)
 			{
 				GamePlayer gamePlayer = GameManager.Instance.TryGetGamePlayer(i);
 				if (gamePlayer != null)
@@ -680,7 +680,7 @@ public class GameStatsManager : NetworkBehaviour
 				// Sent the score to the leaderboard
 				ChallengeLeaderboardEntry entry = new ChallengeLeaderboardEntry();
 				// Don't update the leaderboard if this file is not certified genuine as determined by Steam
-				if (Singleton<OptionsManager>.Instance.GetBuildGenuineType() == OptionsManager.SteamCertifiedGenuine.Genuine || _totalScore >= CHEAT_SCORE)
+				if (Singleton<OptionsManager>.Instance.GetBuildGenuineType() == BuildGenuineType.Genuine || _totalScore >= CHEAT_SCORE)
 				{
 					entry.Score = _totalScore;
 				}
@@ -732,7 +732,7 @@ public class GameStatsManager : NetworkBehaviour
 		// setup has not finished, or the game has not started. Every getter then returns 0 and
 		// every setter or adder does nothing, so calls made before the lists are filled are
 		// dropped silently.
-		return (_index >= _listCount || _index == -1 || _index >= GameConstants.MAX_PLAYERS_SUPPORTED || !setup || !GameManager.Instance.GetStartGame());
+		return (_index >= _listCount || _index == -1 || _index >= MainManager.MAX_PLAYER_COUNT || !setup || !GameManager.Instance.GetStartGame());
 	}
 
 	private IEnumerator TryToSetup()
@@ -749,7 +749,7 @@ public class GameStatsManager : NetworkBehaviour
 				yield return CoolFunctions.GetWait(0.05f);
 			}
 
-			for (int i = 0; i < GameConstants.MAX_PLAYERS_SUPPORTED; i++)
+			for (int i = 0; i < MainManager.MAX_PLAYER_COUNT; i++)
 			{
 				playerDamageDealt.Add(0);
 				playerRaftsBuilt.Add(0);

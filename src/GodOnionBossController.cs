@@ -606,10 +606,10 @@ public class GodOnionBossController : EnemyController
    public void SetGodOnionState(GodOnionState _state, bool _override = false)
    {
       // Once in Death, only override calls can change the state, so an attack coroutine ending
-      // late cannot put the boss back into Idle. Assigning through the network property syncs the
+      // late cannot put the boss back into Idle. Assigning the SyncVar field syncs the
       // state to clients.
       if (!GetDying() || _override)
-         NetworkgodOnionState = _state;
+         godOnionState = _state;
    }
 
    /// <summary>

@@ -43,7 +43,7 @@ public class GodOnionNuclearBallController : EnemyController
 	{
 		base.Activate();
 
-		Networkheight = 0f;
+		height = 0f;
 		jumpTime = 0f;
 		targetPosY = -1;
 
@@ -113,7 +113,7 @@ public class GodOnionNuclearBallController : EnemyController
 		jumpTime += GetFullSpeed(FullSpeedType.NoMod, jumpSpeed);
 		// Curve input is normalized to 0..1 across the jump; peak height scales with jumpPower *
 		// jumpHeightMultiplier, e.g. 0.5 * 4 = 2 at a curve value of 1.
-		Networkheight = airDropCurve.Evaluate(jumpTime / jumpRate) * (jumpPower * jumpHeightMultiplier);
+		height = airDropCurve.Evaluate(jumpTime / jumpRate) * (jumpPower * jumpHeightMultiplier);
 		// Distance travelled grows linearly with jump progress, so at half of jumpRate the ball is
 		// halfway from pos to posTo.
 		float _range = Vector2.Distance(pos, posTo) * (jumpTime / jumpRate);
@@ -151,7 +151,7 @@ public class GodOnionNuclearBallController : EnemyController
 		// The previous target becomes the new start, so chained jumps continue from where the last
 		// one ended rather than from the current transform.
 		pos = posTo;
-		NetworktargetPosition = _target;
+		targetPosition = _target;
 		// The direction is taken from the current transform, while distance is measured from pos,
 		// so both should coincide when SetJump is called.
 		currentJumpDirection = CoolFunctions.GetAngleBetweenTwoPoints(trans.position, targetPosition);

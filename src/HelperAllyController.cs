@@ -113,8 +113,8 @@ public class HelperAllyController : EntityBase
     protected virtual void ResetValues() {
         // Clearing setup first stops Update and FixedUpdate from running logic on a pooled object
         // before it is set up again.
-        Networksetup = false;
-        NetworklivingState = LivingState.Normal;
+        setup = false;
+        livingState = LivingState.Normal;
 
         if (enemySearcher != null) {
             enemySearcher.ClearEnemyList();
@@ -124,12 +124,12 @@ public class HelperAllyController : EntityBase
         closestEnemy = null;
         closestPlayer = null;
         targetCooldown = 0;
-        Networkmoving = false;
+        moving = false;
         movePosGo = Vector2.zero;
         movePosCheck = Vector2.zero;
         shooting = false;
-        NetworkshootAiming = false;
-        NetworkshootCharge = 0;
+        shootAiming = false;
+        shootCharge = 0;
         // The charge target restarts at its minimum so the next charge shot re-rolls its target
         // through ShootCooldown.
         shootChargeTarget = SHOOT_CHARGE_MIN;
@@ -142,13 +142,13 @@ public class HelperAllyController : EntityBase
         SetFacingAngle(0);
         facingAngleGoTo = 0;
 
-        NetworkdamageCooldown = 0;
+        damageCooldown = 0;
         // Status effects and particles are cleared so a reused pooled helper does not carry
         // effects from its last life.
         statusEffectController.ClearStatusEffects();
         statusEffectController.ToggleAllParticles(false);
-        NetworkflashState = FlashState.NoFlash;
-        Networkoverheated = false;
+        flashState = FlashState.NoFlash;
+        overheated = false;
 
         magnetValues.ResetMagnetValues();
     }
@@ -222,7 +222,7 @@ public class HelperAllyController : EntityBase
                 Overheat();
                 // If we decided to shoot, let's do it!
                 if (closestEnemy != null && !overheated && currentWeaponContentObject != null) {
-                    NetworkshootAiming = true;
+                    shootAiming = true;
                     facingAngleGoTo = CoolFunctions.GetAngleBetweenTwoPoints(centerTransform.position, closestEnemy.GetCenterTransform().position);
                     facingAngleGoTo = CoolFunctions.ClampAngle360(facingAngleGoTo);
                     // Then we shoot!
@@ -300,7 +300,7 @@ public class HelperAllyController : EntityBase
         // Weapon Appearance
         RpcWeaponShootAppearance(GetFacingAngle());
         // Shoot Charge reset
-        NetworkshootCharge = 0;
+        shootCharge = 0;
         shootChargeTarget = SHOOT_CHARGE_MIN;
         // Resets the charge visual on the server object. Clients see it through ResetValues or
         // their own logic.
@@ -309,7 +309,7 @@ public class HelperAllyController : EntityBase
 
     protected void NotShooting() {
         shooting = false;
-        NetworkshootAiming = false;
+        shootAiming = false;
         facingAngleGoTo = (GetFacingRight()) ? 0 : 180;
     }
 
@@ -341,9 +341,9 @@ public class HelperAllyController : EntityBase
                     if (overheated) {
                         // While overheated the meter drains 60 times faster than normal cooling (3
                         // against 0.05).
-                        NetworkoverheatMeter = overheatMeter - (currentWeaponContentObject.OverheatRate * rateMultiplier * 3f) * Time.deltaTime;
+                        overheatMeter = overheatMeter - (currentWeaponContentObject.OverheatRate * rateMultiplier * 3f) * Time.deltaTime;
                     } else {
-                        NetworkoverheatMeter = overheatMeter - (currentWeaponContentObject.OverheatRate * rateMultiplier * 0.05f) * Time.deltaTime;
+                        overheatMeter = overheatMeter - (currentWeaponContentObject.OverheatRate * rateMultiplier * 0.05f) * Time.deltaTime;
                     }
                     return;
                 }
@@ -351,7 +351,7 @@ public class HelperAllyController : EntityBase
             // Or are we shooting?
             if (GetIsShooting() && commandState == CommandState.Shoot && !GetOnEventShip()) {
                 // Is there a reason why overheat meter didn't use CoolFunctions.ClampValueF? We have that method for a reason.
-                NetworkoverheatMeter = overheatMeter + (currentWeaponContentObject.OverheatRate * HEART_FLASH_TIME) * Time.deltaTime;
+                overheatMeter = overheatMeter + (currentWeaponContentObject.OverheatRate * HEART_FLASH_TIME) * Time.deltaTime;
                 // Are we overheated?
                 if (overheatMeter > 1f) {
                     SetOverheat(true);
@@ -399,7 +399,7 @@ public class HelperAllyController : EntityBase
         closestPlayer = GameManager.Instance.GetGamePlayers()[playerID].GetCenterTransform();
         // The random offset of up to 20 degrees either way keeps helpers from all lining up on the
         // exact same heading.
-        NetworkmoveDirection = CoolFunctions.GetAngleBetweenTwoPoints(trans.position, closestPlayer.position) + Random.Range(-20f, 20f);
+        moveDirection = CoolFunctions.GetAngleBetweenTwoPoints(trans.position, closestPlayer.position) + Random.Range(-20f, 20f);
     }
 
     protected virtual void FindClosestEnemy(float _shootRadius, float _targetCooldownMax) {
@@ -580,7 +580,7 @@ public class HelperAllyController : EntityBase
     }
 
     protected override void DamageCooldownUpdate() {
-        NetworkdamageCooldown = damageCooldown - Time.deltaTime;
+        damageCooldown = damageCooldown - Time.deltaTime;
     }
 
     protected override float GetDamageCooldownMax() {

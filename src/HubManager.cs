@@ -985,11 +985,11 @@ public class HubManager : NetworkBehaviour
         // Post log messages
         if (_challengeType == ChallengeType.Daily)
         {
-            MainManager.Instance.GetTextLogController().CreateSettingsTextLogMessage(OptionsManager.Instance.GetDailyActive() ? TextLogMessageType.DailyActive : TextLogMessageType.DailyInactive);
+            MainManager.Instance.GetTextLogController().CreateSettingsTextLogMessage(OptionsManager.Instance.GetDailyActive() ? TextLogMessageType.DailyOn : TextLogMessageType.DailyOff);
         }
         else if (_challengeType == ChallengeType.Weekly)
         {
-            MainManager.Instance.GetTextLogController().CreateSettingsTextLogMessage(OptionsManager.Instance.GetWeeklyActive() ? TextLogMessageType.WeeklyActive : TextLogMessageType.WeeklyInactive);
+            MainManager.Instance.GetTextLogController().CreateSettingsTextLogMessage(OptionsManager.Instance.GetWeeklyActive() ? TextLogMessageType.WeeklyOn : TextLogMessageType.WeeklyOff);
         }
     }
 

@@ -325,7 +325,7 @@ public class HubPlayer : PlayerBase
                         SetMovementSpeed(0.125f, _speed, _direction);
                         SetMoving(true);
 
-                        NetworkfacingRight = _direction.x > 0f;
+                        facingRight = _direction.x > 0f;
 
                         // The target moves on within 0.5 units; a null point past the end finishes
                         // the path.

@@ -328,7 +328,7 @@ public class InfoPopupController : MonoBehaviour
     public void CompassChoiceChosen()
 	{
 		// The button passes -1 so the local room player pays.
-		CompassChoice((infoPopupType == InfoPopupType.Compass1 ? CompassChoiceState.Choice1 : CompassChoiceState.Choice2), -1);
+		CompassChoice((infoPopupType == InfoPopupType.Compass1 ? CompassChoiceState.Default : CompassChoiceState.Alternate), -1);
     }
 
 	public void CompassChoice(CompassChoiceState _choice, int _playerIndex)

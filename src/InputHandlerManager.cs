@@ -411,7 +411,7 @@ public class InputHandlerManager : Singleton<InputHandlerManager>
     }
     public ControllerType GetControllerType(int _index) { return inputPlayers[_index].GetControllerType(); }
 
-    public bool GetKeyboardOrMouseActive(int _index)
+    public bool GetKeyboardOrMouseActive(int _index = 0)
     {
         // An index past the end counts as keyboard or mouse.
         if (inputPlayers.Count <= _index) return true;

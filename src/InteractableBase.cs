@@ -7,7 +7,7 @@ using UnityEngine;
 public class InteractableBase : MonoBehaviour
 {
 	[Header("Interactable Values")]
-	[SerializeField] protected InteractableType interactableType = InteractableType.None;
+	[SerializeField] protected InteractableType interactableType = InteractableType.Blank;
 	[SerializeField] protected FMODAudio audioInteract = new FMODAudio();
 	[SerializeField] protected bool canInteractWith = false;
 	[SerializeField] protected bool localPressed = false;

@@ -110,9 +110,9 @@ public class LightningEnemyController : EnemyController
         // Only the server resolves raft hits, and only after the strike has started.
         if (isServer && lightningActive && enemyContentObject.DestroyRafts)
         {
-            // A normal-phase computer raft is shocked instead of destroyed, even when
+            // An idle-phase computer raft is shocked instead of destroyed, even when
             // canDamageRafts is false.
-            if (_raft.GetRaftType() == RaftType.Computer && _raft.GetRaftPhase() == RaftPhase.Normal)
+            if (_raft.GetRaftType() == RaftType.Computer && _raft.GetRaftPhase() == RaftPhase.Idle)
             {
                 _raft.CallRobotoShocked();
                 return;

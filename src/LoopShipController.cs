@@ -142,7 +142,7 @@ public class LoopShipController : EventShipController
             {
                 // Each client refills only its own living players, so the reward is not applied
                 // twice across clients.
-                if (player.GetLivingState() == LivingState.Alive && player.GetIsOwned())
+                if (player.GetLivingState() == LivingState.Normal && player.GetIsOwned())
                 {
                     // Integer division: a max of 5 rafts grants 2.
                     player.ObtainRafts(player.GetMaxRaftCount() / 2);

@@ -93,7 +93,7 @@ public class MagnetController : MonoBehaviour
             if (magnetType == MagnetType.Player && player != null)
             {
                 // Living players attract everything but souls; ghosts attract only souls.
-                if (player.GetLivingState() == LivingState.Alive)
+                if (player.GetLivingState() == LivingState.Normal)
                 {
                     //alive player interactions
                     if (pickup.GetPickupDropType() != PickupDropType.Soul)

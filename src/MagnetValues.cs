@@ -50,8 +50,8 @@ public class MagnetValues
     }
 
     /// <summary>
-    /// Priority rules: any non-Blank type wins when nothing is targeted, Normal replaces any other
-    /// non-Blank type, and GhostPortal replaces any type except Normal and GhostPortal. A Blank
+    /// Priority rules: any non-Blank type wins when nothing is targeted, Player replaces any other
+    /// non-Blank type, and GhostPortal replaces any type except Player and GhostPortal. A Blank
     /// request never wins.
     /// </summary>
     public bool CheckMagnetPriority(MagnetType _newMagnetType)
@@ -61,13 +61,13 @@ public class MagnetValues
             return true;
         }
 
-        if(currentMagnetType != MagnetType.Normal && currentMagnetType != MagnetType.Blank && _newMagnetType == MagnetType.Normal)
+        if(currentMagnetType != MagnetType.Player && currentMagnetType != MagnetType.Blank && _newMagnetType == MagnetType.Player)
         {
             return true;
         }
 
         if(currentMagnetType != MagnetType.GhostPortal
-           && currentMagnetType != MagnetType.Blank && currentMagnetType != MagnetType.Normal
+           && currentMagnetType != MagnetType.Blank && currentMagnetType != MagnetType.Player
            && _newMagnetType == MagnetType.GhostPortal) 
         {
             return true;

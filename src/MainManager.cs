@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using System;
 using TMPro;
 using UnityEngine.EventSystems;
-using Torrolin.Extras;
 using Torrolin.Works;
 using Mirror;
 using I2.Loc;
@@ -194,7 +193,7 @@ public class MainManager : Singleton<MainManager>
     /// the room player's overall readyToBegin. This avoids repeat network calls while still fixing
     /// a mismatch between the two.
     /// </summary>
-    public void ReadyUp(bool _ready, int _localIndex)
+    public void ReadyUp(bool _ready, int _localIndex = 0)
     {
         if (localRoomPlayerRef != null)
         {
@@ -1328,7 +1327,7 @@ public class MainManager : Singleton<MainManager>
     /// The popup factory's return value signals whether a popup was made. The canvas is only handed
     /// over in that case, so an existing popup is left as it is.
     /// </summary>
-    public void CreatePopup(GameObject _popup, CanvasGroup _currentCanvasGroup, bool _stopTime = false)
+    public void CreatePopup(GameObject _popup, CanvasGroup _currentCanvasGroup = null, bool _stopTime = false)
     {
         //create popup if there isn't one
         if (Torrolin.Works.PopupManager.Instance.CreatePopup(_popup, _stopTime))
@@ -1356,7 +1355,7 @@ public class MainManager : Singleton<MainManager>
         StartCoroutine(UnlockPopup(_unlockedContent, _currentCanvasGroup, _showPopup));
     }
 
-    public void CallMoneyGainPopup(CurrencyType _currencyType, CanvasGroup _currentCanvasGroup, int _amount, bool _showPopup)
+    public void CallMoneyGainPopup(CurrencyType _currencyType, CanvasGroup _currentCanvasGroup, int _amount, bool _showPopup = true)
     {
         StartCoroutine(MoneyPopup(_currencyType, _currentCanvasGroup, _amount, _showPopup));
     }
@@ -1398,7 +1397,7 @@ public class MainManager : Singleton<MainManager>
     /// Returns true only when a dialogue popup was created and activated. It refuses while another
     /// popup is open or time is stopped.
     /// </summary>
-    public bool QuickDialoguePopup(PortraitDialogueType _portraitDialogueType, Dialogue _dialogue, NPCContentObject _leftNPC, NPCContentObject _rightNPC, string _insertText = "")
+    public bool QuickDialoguePopup(PortraitDialogueType _portraitDialogueType, Dialogue _dialogue, NPCContentObject _leftNPC, NPCContentObject _rightNPC = null, string _insertText = "")
     {
         if (Torrolin.Works.PopupManager.Instance.GetCurrentPopup() == null && !TimeManager.Instance.GetTimeStopped())
         {

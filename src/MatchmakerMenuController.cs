@@ -221,8 +221,8 @@ public class MatchmakerMenuController : MonoBehaviour
             CoolFunctions.DisplayCanvasGroup(masterCanvasGroup, _on);
             // Fade and blur run in the opposite direction when closing, so opening and closing use
             // the same two calls.
-            UIEffectManager.Instance.ToggleFade(_on ? UIEffectActivate.From : UIEffectActivate.To);
-            UIEffectManager.Instance.ToggleBlur(_on ? UIEffectActivate.From : UIEffectActivate.To);
+            UIEffectManager.Instance.ToggleFade(_on ? UIEffectActivate.On : UIEffectActivate.Off);
+            UIEffectManager.Instance.ToggleBlur(_on ? UIEffectActivate.On : UIEffectActivate.Off);
             MainManager.Instance.SetInMenu(_on);
 
             if (_on)

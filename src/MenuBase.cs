@@ -18,7 +18,7 @@ public class MenuBase : MonoBehaviour
 	/// The menu flag, blur, fade and canvas group all switch after FADE_TIME; when disabling, the
 	/// object is turned off at DISABLE_TIME, 0.01s later, so the fade-out has already started.
 	/// </summary>
-	public void DelayToggleMenu(bool _on, CanvasGroup _cg, GameObject _firstSelectedButton, bool _disableObject = false)
+	public void DelayToggleMenu(bool _on, CanvasGroup _cg, GameObject _firstSelectedButton = null, bool _disableObject = false)
 	{
 		StartCoroutine(DelaySetMenuOn(_on, FADE_TIME));
 		if (!_on)

@@ -14,7 +14,7 @@ public class MercenaryNPCController : InteractableBase
 
     public void Setup()
     {
-        SetAvailable(value: true);
+        SetAvailable(_on: true);
 
         playerInRange = false;
 

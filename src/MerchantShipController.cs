@@ -850,8 +850,8 @@ public class MerchantShipController : EventShipController
       TrinketType trinketTypeRight = trinketStock[trinketStartIndex + 1];
       trinketStartIndex += 2;
 
-      ShopItemType shopItemTypeLeft = (RandomSeedManager.GetRandomInt(RandomSeedOffsetType.Shop, 0, 10) > 6) ? ShopItemType.Bottle : ShopItemType.BigBottle; // 40% chance to be a bottle
-      ShopItemType shopItemTypeRight = (RandomSeedManager.GetRandomInt(RandomSeedOffsetType.Shop, 0, 10) > 6) ? ShopItemType.Bottle : ShopItemType.BigBottle; // 40% chance to be a bottle
+      ShopItemType shopItemTypeLeft = (RandomSeedManager.GetRandomInt(RandomSeedOffsetType.Shop, 0, 10) > 6) ? ShopItemType.Bottle : ShopItemType.RandomBottle; // 40% chance to be a bottle
+      ShopItemType shopItemTypeRight = (RandomSeedManager.GetRandomInt(RandomSeedOffsetType.Shop, 0, 10) > 6) ? ShopItemType.Bottle : ShopItemType.RandomBottle; // 40% chance to be a bottle
 
       CmdSetupPassengerItem_Trinket(shopItemTypeLeft, trinketTypeLeft, _fishShopkeep, true);
       CmdSetupPassengerItem_Trinket(shopItemTypeRight, trinketTypeRight, _fishShopkeep, false);
@@ -923,7 +923,7 @@ public class MerchantShipController : EventShipController
     // grab our random trinket
     TrinketType stockItem = GetNextAvailableTrinket(); // this one already exists in the trinket stock
     trinketStock.Remove(stockItem);
-    ShopItemType shopItemType = (RandomSeedManager.GetRandomInt(RandomSeedOffsetType.Shop, 0, 10) > 6) ? ShopItemType.Bottle : ShopItemType.BigBottle; // 40% chance to be a bottle
+    ShopItemType shopItemType = (RandomSeedManager.GetRandomInt(RandomSeedOffsetType.Shop, 0, 10) > 6) ? ShopItemType.Bottle : ShopItemType.RandomBottle; // 40% chance to be a bottle
 
     CmdSetupPassengerItem_Trinket(shopItemType, stockItem, _fishShopkeep, _leftOption);
   }
@@ -1215,7 +1215,7 @@ public class MerchantShipController : EventShipController
 
   public ShipShopkeepController GetShopkeep(ShopkeeperType _shopKeepType)
   {
-    if (_shopKeepType == ShopkeeperType.Left)
+    if (_shopKeepType == ShopkeeperType.Fish)
     {
       return shopkeepLeft;
     }

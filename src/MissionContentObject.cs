@@ -227,7 +227,7 @@ public class MissionContentObject : ContentObject {
 }
 
 /// <summary>
-/// One slot of mission text. Localized slots translate insertedText, and other types return
+/// One slot of mission text. Translate slots translate insertedText, and other types return
 /// insertedText as it is written.
 /// </summary>
 [Serializable]
@@ -240,7 +240,7 @@ public struct MissionTermValues {
     }
 
     public string GetText() {
-        if (termType == MissionTermType.Localized) {
+        if (termType == MissionTermType.Translate) {
             return I2.Loc.LocalizationManager.GetTranslation($"{insertedText}");
         } else {
             return insertedText;

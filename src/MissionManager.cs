@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Torrolin.Works;
 using DG.Tweening;
 using Mirror;
-using Torrolin.UI;
 
 [System.Serializable]
 public struct LocalLoadoutValues

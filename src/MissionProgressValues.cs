@@ -228,12 +228,12 @@ public class MissionProgressValues
         return true;
     }
     /// <summary>
-    /// NPCs use NA rather than Blank as the unset value, and npcType has no initializer, so it
-    /// defaults to the enum's zero member.
+    /// Blank is the unset value, and npcType has no initializer, so it defaults to the enum's
+    /// zero member, Blank.
     /// </summary>
     public bool GetNPCTypeValid()
     {
-        if (npcType == NPCType.NA)
+        if (npcType == NPCType.Blank)
             return false;
         return true;
     }

@@ -183,8 +183,8 @@ public class ModifierMenuController : MonoBehaviour
 
         CoolFunctions.DisplayCanvasGroup(masterCanvasGroup, _on, true);
 
-        Singleton<UIEffectManager>.Instance.ToggleFade((_on ? UIEffectActivate.FadeIn : UIEffectActivate.FadeOut));
-        Singleton<UIEffectManager>.Instance.ToggleBlur((_on ? UIEffectActivate.FadeIn : UIEffectActivate.FadeOut));
+        Singleton<UIEffectManager>.Instance.ToggleFade((_on ? UIEffectActivate.On : UIEffectActivate.Off));
+        Singleton<UIEffectManager>.Instance.ToggleBlur((_on ? UIEffectActivate.On : UIEffectActivate.Off));
 
         Singleton<MainManager>.Instance.SetInMenu(_on);
 
@@ -551,7 +551,7 @@ public class ModifierMenuController : MonoBehaviour
                 if (Singleton<QueueManager>.Instance.GetIsHost())
                 {
                     challengeToggleButton.gameObject.SetActive(true);
-                    challengeToggleButton.SetOptionType(currentChallengeType == ChallengeType.Daily ? OptionType.DailyActive : OptionType.WeeklyActive);
+                    challengeToggleButton.SetOptionType(currentChallengeType == ChallengeType.Daily ? OptionType.Daily : OptionType.Weekly);
                     challengeToggleText.text = GetChallengeHeaderText(currentChallengeType) + ":";
                     challengeOnlyHostMessageText.enabled = false;
                     challengeTryText.enabled = !_didDo;

@@ -26,7 +26,7 @@ public class OceanController : MonoBehaviour
     private float colorTime = 0.75f;
 
     //private
-    private OceanUpdateMode oceanUpdateMode = OceanUpdateMode.None;
+    private OceanUpdateMode oceanUpdateMode = OceanUpdateMode.NotSetup;
     private Camera cam = null;
 
     private void Start()
@@ -40,7 +40,7 @@ public class OceanController : MonoBehaviour
 
     private void Update()
     {
-        if (oceanUpdateMode != OceanUpdateMode.None)
+        if (oceanUpdateMode != OceanUpdateMode.NotSetup)
         {
             // Any change in the water colour restarts the fade, so a change mid-fade retargets it.
             if (currentColor != MainManager.Instance.GetWaterColor())
@@ -70,7 +70,7 @@ public class OceanController : MonoBehaviour
     /// </summary>
     IEnumerator TrySetup()
     {
-        while (oceanUpdateMode == OceanUpdateMode.None)
+        while (oceanUpdateMode == OceanUpdateMode.NotSetup)
         {
             if (GameManager.Instance != null)
             {

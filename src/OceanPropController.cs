@@ -14,7 +14,7 @@ public class OceanPropController : MonoBehaviour
     private float speed = 3f;
 
     //private
-    private BiomeType biomeType = BiomeType.None;
+    private BiomeType biomeType = BiomeType.Blank;
     private float rotationSpeed = 0f;
     private float currentSpeed = 0f;
     private float existTime = 0f;

@@ -3,7 +3,6 @@ using DG.Tweening;
 using Rewired;
 using TMPro;
 using Mirror;
-using SRBT;
 using I2.Loc;
 
 /// <summary>
@@ -24,7 +23,7 @@ public class OfflineSceneController : MonoBehaviour
     protected void Awake() {
         // Only one network room manager may exist. It is created from the API module's prefab only
         // when none is alive yet.
-        if (SRBLobbyroom.SRBTNetworkRoomManager.Instance == null) {
+        if (SRBTNetworkRoomManager.Instance == null) {
             Instantiate(((SRBTAPIHandlerModuleBase)Singleton<Torrolin.Works.APIManager>.Instance.GetAPIHandlerModule()).GetNetworkRoomManagerPrefab(), Vector2.zero, Quaternion.identity);
         }
     }
@@ -41,8 +40,8 @@ public class OfflineSceneController : MonoBehaviour
         // For a direct join, the address must be set before StartClient, because the client
         // connects to networkAddress.
         if (Singleton<QueueManager>.Instance.GetDirectJoining()) {
-            ((NetworkManager)SRBLobbyroom.SRBTNetworkRoomManager.Instance).networkAddress = Singleton<QueueManager>.Instance.GetDirectJoinAddress();
-            ((NetworkManager)SRBLobbyroom.SRBTNetworkRoomManager.Instance).StartClient();
+            ((NetworkManager)SRBTNetworkRoomManager.Instance).networkAddress = Singleton<QueueManager>.Instance.GetDirectJoinAddress();
+            ((NetworkManager)SRBTNetworkRoomManager.Instance).StartClient();
         }
     }
 

@@ -156,9 +156,9 @@ public class OffscreenIndicatorController : MonoBehaviour
 
         offscreenType = _offscreenType;
 
-        if (offscreenType == OffscreenIndicatorType.Alarm)
+        if (offscreenType == OffscreenIndicatorType.Skull)
         {
-            // Alarm outlines take the shared UI colour.
+            // Skull outlines take the shared UI colour.
             outlineImage.color = MainManager.Instance.GetUIColor();
         }
         else if (offscreenType == OffscreenIndicatorType.Egg)

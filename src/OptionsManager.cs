@@ -775,7 +775,7 @@ public class OptionsManager : Singleton<OptionsManager>
 		return res;
 	}
 
-	public void SetFullScreen(bool _value, bool _apply)
+	public void SetFullScreen(bool _value, bool _apply = true)
 	{
 		Singleton<Torrolin.Works.SavingManager>.Instance.SetData(Singleton<StatsManager>.Instance.GetOptionsVideoSaveFile(), SAVE_VIDEO_FULLSCREEN, _value);
 
@@ -785,7 +785,7 @@ public class OptionsManager : Singleton<OptionsManager>
 		}
 	}
 
-	public void SetVsync(bool _value, bool _apply)
+	public void SetVsync(bool _value, bool _apply = true)
 	{
 		Singleton<Torrolin.Works.SavingManager>.Instance.SetData(Singleton<StatsManager>.Instance.GetOptionsVideoSaveFile(), SAVE_VIDEO_VSYNC, _value);
 
@@ -825,7 +825,7 @@ public class OptionsManager : Singleton<OptionsManager>
 		Screen.SetResolution(_res.width, _res.height, Screen.fullScreen);
 	}
 
-	public void SetMenuBlur(bool _on, bool _apply)
+	public void SetMenuBlur(bool _on, bool _apply = true)
 	{
 		Singleton<Torrolin.Works.SavingManager>.Instance.SetData(Singleton<StatsManager>.Instance.GetOptionsVideoSaveFile(), SAVE_VIDEO_MENU_BLUR, _on);
 
@@ -988,7 +988,7 @@ public class OptionsManager : Singleton<OptionsManager>
 		return defaultUIColor;
 	}
 
-	public Color GetFlashColor(int _phase)
+	public Color GetFlashColor(int _phase = 0)
 	{
 		switch(_phase)
 		{

@@ -871,7 +871,7 @@ public class OptionsScreenController : MonoBehaviour
     {
         // Stepping and clamping of the resolution list happen inside OptionsManager. The label
         // then reads back whatever resolution it chose.
-        OptionsManager.Instance.SetResolutionIndex(right ? OptionChoiceType.INCREASE : OptionChoiceType.DECREASE);
+        OptionsManager.Instance.SetResolutionIndex(right ? OptionChoiceType.Right : OptionChoiceType.Left);
 
         SetResolutionText(OptionsManager.Instance.GetCurrentResolution());
     }

@@ -295,7 +295,7 @@ public class OtterBossController : EnemyController
     }
     public void SetOtterState(OtterState _state)
     {
-        NetworkotterState = _state;
+        otterState = _state;
         // Any third eye portal is removed whenever the otter becomes unreachable.
         if(GetUnderwater())
         {

@@ -101,7 +101,7 @@ public class PauseManager : Singleton<PauseManager>
     }
 
     // Enable or disable pause if the player is controlling something
-    public void CallPause(int _localIndex, bool _override = false)
+    public void CallPause(int _localIndex = 0, bool _override = false)
     {
         // If the game is in the game scene and one of the players paused, pause
         if (CheckInGame(_override))
@@ -382,11 +382,11 @@ public class PauseManager : Singleton<PauseManager>
         if (_on || (!_on && !MainManager.Instance.GetCharacterInfoScreenEnabled() && !trinketScreenEnabled))
         {
             // Toggle the fade and blur
-            UIEffectManager.Instance.ToggleFade(_on ? UIEffectActivate.OnFadeOut : UIEffectActivate.OnFadeIn);
+            UIEffectManager.Instance.ToggleFade(_on ? UIEffectActivate.On : UIEffectActivate.Off);
 
             // Both effects use the same mapping: on pause the fade and blur come on with
-            // OnFadeOut, and on resume they go off with OnFadeIn.
-            UIEffectManager.Instance.ToggleBlur(_on ? UIEffectActivate.OnFadeOut : UIEffectActivate.OnFadeIn, 10);
+            // On, and on resume they go off with Off.
+            UIEffectManager.Instance.ToggleBlur(_on ? UIEffectActivate.On : UIEffectActivate.Off, 10);
         }
     }
 

@@ -501,7 +501,7 @@ public class PickupDropController : NetworkBehaviour, IPickup
                 {
                     trans.position = Vector2.MoveTowards(trans.position, airDropValues.GetAirDropDirection(), calculatedSpeed);
                 }
-                else if (airDropValues.GetSpawnDropStyle() == SpawnDropStyle.AroundPlayer)
+                else if (airDropValues.GetSpawnDropStyle() == SpawnDropStyle.Random)
                 {
                     trans.position += calculatedSpeed * airDropValues.GetAirDropDirection();
                 }
@@ -534,7 +534,7 @@ public class PickupDropController : NetworkBehaviour, IPickup
     }
 
     [ClientRpc]
-    public void RpcAirDrop(SpawnDropStyle _dropStyle, Vector2 _direction, SpawnDropObjectStyle _airDropSpeedType)
+    public void RpcAirDrop(SpawnDropStyle _dropStyle, Vector2 _direction, SpawnDropObjectStyle _airDropSpeedType = SpawnDropObjectStyle.Pickup)
     {
         SetGroundState(GroundState.Air);
         airHeight = 0f;

@@ -31,7 +31,7 @@ public class PickupMoneyController : LocalPickupDropController
     {
         base.Activate();
 
-        if (moneyDropType == MoneyDropType.None)
+        if (moneyDropType == MoneyDropType.Dollar)
             sr.sprite = spriteVariations[UnityEngine.Random.Range(0, spriteVariations.Length)];
 
         setup = true;
@@ -75,7 +75,7 @@ public class PickupMoneyController : LocalPickupDropController
     {
         groundState = _groundState;
 
-        if (moneyDropType != MoneyDropType.None && moneyDropType != MoneyDropType.Coin)
+        if (moneyDropType != MoneyDropType.Dollar && moneyDropType != MoneyDropType.Coin)
         {
             if (groundState == GroundState.Water)
             {

@@ -264,7 +264,7 @@ public class PingPopupController : MonoBehaviour
                 {
                     // Only health drops are followed for heart pings; other pickups leave the
                     // marker stationary.
-                    if(pickup.GetPickupDropType() == PickupDropType.Health)
+                    if(pickup.GetPickupDropType() == PickupDropType.Heart)
                         followTrans = pickup.GetTransform();
                 }
             }

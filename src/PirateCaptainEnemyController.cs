@@ -67,7 +67,7 @@ public class PirateCaptainEnemyController : EnemyController
 
         // Starts the countdown at the full interval, so a new captain waits shootTimeBegin before
         // any spin or shot.
-        NetworkshootTime = shootTimeBegin;
+        shootTime = shootTimeBegin;
 
         //Determined by game, has to be based on cocos since enemy rates are cocos
         shootTimeLockShot = shootTimeBegin * 0.1f;
@@ -99,8 +99,8 @@ public class PirateCaptainEnemyController : EnemyController
 
         // Pooled enemies come back through Activate, so timer, aim lock and warning-line state are
         // reset here as well as in Awake.
-        NetworkshootTime = shootTimeBegin;
-        NetworklockShot = false;
+        shootTime = shootTimeBegin;
+        lockShot = false;
 
         shooting = false;
         moving = false;
@@ -143,7 +143,7 @@ public class PirateCaptainEnemyController : EnemyController
             shooting = true;
             // The first shot skips the spin and goes straight to the flash phase: 0.6 with a begin
             // time of 3. Later shots reset to the full interval.
-            NetworkshootTime = shootTimeStopSpinning;
+            shootTime = shootTimeStopSpinning;
         }
     }
 
@@ -153,7 +153,7 @@ public class PirateCaptainEnemyController : EnemyController
         {
             // Locking is derived from the synced timer each frame, so the aim freezes at the same
             // point on every peer.
-            NetworklockShot = shootTime <= shootTimeLockShot;
+            lockShot = shootTime <= shootTimeLockShot;
 
             if (!lockShot)
             {
@@ -216,7 +216,7 @@ public class PirateCaptainEnemyController : EnemyController
                     {
                         // Only the server advances the timer, and only after StartShooting.
                         // Clients read the synced value for the lock, spin and flash.
-                        NetworkshootTime = shootTime - Time.deltaTime;
+                        shootTime = shootTime - Time.deltaTime;
 
                         if (shootTime <= 0)
                         {
@@ -229,7 +229,7 @@ public class PirateCaptainEnemyController : EnemyController
 
                             //SHOOT!!
                             RpcPirateShoot(gunVisual.transform.position, shootAngle, _shootScale);
-                            NetworkshootTime = shootTimeBegin;
+                            shootTime = shootTimeBegin;
                             createdWarningShootLine = false;
                         }
                     }
@@ -245,7 +245,7 @@ public class PirateCaptainEnemyController : EnemyController
             // Bob time is scaled by the slow modifiers, so slowed captains bob slower. Height is
             // synced, and every peer offsets the visual by half of it.
             bobTime += Time.deltaTime * slowSpeed * ghostSlow;
-            Networkheight = bobbingCurve.Evaluate(bobTime / bobRate);
+            height = bobbingCurve.Evaluate(bobTime / bobRate);
 
             if (bobTime >= bobRate)
             {

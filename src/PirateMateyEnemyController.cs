@@ -61,14 +61,14 @@ public class PirateMateyEnemyController : EnemyController
     {
         if (trans.position.x > 0f)
         {
-            NetworkfacingRight = false;
+            facingRight = false;
 
             pirateParentFlipTrans.localScale = new Vector3(-1, 1, 1);
             illusionVisualTrans.localScale = new Vector3(-1, 1, 1);
         }
         else
         {
-            NetworkfacingRight = true;
+            facingRight = true;
 
             pirateParentFlipTrans.localScale = Vector3.one;
             illusionVisualTrans.localScale = new Vector3(-1, 1, 1);
@@ -90,7 +90,7 @@ public class PirateMateyEnemyController : EnemyController
             {
                 // Time.time/1000 makes the wave very slow, one cycle in about 1570 seconds, with
                 // amplitude 5. The value is synced so every peer offsets the sprite the same way.
-                NetworksinWave = Mathf.Sin(Time.time / 1000 * 4) * 5;
+                sinWave = Mathf.Sin(Time.time / 1000 * 4) * 5;
 
                 float _newHSpeed = GetFullSpeed(FullSpeedType.NoMod, speed);
                 float _newVSpeed = 0;

@@ -247,7 +247,7 @@ public class PlayerAttackController : MonoBehaviour {
     /// The activeSelf guard keeps an attack that was already unspawned from being returned to the
     /// pool twice or decrementing the bullet count twice.
     /// </summary>
-    public void CallDestroy(bool _callFakers) {
+    public void CallDestroy(bool _callFakers = true) {
         if (gameObject.activeSelf) {
             if (_callFakers) {
                 DestroyFakers();

@@ -923,7 +923,7 @@ public class PlayerBase : EntityBase
 				if (!moving)
 				{
 					lastMovingDirection = Vector2.zero;
-					SetMoving(_newValue: true);
+					SetMoving(_moving: true);
 				}
 				float num = 0f;
 				if (livingState == LivingState.Ghost)
@@ -954,7 +954,7 @@ public class PlayerBase : EntityBase
 			}
 			else if (moving)
 			{
-				SetMoving(_newValue: false);
+				SetMoving(_moving: false);
 			}
 			else if (!moving)
 			{
@@ -1006,15 +1006,15 @@ public class PlayerBase : EntityBase
 		}
 		if (GetTrinketCount(TrinketType.LightningRod) > 0)
 		{
-			currentSpeed *= TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.LightningRod), 0.2f, _floatingPointUp: true);
+			currentSpeed *= TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.LightningRod), 0.2f, _includeOne: true);
 		}
 		if (waterShoesActive)
 		{
-			currentSpeed *= TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.WaterShoes), DAMAGE_WHITE_FLASH_TIME, _floatingPointUp: true);
+			currentSpeed *= TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.WaterShoes), DAMAGE_WHITE_FLASH_TIME, _includeOne: true);
 		}
 		if (GetTrinketCount(TrinketType.MacroMush) > 0)
 		{
-			currentSpeed *= TrinketManager.EquationHyperbolicDown(GetTrinketCount(TrinketType.MacroMush), 0.25f, _floatingPointUp: false);
+			currentSpeed *= TrinketManager.EquationHyperbolicDown(GetTrinketCount(TrinketType.MacroMush), 0.25f, _includeOne: false);
 		}
 		if (lonelyBindleActive)
 		{
@@ -1051,7 +1051,7 @@ public class PlayerBase : EntityBase
 		float num = 1.5f;
 		if (GetTrinketCount(TrinketType.DeadFish) > 0)
 		{
-			num -= Mathf.Min(1.5f, TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.DeadFish), 0.25f, _floatingPointUp: false));
+			num -= Mathf.Min(1.5f, TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.DeadFish), 0.25f, _includeOne: false));
 		}
 		if (windSpeedInWater < num)
 		{
@@ -1124,11 +1124,11 @@ public class PlayerBase : EntityBase
 		{
 			if (!GetFacingRight() && CheckIfAimingRight(GetFacingAngle()))
 			{
-				SetFacingRight(_newValue: true);
+				SetFacingRight(_right: true);
 			}
 			else if (GetFacingRight() && !CheckIfAimingRight(GetFacingAngle()))
 			{
-				SetFacingRight(_newValue: false);
+				SetFacingRight(_right: false);
 			}
 		}
 	}
@@ -1386,12 +1386,12 @@ public class PlayerBase : EntityBase
 				{
 					weaponLineRenderer.SetPosition(0, weaponShootPoint.position);
 					weaponLineRenderer.SetPosition(1, weaponShootPoint.position + CoolFunctions.DegreeToVector3(GetFacingAngle()).normalized * 500f);
-					ToggleWeaponLineRenderer(value: true);
+					ToggleWeaponLineRenderer(_on: true);
 				}
 			}
 			else
 			{
-				ToggleWeaponLineRenderer(value: false);
+				ToggleWeaponLineRenderer(_on: false);
 			}
 		}
 	}
@@ -1423,7 +1423,7 @@ public class PlayerBase : EntityBase
 			{
 				weaponLineRendererOutOfRange.enabled = false;
 			}
-			ToggleWeaponLineRenderer(value: true);
+			ToggleWeaponLineRenderer(_on: true);
 		}
 	}
 
@@ -1977,7 +1977,7 @@ public class PlayerBase : EntityBase
 			{
 				if (groundState == GroundState.Water || livingState != LivingState.Normal || GetPlayerAniState() == PlayerAniState.Dead || GetPlayerAniState() == PlayerAniState.InChest)
 				{
-					bubbleHelmetAni.Toggle(_showBubble: false);
+					bubbleHelmetAni.Toggle(_on: false);
 				}
 				else if (GetChauncyWaterReserveOver() && !flag)
 				{
@@ -1991,7 +1991,7 @@ public class PlayerBase : EntityBase
 		}
 		else if (bubbleHelmetAni.IsShowingBubble())
 		{
-			bubbleHelmetAni.Toggle(_showBubble: false);
+			bubbleHelmetAni.Toggle(_on: false);
 		}
 	}
 
@@ -2201,7 +2201,7 @@ public class PlayerBase : EntityBase
 		mutateAbilitySpeed = 0.033f;
 		SetActiveAbilityState(ActiveAbilityState.Regular);
 		lockFacingRight = true;
-		SetInvulnerability(_invulnerable: true, EnemyType.Blank);
+		SetInvulnerability(_on: true, EnemyType.Blank);
 		yield return CoolFunctions.GetWait(0.5f);
 		EndHelvetiDodgeRoll();
 	}
@@ -2220,7 +2220,7 @@ public class PlayerBase : EntityBase
 			{
 				buildCooldown += 1f / 8f;
 			}
-			SetInvulnerability(_invulnerable: false, EnemyType.Blank);
+			SetInvulnerability(_on: false, EnemyType.Blank);
 		}
 	}
 
@@ -2236,7 +2236,7 @@ public class PlayerBase : EntityBase
 	protected IEnumerator ChauncySubmerge()
 	{
 		SetActiveAbilityState(ActiveAbilityState.Regular);
-		SetInvulnerability(_invulnerable: true, EnemyType.Shark);
+		SetInvulnerability(_on: true, EnemyType.Shark);
 		mutateAbilitySpeed = 0.9f;
 		CmdChauncyBubbleSplash(1);
 		yield return CoolFunctions.GetWait(4f);
@@ -2261,7 +2261,7 @@ public class PlayerBase : EntityBase
 			activeAbilityCooldown = 0f;
 			StopActiveAbilityCoroutine();
 			SetActiveAbilityState(ActiveAbilityState.Off);
-			SetInvulnerability(_invulnerable: false, EnemyType.Blank);
+			SetInvulnerability(_on: false, EnemyType.Blank);
 			mutateAbilitySpeed = 1f;
 			GrantIFrames(0.25f);
 		}
@@ -2373,14 +2373,14 @@ public class PlayerBase : EntityBase
 		else
 		{
 			activeAbilityState = ActiveAbilityState.Regular;
-			raftChecker.SetLockOnRaftStates(_lock: true, _ignoreRaftFilterType: true, RaftType.Buddy);
+			raftChecker.SetLockOnRaftStates(_on: true, _ignoreCurrentRaft: true, RaftType.Buddy);
 			activeAbilityCooldown = 0f;
 			mutateAbilitySpeed = 0.25f;
 		}
 		SetActiveAbilityState(activeAbilityState);
 		bool facingRight = CheckIfAimingRight(GetFacingAngle());
 		movingDirection = CoolFunctions.DegreeToVector2(GetFacingAngle());
-		SetInvulnerability(_invulnerable: true);
+		SetInvulnerability(_on: true);
 		SetFacingRight(facingRight);
 		SetLockMoveDirection(_on: true, _stopMovement: false);
 		lockFacingRight = true;
@@ -2402,14 +2402,14 @@ public class PlayerBase : EntityBase
 				float time = 0.33f;
 				GrantIFrames(time);
 			}
-			raftChecker.SetLockOnRaftStates(_lock: false, _ignoreRaftFilterType: false, RaftType.Null);
+			raftChecker.SetLockOnRaftStates(_on: false, _ignoreCurrentRaft: false, RaftType.Null);
 			SetLockMoveDirection(_on: false, _stopMovement: false);
 			lockAimDirection = false;
 			lockFacingRight = false;
 			CallTogglePlayerBodyAttack(ActiveAbilityState.Off);
 			StopActiveAbilityCoroutine();
 			SetActiveAbilityState(ActiveAbilityState.Off);
-			SetInvulnerability(_invulnerable: false);
+			SetInvulnerability(_on: false);
 		}
 	}
 
@@ -2443,9 +2443,9 @@ public class PlayerBase : EntityBase
 		abilityMoveUsedCount = abilityMoveUsedCount + 1;
 		int abilityIndex = CoolFunctions.GetAbilityIndex(playerIndex, abilityMoveUsedCount);
 		PlayerAttackController component = PoolManager.Instance.GetBetaHiFiveHitSpark().Spawn(_pos).GetComponent<PlayerAttackController>();
-		PlayerAttackActivationValues _activationValues = new PlayerAttackActivationValues(isServer, GetIsOwned(), _real: true, GetPlayerIndex(), abilityIndex);
-		component.SetCircleCollider(_circle: true);
-		component.CallDelaySetCircleCollider(_circleCollider: false, MOVE_DECEL);
+		PlayerAttackActivationValues _activationValues = new PlayerAttackActivationValues(isServer, GetIsOwned(), _playAudio: true, GetPlayerIndex(), abilityIndex);
+		component.SetCircleCollider(_on: true);
+		component.CallDelaySetCircleCollider(_on: false, MOVE_DECEL);
 		component.GetComponent<GeneralAnimatorController>().ResetFrame();
 		component.Activate(_activationValues);
 	}
@@ -2900,7 +2900,7 @@ public class PlayerBase : EntityBase
 			inputMoving = false;
 			if (moving)
 			{
-				SetMoving(_newValue: false);
+				SetMoving(_moving: false);
 			}
 		}
 	}
@@ -2986,7 +2986,7 @@ public class PlayerBase : EntityBase
 		if (emoteHoldTime >= 0.125f && !emoteWheelActive)
 		{
 			emoteWheelActive = true;
-			Singleton<EmoteManager>.Instance.GetEmoteWheel(localIndex).Toggle(_val: true);
+			Singleton<EmoteManager>.Instance.GetEmoteWheel(localIndex).Toggle(_on: true);
 		}
 		if (emoteWheelAttempt && Singleton<InputHandlerManager>.Instance.GetInput_Emote(InputPressType.Released, localIndex))
 		{
@@ -3011,7 +3011,7 @@ public class PlayerBase : EntityBase
 		emoteHoldTime = 0f;
 		emoteWheelAttempt = false;
 		emoteWheelActive = false;
-		Singleton<EmoteManager>.Instance.GetEmoteWheel(localIndex).Toggle(_val: false);
+		Singleton<EmoteManager>.Instance.GetEmoteWheel(localIndex).Toggle(_on: false);
 		if (CanEmote())
 		{
 			emoteSpamTime = 0f;
@@ -3128,7 +3128,7 @@ public class PlayerBase : EntityBase
 				{
 					pingType = PingPopupType.Bottle;
 				}
-				else if (component2.GetShopItemType() == ShopItemType.HealthRestore)
+				else if (component2.GetShopItemType() == ShopItemType.Heart)
 				{
 					pingType = PingPopupType.Heart;
 				}
@@ -3138,7 +3138,7 @@ public class PlayerBase : EntityBase
 				}
 			}
 		}
-		else if (Physics2D.OverlapArea(vector2, vector3, pickUpLayer) && Physics2D.OverlapArea(vector2, vector3, pickUpLayer).TryGetComponent<PickupDropController>(out var result) && result.GetPickupDropType() == PickupDropType.HealthPickup)
+		else if (Physics2D.OverlapArea(vector2, vector3, pickUpLayer) && Physics2D.OverlapArea(vector2, vector3, pickUpLayer).TryGetComponent<PickupDropController>(out var result) && result.GetPickupDropType() == PickupDropType.Heart)
 		{
 			pingType = PingPopupType.Heart;
 		}
@@ -3297,7 +3297,7 @@ public class PlayerBase : EntityBase
 	{
 		if (Singleton<MainManager>.Instance.GetLocalRoomPlayer() != null)
 		{
-			Singleton<MainManager>.Instance.GetLocalRoomPlayer().CmdSetIsPlaying(localIndex, _isPlaying: false);
+			Singleton<MainManager>.Instance.GetLocalRoomPlayer().CmdSetIsPlaying(localIndex, _playing: false);
 		}
 		CmdDestroySelf();
 	}

@@ -6,7 +6,7 @@ using UnityEngine;
 public class PlayerEffectSpriteIconController : MonoBehaviour
 {
     [Header("References")]
-    [SerializeField] private PlayerEffectIconType iconType = PlayerEffectIconType.Null;
+    [SerializeField] private PlayerEffectIconType iconType = PlayerEffectIconType.Blank;
     [SerializeField] private SpriteRenderer outlineSprite = null;
     [SerializeField] private SpriteRenderer fillSprite = null;
     [SerializeField] private SpriteRenderer iconSprite = null;

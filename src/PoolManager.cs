@@ -608,7 +608,7 @@ public class PoolManager : NetworkBehaviour
         StartCoroutine(UnspawnEffect(effectObj, _destroyTime));
     }
 
-    public void SpawnDeathPoofEffect(Vector3 _pos, float _destroyTime, bool _showSkull, float _scale = 1f, ExtraDestroyEffectType _extraDestroyEffect = ExtraDestroyEffectType.None)
+    public void SpawnDeathPoofEffect(Vector3 _pos, float _destroyTime, bool _showSkull = false, float _scale = 1f, ExtraDestroyEffectType _extraDestroyEffect = ExtraDestroyEffectType.None)
     {
         PrefabPoolBehaviour effectObj = deathPoof_Pool.Spawn(_pos);
         effectObj.GetComponent<EnemyDeathPoof>().Activate(_scale, _showSkull);
@@ -645,7 +645,7 @@ public class PoolManager : NetworkBehaviour
         }
     }
 
-    public void SpawnBuildPoofEffect(RaftBuildPoofType _raftBuildPoofType, Vector3 _pos, float _destroyTime, bool _bigVersion)
+    public void SpawnBuildPoofEffect(RaftBuildPoofType _raftBuildPoofType, Vector3 _pos, float _destroyTime, bool _bigVersion = false)
     {
         PrefabPoolBehaviour buildPoof;
 
@@ -1645,7 +1645,7 @@ public class PoolManager : NetworkBehaviour
     #endregion
     
     #region Effect
-    public void SpawnBulletImpactFlash(BulletImpactColor _bulletImpactColor, Vector3 _pos, float _destroyTime)
+    public void SpawnBulletImpactFlash(BulletImpactColor _bulletImpactColor, Vector3 _pos, float _destroyTime = 3f)
     {
         PrefabPoolBehaviour bulletImpact = bulletImpactEffect_Pool.Spawn(_pos);
         
@@ -1666,7 +1666,7 @@ public class PoolManager : NetworkBehaviour
         StartCoroutine(UnspawnEffect(bulletImpact, _destroyTime));
     }
     
-    public void SpawnCriticalImpactFlash(BulletImpactColor _bulletImpactColor, Vector3 _pos, float _destroyTime)
+    public void SpawnCriticalImpactFlash(BulletImpactColor _bulletImpactColor, Vector3 _pos, float _destroyTime = 3f)
     {
         PrefabPoolBehaviour criticalImpact = criticalImpactEffect_Pool.Spawn(_pos);
         

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using I2.Loc;
-using TorrolinUtils;
 
 /// <summary>
 /// Per-character card showing the portrait, name, experience bar and how many levels remain until

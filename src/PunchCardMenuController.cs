@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using TorrolinUtils;
 
 /// <summary>
 /// Reward track menu: one raft per track entry with the player figure standing on the raft of the

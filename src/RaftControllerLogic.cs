@@ -349,15 +349,15 @@ public class RaftController : MonoBehaviour
     }
 
     /// <summary>
-    /// Colour state for a blank tile as seen by one player. Outside the Normal command state the
+    /// Colour state for a blank tile as seen by one player. Outside the Build command state the
     /// result is always Default. The last else-if covers exactly what the earlier branches leave,
-    /// so every Normal case gets assigned.
+    /// so every Build case gets assigned.
     /// </summary>
     public RaftBuildColorState BlankRaftLogic(PlayerBase _playerRef)
     {
         RaftBuildColorState _raftBuildColorState = RaftBuildColorState.Default;
 
-        if (_playerRef.GetCommandState() == CommandState.Normal)
+        if (_playerRef.GetCommandState() == CommandState.Build)
         {
             if (_playerRef.GetRaftsAvailable() > 0 && highlightRaft)
             {

@@ -378,7 +378,7 @@ public class RaftManager : NetworkBehaviour
     }
 
     [Command(requiresAuthority = false)]
-    public void CmdDestroyRaft(int _gridIndex, EnemyType _type, Vector3 _pos, bool _fullDestroyMetal)
+    public void CmdDestroyRaft(int _gridIndex, EnemyType _type, Vector3 _pos, bool _fullDestroyMetal = false)
     {
         if (IsValidGridIndex(_gridIndex))
         {

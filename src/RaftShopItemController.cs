@@ -78,7 +78,7 @@ public class RaftShopItemController : ShopItemController
     /// The poof spawns at the question mark sprite because this item draws through raftSprite, not
     /// its own renderer.
     /// </summary>
-    public override void SetupNothing(bool _spawnPoof)
+    public override void SetupNothing(bool _spawnPoof = false)
     {
         if (_spawnPoof)
         {

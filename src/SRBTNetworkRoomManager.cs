@@ -142,14 +142,14 @@ public class SRBTNetworkRoomManager : NetworkRoomManager
     {
         Debug.Log("Client has been disconnected!");
 
-        Singleton<Torrolin.Works.MainManager>.Instance.CloseAllHubScreens();
+        Singleton<MainManager>.Instance.CloseAllHubScreens();
 
-        if (Singleton<Torrolin.Works.MainManager>.Instance.GetLocalLobbyPlayerDisplay(0) != null)
+        if (Singleton<MainManager>.Instance.GetLocalLobbyPlayerDisplay(0) != null)
         {
-            Singleton<Torrolin.Works.MainManager>.Instance.GetLocalLobbyPlayerDisplay(0).ReadyUp(false);
+            Singleton<MainManager>.Instance.GetLocalLobbyPlayerDisplay(0).ReadyUp(false);
         }
 
-        Singleton<Torrolin.Works.MainManager>.Instance.CallTimedOutConnection(1f);
+        Singleton<MainManager>.Instance.CallTimedOutConnection(1f);
     }
     public override void OnRoomStartClient()
     {
@@ -172,7 +172,7 @@ public class SRBTNetworkRoomManager : NetworkRoomManager
         // already hold when StartHost runs. Any other connection is dropped while the hub
         // countdown runs or hosting is inactive.
         if (HubManager.Instance != null && !HubManager.Instance.GetHubReadyCountdown()
-                && Singleton<Torrolin.Works.QueueManager>.Instance.GetActiveHosting())
+                && Singleton<QueueManager>.Instance.GetActiveHosting())
             base.OnServerConnect(_conn);
 
         else
@@ -234,7 +234,7 @@ public class SRBTNetworkRoomManager : NetworkRoomManager
         {
             // Stats are saved on every scene change except one into gameplay, and before the base
             // starts loading.
-            Singleton<Torrolin.Works.StatsManager>.Instance.TrySaveGameStats(false);
+            Singleton<StatsManager>.Instance.TrySaveGameStats(false);
         }
 
         base.ServerChangeScene(newSceneName);

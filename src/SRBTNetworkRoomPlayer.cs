@@ -426,7 +426,7 @@ public class SRBTNetworkRoomPlayer : NetworkRoomPlayer
         return _text;
     }
 
-    public bool GetIsHost(int _localIndex)
+    public bool GetIsHost(int _localIndex = 0)
     {
         if (!CheckLocalIndexExists(_localIndex)) {
             return false;

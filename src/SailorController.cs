@@ -171,16 +171,16 @@ public class SailorController : HelperAllyController
         if (isServer)
             GameManager.Instance.SetSailorChoice(sailorBiomeHome);
 
-        NetworkhealthMax = (int)sailorContent.Health;
-        // healthMax is read right after NetworkhealthMax is assigned, so health starts full.
-        Networkhealth = healthMax;
+        healthMax = (int)sailorContent.Health;
+        // healthMax is read right after it is assigned, so health starts full.
+        health = healthMax;
 
         offscreenIndicator.Activate(OffscreenIndicatorType.Egg);
 
         // The coroutine returns at once on clients, so only the server picks when to wander.
         StartCoroutine(ChooseMovementAction());
 
-        Networksetup = true;
+        setup = true;
     }
     protected override void ResetValues()
     {
@@ -201,7 +201,7 @@ public class SailorController : HelperAllyController
     }
     protected override void MovementLogic()
     {
-        if (!Singleton<TimeManager>.Instance.GetPaused() && livingState == LivingState.Alive && !CheckIfStunned())
+        if (!Singleton<TimeManager>.Instance.GetPaused() && livingState == LivingState.Normal && !CheckIfStunned())
         {
             if (groundState == GroundState.Land && !IsSailorHarpooned())
             {
@@ -215,7 +215,7 @@ public class SailorController : HelperAllyController
                 {
                     currentSpeed = Mathf.Lerp(currentSpeed, 0f, MOVE_DECEL);
                 }
-                NetworkmoveDirection = CoolFunctions.ClampAngle360(moveDirection);
+                moveDirection = CoolFunctions.ClampAngle360(moveDirection);
 
                 float d = currentSpeed * GetStatusSlowSpeed();
 
@@ -241,7 +241,7 @@ public class SailorController : HelperAllyController
                     // instead of moving, which keeps it from walking off.
                     int ranTurn = Random.Range(50, 100);
 
-                    NetworkmoveDirection = moveDirection + Random.Range(-ranTurn, ranTurn);
+                    moveDirection = moveDirection + Random.Range(-ranTurn, ranTurn);
                 }
             }
             else if (IsSailorHarpooned())
@@ -265,11 +265,11 @@ public class SailorController : HelperAllyController
                 // Roughly one chance in three to wander each cycle, and never in a safe biome.
                 if (Random.Range(0, 3) == 0 && !GameManager.Instance.IsSafeBiome())
                 {
-                    Networkmoving = true;
+                    moving = true;
                 }
                 else
                 {
-                    Networkmoving = false;
+                    moving = false;
                 }
             }
         }
@@ -277,7 +277,7 @@ public class SailorController : HelperAllyController
     [Command(requiresAuthority = false)] protected override void CmdDie()
     {
         SetSailorState(SailorState.Dead);
-        NetworklivingState = LivingState.Dead;
+        livingState = LivingState.Dead;
 
         // A dead sailor clears the biome choice it offered.
         GameManager.Instance.SetSailorChoice(BiomeType.Blank);
@@ -302,7 +302,7 @@ public class SailorController : HelperAllyController
     }
     protected override void TriggerCollide(Collider2D _other)
     {
-        if (setup && livingState == LivingState.Alive)
+        if (setup && livingState == LivingState.Normal)
         {
             if (isServer)
             {
@@ -405,18 +405,18 @@ public class SailorController : HelperAllyController
     }
     private void SetSailorState(SailorState _state)
     {
-        Networkstate = _state;
+        state = _state;
     }
     protected override void OnHealthChange(float _oldHealth, float _newHealth)
     {
         if (_newHealth < _oldHealth)
         {
             sailorContent.AudioHurt.PlaySpacialInstance(centerTransform, false);
-            NetworkcurrentScaleSize = squishSize;
+            currentScaleSize = squishSize;
         }
         else if (health > healthMax)
         {
-            Networkhealth = healthMax;
+            health = healthMax;
         }
     }
     private void SailorRequestTalk()

@@ -91,7 +91,7 @@ public class SailorRescueShipController : NetworkBehaviour
             {
                 // The harpoon only chases a sailor that is in the Normal living state and active;
                 // otherwise it holds where it is.
-                if (sailorToRescue.GetLivingState() == LivState.Normal && sailorToRescue.gameObject.activeSelf)
+                if (sailorToRescue.GetLivingState() == LivingState.Normal && sailorToRescue.gameObject.activeSelf)
                 {
                     harpoonTrans.position = Vector2.MoveTowards(harpoonTrans.position, sailorToRescue.GetTransform().position, harpoonSpeed * Time.deltaTime);
                     harpoonTrans.localEulerAngles = new Vector3(0f, 0f, CoolFunctions.GetAngleBetweenTwoPoints(trans.position, sailorToRescue.GetTransform().position));

@@ -65,7 +65,7 @@ public class ShopItemController : MonoBehaviour
 		Activate();
     }
 
-	public virtual void SetupNothing(bool _spawnPoof)
+	public virtual void SetupNothing(bool _spawnPoof = false)
     {
         sr.sprite = null;
         SetAvailable(false);
@@ -244,7 +244,7 @@ public class ShopItemController : MonoBehaviour
             priceSymbol.enabled = true;
 
             //Color
-            if ((currencyType == CurrencyType.Money && GameStatsManager.Instance.GetLocalCurrentMoneyHighest() >= GetTrueMoneyWorth())
+            if ((currencyType == CurrencyType.Dollars && GameStatsManager.Instance.GetLocalCurrentMoneyHighest() >= GetTrueMoneyWorth())
                 || (currencyType == CurrencyType.Coins && GameStatsManager.Instance.GetLocalCurrentCoinHighest() >= GetTrueMoneyWorth()))
             {
                 //Can Buy

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TorrolinUtils;
 using Torrolin.Works;
 using UnityEngine.EventSystems;
 using Rewired;

@@ -54,7 +54,7 @@ public class SmallKrakenController : EnemyController
         base.Activate();
         StartCoroutine(Emerge());
         SetupRepeatingWaterEffect(0.5f);
-        NetworkfacingRight = CoolFunctions.RandomBoolean();
+        facingRight = CoolFunctions.RandomBoolean();
         shadowSprite.color = Singleton<MainManager>.Instance.GetShadowColor();
         krakenAni.DisableMainSprites();
     }
@@ -205,7 +205,7 @@ public class SmallKrakenController : EnemyController
 
     public void SetKrakenState(KrakenState _state)
     {
-        NetworkkrakenState = _state;
+        krakenState = _state;
         // The third-eye portal is removed on entering Warning or Underwater, because both count as
         // underwater.
         if (GetUnderwater())

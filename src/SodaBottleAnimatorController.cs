@@ -34,8 +34,8 @@ public class SodaBottleAnimatorController : GeneralAnimatorController
         sr.sprite = sodaBottleSpriteContent.GetSprite(aniState, currentFrame);
         maxFrame = sodaBottleSpriteContent.GetSpriteLength(aniState);
 
-        // Foam is hidden outside Idle, so other states need no foam frames.
-        if(aniState == SodaBottleState.Idle)
+        // Foam is hidden outside Water, so other states need no foam frames.
+        if(aniState == SodaBottleState.Water)
         {
             foamSR.enabled = true;
             foamSR.sprite = sodaBottleSpriteContent.GetFoamSprite(aniState, currentFrame);

@@ -252,7 +252,7 @@ public class SodaSharkEnemyController : EnemyController
 
 	protected void SetSodaSharkState(SodaSharkState _sharkState)
     {
-		NetworksharkState = _sharkState;
+		sharkState = _sharkState;
     }
 
 	#endregion

@@ -180,7 +180,7 @@ public class StatusEffectController : MonoBehaviour {
         ToggleStatusParticle(StatusEffectState.Slow, _on);
     }
     
-    public void InflictTimedStatusEffect(StatusEffectState _statusEffect, bool _real, int _playerIndex, float _customTime = -1f) {
+    public void InflictTimedStatusEffect(StatusEffectState _statusEffect, bool _real, int _playerIndex = -1, float _customTime = -1f) {
 
         Coroutine _currentCoroutine = null;
         statusEffectCounter++;

@@ -390,7 +390,7 @@ public class SuperKrakenBossController : EnemyController
 			Debug.LogWarning("[Server] function 'System.Void SuperKrakenBossController::SetBossPhase(BossPhaseState)' called when server was not active");
 			return;
 		}
-		NetworkbossPhase = _bossPhase;
+		bossPhase = _bossPhase;
 		// Each phase change after Phase1 submerges the kraken and spawns minions.
 		if(_bossPhase == BossPhaseState.Phase2 || _bossPhase == BossPhaseState.Phase3)
 		{
@@ -956,7 +956,7 @@ public class SuperKrakenBossController : EnemyController
 		// Once dying, only overridden calls can change the state.
 		if (!GetDying() || _override)
 		{
-			NetworkkrakenState = _state;
+			krakenState = _state;
 			// Going Underwater removes any third-eye portal.
 			if (GetUnderwater())
 			{

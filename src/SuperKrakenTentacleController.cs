@@ -319,7 +319,7 @@ public class SuperKrakenTentacleController : NetworkBehaviour
 		if (tentacleState != SuperKrakenTentacleState.Shoot && tentacleState != SuperKrakenTentacleState.Laser &&
 		    tentacleState != SuperKrakenTentacleState.Slam_WindUp && tentacleState != SuperKrakenTentacleState.Slam_Action)
 		{
-			NetworkfacingRight = !isRightTentacle;
+			facingRight = !isRightTentacle;
 		}
 
 		if (tentacleState == SuperKrakenTentacleState.Slam_Action && krakenBossRef != null && krakenBossRef.GetEnemyTarget() != null)
@@ -531,8 +531,8 @@ public class SuperKrakenTentacleController : NetworkBehaviour
 			return;
 		}
 
-		NetworkisRightTentacle = _isRightTentacle;
-		NetworkassignedIsRightTentacle = true;
+		isRightTentacle = _isRightTentacle;
+		assignedIsRightTentacle = true;
 	}
 	public void SetTentacleState(SuperKrakenTentacleState _state, bool _override = false)
 	{
@@ -541,7 +541,7 @@ public class SuperKrakenTentacleController : NetworkBehaviour
 		if (!_override && phaseSubmerged && _state != SuperKrakenTentacleState.Underwater_Stay)
 			return;
 
-		NetworktentacleState = _state;
+		tentacleState = _state;
 	}
 	public void OversetTentacleState(SuperKrakenTentacleState _state, bool _override = false)
 	{
@@ -554,7 +554,7 @@ public class SuperKrakenTentacleController : NetworkBehaviour
 		if (_state == SuperKrakenTentacleState.Slam_WindUp && isServer)
 			CreateSlamOnPosition();
 
-		NetworktentacleState = _state;
+		tentacleState = _state;
 		// Unlike SetTentacleState, this restarts the animation from frame zero, so re-entering the
 		// same state replays it.
 		tentacleAni.ResetFrame();
@@ -570,7 +570,7 @@ public class SuperKrakenTentacleController : NetworkBehaviour
 			return;
 		}
 
-		NetworkphaseSubmerged = _on;
+		phaseSubmerged = _on;
 	}
 	public void SetEnemyMatColor(Color _color) { enemyMat.SetColor("_Color", _color); }
 	public void CallFlash()
@@ -604,7 +604,7 @@ public class SuperKrakenTentacleController : NetworkBehaviour
 	public void Setup(SuperKrakenBossController _kraken)
 	{
 		krakenBossRef = _kraken;
-		NetworkfacingRight = !isRightTentacle;
+		facingRight = !isRightTentacle;
 		krakenBossRef.SetTentacle(this, isRightTentacle);
 		hurtbox.SetEnemyController(_kraken);
 		hitbox.SetEnemyController(_kraken);
@@ -648,9 +648,9 @@ public class SuperKrakenTentacleController : NetworkBehaviour
 		if (krakenBossRef.GetEnemyTarget() != null)
 		{
 			if(trans.position.x > krakenBossRef.GetEnemyTarget().position.x)
-				NetworkfacingRight = false;
+				facingRight = false;
 			else
-				NetworkfacingRight = true;
+				facingRight = true;
 		}
 	}
 
@@ -658,9 +658,9 @@ public class SuperKrakenTentacleController : NetworkBehaviour
 	{
 		//Bounces the sprite to face the target
 		if (trans.position.x > slamOnPosition.x)
-			NetworkfacingRight = false;
+			facingRight = false;
 		else
-			NetworkfacingRight = true;
+			facingRight = true;
 
 		bool flip = !facingRight;
 		tentacleSR.flipX = flip;
@@ -679,7 +679,7 @@ public class SuperKrakenTentacleController : NetworkBehaviour
 		if (krakenBossRef != null)
 		{
 			if (krakenBossRef.GetEnemyTarget() != null)
-				NetworkslamOnPosition = krakenBossRef.GetEnemyTarget().position;
+				slamOnPosition = krakenBossRef.GetEnemyTarget().position;
 		}
 	}
 	#endregion Face Target
@@ -723,9 +723,9 @@ public class SuperKrakenTentacleController : NetworkBehaviour
 	{
 		if (krakenBossRef != null)
 		{
-			// Emerge and submerge sounds are skipped when the boss itself is idle or submerging as
+			// Emerge and submerge sounds are skipped when the boss itself is emerging or submerging as
 			// a whole, which avoids stacking them with the boss's own audio.
-			if (_newState == SuperKrakenTentacleState.Emerge && krakenBossRef.GetSuperKrakenState() != SuperKrakenState.None)
+			if (_newState == SuperKrakenTentacleState.Emerge && krakenBossRef.GetSuperKrakenState() != SuperKrakenState.Emerge)
 			{
 				audioEmerge.PlayOneShot();
 			}
@@ -759,7 +759,7 @@ public class SuperKrakenTentacleController : NetworkBehaviour
 		// Clearing assignedIsRightTentacle stops TrySetupLogic from setting this pooled object up
 		// again before the server assigns a side anew.
 		setup = false;
-		NetworkassignedIsRightTentacle = false;
+		assignedIsRightTentacle = false;
 		SetTentacleState(SuperKrakenTentacleState.Underwater_Stay);
 		poolBehaviour.Unspawn();
 		NetworkServer.UnSpawn(gameObject);

@@ -247,7 +247,7 @@ public class TBPigEnemyController : EnemyController
 
 	protected void SetPigState(TBPigState _pigState)
 	{
-		NetworkpigState = _pigState;
+		pigState = _pigState;
 	}
 
 	private void ResetDashTime()

@@ -38,7 +38,7 @@ public class TBSheepEnemyController : EnemyController
 
 		// Start on the water interval; SetupShootTime replaces it with the land interval when on a
 		// raft.
-		NetworkshootTime = SHOOT_TIME_WATER;
+		shootTime = SHOOT_TIME_WATER;
 	}
 
 	protected override void Update()
@@ -59,7 +59,7 @@ public class TBSheepEnemyController : EnemyController
 		base.Activate();
 
 		SetSheepState(TBSheepState.Swim);
-		NetworkshootTime = SHOOT_TIME_WATER;
+		shootTime = SHOOT_TIME_WATER;
 		shooting = false;
 		moving = false;
 		plusPattern = CoolFunctions.RandomBoolean();
@@ -126,8 +126,8 @@ public class TBSheepEnemyController : EnemyController
 
 	private void SetupShootTime()
 	{
-		if (sheepState == TBSheepState.Swim) NetworkshootTime = SHOOT_TIME_WATER;
-		else NetworkshootTime = SHOOT_TIME_LAND;
+		if (sheepState == TBSheepState.Swim) shootTime = SHOOT_TIME_WATER;
+		else shootTime = SHOOT_TIME_LAND;
 	}
 
 	protected void ShootUpdate()
@@ -140,7 +140,7 @@ public class TBSheepEnemyController : EnemyController
 				{
 					// Timer counts down on the server only and is synced; crossing zero fires once
 					// and then the timer is re-armed.
-					NetworkshootTime = shootTime - Time.deltaTime;
+					shootTime = shootTime - Time.deltaTime;
 					if (shootTime <= 0)
 					{
 						float _bulletScale = 1f;

@@ -32,11 +32,11 @@ public class TBSnailEnemyController : EnemyController
 	{
 		if (trans.position.x > 0f)
 		{
-			NetworkfacingRight = false;
+			facingRight = false;
 		}
 		else
 		{
-			NetworkfacingRight = true;
+			facingRight = true;
 		}
 	}
 

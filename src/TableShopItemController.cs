@@ -144,7 +144,7 @@ public class TableShopItemController : ShopItemController
         {
             shopItemType = ShopItemType.RandomBottle;
         }
-        else if (_shopTableType == ShopTableType.IndexBased)
+        else if (_shopTableType == ShopTableType.Default)
         {
             //Lower indices are NON random, higher ones are random
             if (shopItemIndex <= 5)

@@ -3,7 +3,6 @@ using Torrolin.Works;
 using Rewired;
 using Mirror;
 using I2.Loc;
-using SRBT;
 
 /// <summary>
 /// Title screen. It runs the version, demo and connectivity checks before entering the game.
@@ -145,7 +144,7 @@ public class TitleScreenController : MonoBehaviour {
     }
 
     private void UpdateLanguagePresence() {
-        Singleton<Torrolin.Works.APIManager>.Instance.GetAPIHandlerModule().GetComponent<SRBT.SRBTAPIHandlerModuleBase>().RichUpdatePresenceLanguage();
+        Singleton<Torrolin.Works.APIManager>.Instance.GetAPIHandlerModule().GetComponent<SRBTAPIHandlerModuleBase>().RichUpdatePresenceLanguage();
     }
 
     public void ClickOptionsButton(bool _uiEffects) {
@@ -166,7 +165,7 @@ public class TitleScreenController : MonoBehaviour {
         ShowTitleScreen(true);
     }
 
-    public void ShowTitleScreen(bool _on, bool _uiEffectsOff = true) {
+    public void ShowTitleScreen(bool _on = true, bool _uiEffectsOff = true) {
         CoolFunctions.DisplayCanvasGroup(this.titleUICanvasGroup, _on);
         // Focus is reset even when hiding, so controller navigation always has a target.
         Singleton<MainManager>.Instance.SetEventSystemButton(this.firstSelectedButton);

@@ -125,7 +125,7 @@ public class TrainingDummyController : MonoBehaviour
 			}
 
 			//Flash.
-			if (bulletContent != null && bulletContent.GetBulletImpactColor() != BulletImpactColor.NONE)
+			if (bulletContent != null && bulletContent.GetBulletImpactColor() != BulletImpactColor.None)
 			{
 				float max = 0.15f;
 				Vector3 offset = new Vector3(Random.Range(-max, max), Random.Range(-max, max), 0);

@@ -3,64 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Mirror;
 
-public enum RarityType
-{
-    Common = 0,
-    Rare,
-    Epic,
-    Cursed
-}
-
-public enum TrinketType
-{
-    None,
-    DeadFish,
-    LuckyHorseShoe,
-    RottenFoodCan,
-    BribeCoinPouch,
-    EyeGoggles,
-    ShrinkRay,
-    PlasticFangs,
-    TheCheekyChest,
-    RefundAmount,
-    CursedHat,
-    CursedCandle,
-    FocusCleaver,
-    HauntedLantern,
-    GhoulChalice,
-    LuckyGloves,
-    BubbleSword,
-    RawMeat,
-    GranolaBar,
-    DoubleJunk,
-    DeepSeaConch,
-    VengefulSpirit,
-    MisfireMantle,
-    FortifyingAmulet,
-    MomentGlasses,
-    TrustyCompass,
-    BlueLotus,
-    RoamingDice,
-    FishingPole,
-    BabyCrab,
-    HelpfulShell,
-    VironevisFragment,
-    CoralBlade,
-    ColonDollar,
-    PaperPass,
-    RustyShard,
-    KingsCrown,
-    LizardTail,
-    GemPendants,
-    FairySeed,
-    SorcerousSnail,
-    FamilyToolbox,
-    ConsistencyRing,
-    BFFRing,
-    Last,
-    WinCosmetic
-}
-
 public class TrinketManager : NetworkBehaviour
 {
     #region Variables
@@ -179,7 +121,7 @@ public class TrinketManager : NetworkBehaviour
         return total;
     }
 
-    public int GetTrinketTotalCount(int _statIndex)
+    public int GetTrinketTotalCount(int _statIndex = 0)
     {
         return GetPlayerTrinkets(_statIndex).Count;
     }
@@ -405,7 +347,7 @@ public class TrinketManager : NetworkBehaviour
 
     public TrinketType GetRandomTrinketByRarity(RarityType _rarity, RandomSeedOffsetType _randomSeedOffset)
     {
-        TrinketType trinket = TrinketType.None;
+        TrinketType trinket = TrinketType.BLANK;
         TrinketContentObject trinketContent = null;
         switch (_rarity)
         {

@@ -105,7 +105,7 @@ public class TrinketShopItemController : ShopItemController {
     /// <summary>
     /// Empties the slot; the poof is optional so a slot can be cleared silently.
     /// </summary>
-    public override void SetupNothing(bool _spawnPoof) {
+    public override void SetupNothing(bool _spawnPoof = false) {
         if (_spawnPoof) {
             PoolManager.Instance.SpawnDeathPoofEffect(questionMarkSprite.transform.position, 3f, false, 1f, ExtraDestroyEffectType.None);
         }

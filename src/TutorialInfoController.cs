@@ -1,7 +1,5 @@
 using System.Collections;
 using Rewired;
-using Torrolin.AudioSystem.Enums;
-using Torrolin.Managers;
 using Torrolin.Works;
 using Steamworks;
 using TMPro;

@@ -60,14 +60,14 @@ public class TwoPartLaserAnimatorController : GeneralAnimatorController
     }
 
     /// <summary>
-    /// Attack runs into Start, then Start into Idle; only reaching Idle turns the hitbox on, so
+    /// Flash runs into Start, then Start into Idle; only reaching Idle turns the hitbox on, so
     /// damage waits for the start animation to finish. Idle itself loops with no change.
     /// </summary>
     protected override void EndOfAnimationActions()
     {
         switch (aniState)
         {
-            case TwoPartLaserState.Attack:
+            case TwoPartLaserState.Flash:
                 {
                     SetAniState(TwoPartLaserState.Start);
                     break;

@@ -4,7 +4,6 @@ using MoreMountains.Feedbacks;
 using Rewired;
 using TMPro;
 using Torrolin.Works;
-using SRBT;
 
 /// <summary>
 /// Popup shown when content is unlocked or currency is granted. Two Setup overloads fill the same

@@ -6,5 +6,6 @@ public enum WarningColorFillType
     Full,
     Thirty,
     Fifty,
-    Clear
+    Clear,
+    Neutral
 }

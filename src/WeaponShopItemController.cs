@@ -51,7 +51,7 @@ public class WeaponShopItemController : ShopItemController {
         weaponSwapperRef.CallBuyItem(weaponType, leftOption, _playerNumber);
     }
 
-    public override void SetupNothing(bool _spawnPoof) {
+    public override void SetupNothing(bool _spawnPoof = false) {
         if (_spawnPoof) {
             PoolManager.Instance.SpawnDeathPoofEffect(questionMarkSprite.transform.position, 3f, false, 1f, ExtraDestroyEffectType.None);
         }

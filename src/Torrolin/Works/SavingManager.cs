@@ -139,14 +139,14 @@ namespace Torrolin.Works {
 			saveFiles[_filename].AddOrReplace(_key, _value);
 		}
 
-		public float GetDataAsFloat(string _filename, string _key, float _fallback) {
+		public float GetDataAsFloat(string _filename, string _key, float _fallback = 0f) {
 			if (saveFiles.ContainsKey(_filename) && saveFiles[_filename].ContainsKey(_key))
 				return saveFiles[_filename].GetFloat(_key);
 			else
 				return _fallback;
 		}
 
-		public int GetDataAsInt(string _filename, string _key, int _fallback) {
+		public int GetDataAsInt(string _filename, string _key, int _fallback = 0) {
 			if (saveFiles.ContainsKey(_filename) && saveFiles[_filename].ContainsKey(_key))
 				return saveFiles[_filename].GetInt(_key);
 			else
@@ -160,7 +160,7 @@ namespace Torrolin.Works {
 				return _fallback;
 		}
 
-		public bool GetDataAsBool(string _filename, string _key, bool _fallback) {
+		public bool GetDataAsBool(string _filename, string _key, bool _fallback = false) {
 			if (saveFiles.ContainsKey(_filename) && saveFiles[_filename].ContainsKey(_key))
 				return saveFiles[_filename].GetBool(_key);
 			else

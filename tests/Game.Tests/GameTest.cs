@@ -1,0 +1,39 @@
+// Test helper: each test gets a fresh engine and its own data folder, and steps frames as the engine would.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+    protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        Directory.CreateDirectory(DataPath);
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
+        Engine.Reset();
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        Directory.Delete(DataPath, true);
+    }
+
+    protected static void Frames(int count, float deltaTime = 1f / 60f)
+    {
+        for (int i = 0; i < count; i++)
+            Engine.Step(deltaTime);
+    }
+
+    // Steps frames until the condition holds; false if it never does within the frames given.
+    protected static bool FramesUntil(Func<bool> condition, int maxFrames = 1200)
+    {
+        for (int i = 0; i < maxFrames && !condition(); i++)
+            Engine.Step(1f / 60f);
+        return condition();
+    }
+}
