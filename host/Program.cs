@@ -11,8 +11,15 @@ public static class Program
         int frames = args.Length > 0 ? int.Parse(args[0]) : int.MaxValue;
         string remoteConfigUrl = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("REMOTE_CONFIG_URL") ?? "";
         Boot.Start(remoteConfigUrl);
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         for (int i = 0; i < frames && !Application.QuitRequested; i++)
+        {
+            // Frames keep pace with real time, as the engine's do, so downloads have time to end.
+            int wait = (int)(i * 1000 / 60 - clock.ElapsedMilliseconds);
+            if (wait > 0)
+                System.Threading.Thread.Sleep(wait);
             Engine.Step(1f / 60f);
+        }
         return 0;
     }
 }

@@ -1,5 +1,6 @@
 // Test helper: each test gets a fresh engine and its own data folder, and steps frames as the engine would.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -10,16 +11,23 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
+    // What the game logged during the test, with its type.
+    protected readonly List<(LogType Type, string Text)> Logs = new List<(LogType, string)>();
+
     protected GameTest()
     {
+        Debug.Logged += Log;
         Directory.CreateDirectory(DataPath);
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
         Engine.Reset();
     }
 
+    void Log(LogType type, string text) => Logs.Add((type, text));
+
     public void Dispose()
     {
         Engine.Reset();
+        Debug.Logged -= Log;
         Directory.Delete(DataPath, true);
     }
 

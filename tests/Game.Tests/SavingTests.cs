@@ -91,18 +91,18 @@ public class SavingTests : GameTest
     public void SaveKeepsTheDiskFileUnlessSetDataStartedItEmpty()
     {
         BootManagers();
-        Saving.SetData("save", "stats_runs", 3);
-        Saving.SetData("save", "stats_kills", 40);
-        Saving.Save("save");
+        Saving.SetData("slot", "stats_runs", 3);
+        Saving.SetData("slot", "stats_kills", 40);
+        Saving.Save("slot");
 
         BootAgain();
-        Saving.Save("save");
-        Assert.Equal(40, JSON.ParseString(File.ReadAllText(SaveFile("save"))).GetInt("stats_kills"));
+        Saving.Save("slot");
+        Assert.Equal(40, JSON.ParseString(File.ReadAllText(SaveFile("slot"))).GetInt("stats_kills"));
 
         BootAgain();
-        Saving.SetData("save", "stats_runs", 4);
-        Saving.Save("save");
-        JSON written = JSON.ParseString(File.ReadAllText(SaveFile("save")));
+        Saving.SetData("slot", "stats_runs", 4);
+        Saving.Save("slot");
+        JSON written = JSON.ParseString(File.ReadAllText(SaveFile("slot")));
         Assert.Equal(4, written.GetInt("stats_runs"));
         Assert.False(written.ContainsKey("stats_kills"));
     }
@@ -114,15 +114,15 @@ public class SavingTests : GameTest
         Boot.Start();
 
         Saving.Load("options");
-        Saving.SetData("save", "stats_coins", 9);
-        Saving.Save("save");
+        Saving.SetData("slot", "stats_coins", 9);
+        Saving.Save("slot");
         Assert.Equal("", Saving.GetDataAsString("options", "options_language", ""));
-        Assert.False(File.Exists(SaveFile("save")));
+        Assert.False(File.Exists(SaveFile("slot")));
 
         Frames(1);
         Saving.Load("options");
-        Saving.Save("save");
+        Saving.Save("slot");
         Assert.Equal("French", Saving.GetDataAsString("options", "options_language", ""));
-        Assert.Equal(9, JSON.ParseString(File.ReadAllText(SaveFile("save"))).GetInt("stats_coins"));
+        Assert.Equal(9, JSON.ParseString(File.ReadAllText(SaveFile("slot"))).GetInt("stats_coins"));
     }
 }
