@@ -263,7 +263,7 @@ public class QueueManager : Singleton<QueueManager>
     public void EnterGame(GameObject _gameObject, StartGameType _startGameType)
     {
         Singleton<OptionsManager>.Instance.SetIsOnline(_startGameType == StartGameType.Offline ? false : true);
-        AchievementManager.Instance.ValidateAchievementsOnPlatform(lobbyID.ToString());
+        AchievementManager.Instance.ValidateAchievementsOnPlatform(APIManager.Instance.GetPlayerIdentifier());
 
         LoadingManager.Instance.LoadScene("Offline", _gameObject.scene);
 

@@ -30,15 +30,11 @@ namespace Mirror
         }
     }
 
-    // The host's own client: disconnecting it stops the host's client side.
+    // The host's own client: the server dropping it only marks it not ready; the client stays connected
+    // (its Ready message readies it again). StopClient/StopHost end the host's client.
     internal class LocalConnectionToClient : NetworkConnectionToClient
     {
-        public override void Disconnect()
-        {
-            isReady = false;
-            if (NetworkManager.singleton != null) NetworkManager.singleton.ClientDisconnected();
-            else NetworkClient.Shutdown();
-        }
+        public override void Disconnect() => isReady = false;
     }
 
     public static class NetworkServer

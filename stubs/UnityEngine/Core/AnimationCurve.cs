@@ -16,6 +16,7 @@ namespace UnityEngine
     public class AnimationCurve
     {
         [SerializeField] Keyframe[] m_Keys = new Keyframe[0];
+        public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { m_Keys = (Keyframe[])keys.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
         public float Evaluate(float time)
         {

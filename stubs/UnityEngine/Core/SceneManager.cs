@@ -93,10 +93,17 @@ namespace UnityEngine.SceneManagement
         }
 
         // Single unloads every loaded scene (their objects are destroyed at the end of the frame); the new scene is empty.
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Load(sceneName, mode, false);
+
+        // An async Single load completes on the engine's own step: the old scenes' objects are gone before the new scene's wake.
+        static void Load(string sceneName, LoadSceneMode mode, bool destroyNow)
         {
             if (mode == LoadSceneMode.Single)
-                foreach (var s in s_Scenes.ToArray()) Unload(s);
+                foreach (var s in s_Scenes.ToArray())
+                {
+                    if (destroyNow) foreach (var go in s.roots.ToArray()) Engine.DestroyNow(go);
+                    Unload(s);
+                }
             var d = Make(sceneName);
             s_Scenes.Add(d);
             if (mode == LoadSceneMode.Single || s_Active == null || !s_Active.loaded) s_Active = d;
@@ -107,7 +114,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
-            op.m_Poll = () => { LoadScene(sceneName, mode); return true; };
+            op.m_Poll = () => { Load(sceneName, mode, true); return true; };
             Engine.AddOperation(op);
             return op;
         }
