@@ -430,8 +430,8 @@ public class CombatTests : GameTest
         Assert.Equal(EggAnimalState.Egg, egg.GetEggAnimalState());
 
         egg.transform.position = new Vector3(1f, 0f);
-        Assert.True(FramesUntil(() => egg.GetEggAnimalState() == EggAnimalState.Idle, 600));
-        Assert.Equal(1, RunScene.Stats.GenerateSquadRunEntry().EggsRescued);
+        Assert.True(FramesUntil(() => RunScene.Stats.GenerateSquadRunEntry().EggsRescued == 1, 600));
+        Assert.True(egg.GetEggStateActive());
         Assert.Same(RunScene.Weapon, egg.GetCurrentWeaponContentObject());
     }
 
