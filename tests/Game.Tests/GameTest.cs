@@ -44,4 +44,17 @@ public abstract class GameTest : IDisposable
             Engine.Step(1f / 60f);
         return condition();
     }
+
+    protected static void BootManagers()
+    {
+        Boot.Start();
+        Frames(1);
+    }
+
+    // The managers made again, as at the next launch.
+    protected static void BootAgain()
+    {
+        Engine.Reset();
+        BootManagers();
+    }
 }

@@ -90,9 +90,11 @@ public static class HubScene
         return c;
     }
 
-    static void Fill(object target)
+    internal static void Fill(object target, int depth = 0)
     {
-        for (Type t = target.GetType(); t != null && t != typeof(ScriptableObject); t = t.BaseType)
+        if (depth > 3)
+            return;
+        for (Type t = target.GetType(); t != null && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 Type ft = f.FieldType;
@@ -104,11 +106,18 @@ public static class HubScene
                     f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                     f.SetValue(target, Activator.CreateInstance(ft));
-                else if (ft.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                else if (typeof(ScriptableObject).IsAssignableFrom(ft) && !typeof(ContentObject).IsAssignableFrom(ft) && !ft.IsAbstract)
                 {
-                    object made = Activator.CreateInstance(ft);
+                    // Art data that content points at (item offsets, sprite sets): an asset of its own.
+                    var art = (ScriptableObject)typeof(ScriptableObject).GetMethod("CreateInstance").MakeGenericMethod(ft).Invoke(null, null);
+                    f.SetValue(target, art);
+                    Fill(art, depth + 1);
+                }
+                else if (ft.IsClass && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft))
+                {
+                    object made = ft.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(ft) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft);
                     f.SetValue(target, made);
-                    Fill(made);
+                    Fill(made, depth + 1);
                 }
             }
     }

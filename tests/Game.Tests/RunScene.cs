@@ -100,47 +100,13 @@ public static class RunScene
     {
         T asset = ScriptableObject.CreateInstance<T>();
         asset.name = index;
-        Fill(asset);
+        HubScene.Fill(asset);
         if (asset is ContentObject c)
         {
             c.Index = index;
             c.UnlockedByDefault = true;
         }
         return asset;
-    }
-
-    static void Fill(object target) => Fill(target, 0);
-
-    static void Fill(object target, int depth)
-    {
-        if (depth > 3)
-            return;
-        for (Type t = target.GetType(); t != null && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                Type ft = f.FieldType;
-                if (f.GetValue(target) != null || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))))
-                    continue;
-                if (ft == typeof(string))
-                    f.SetValue(target, "");
-                else if (ft.IsArray)
-                    f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
-                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
-                    f.SetValue(target, Activator.CreateInstance(ft));
-                else if (typeof(ScriptableObject).IsAssignableFrom(ft) && !typeof(ContentObject).IsAssignableFrom(ft) && !ft.IsAbstract)
-                {
-                    // Art data that content points at (item offsets, sprite sets): an asset of its own.
-                    var art = (ScriptableObject)typeof(ScriptableObject).GetMethod("CreateInstance").MakeGenericMethod(ft).Invoke(null, null);
-                    f.SetValue(target, art);
-                    Fill(art, depth + 1);
-                }
-                else if (ft.IsClass && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft))
-                {
-                    object made = ft.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(ft) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft);
-                    f.SetValue(target, made);
-                    Fill(made, depth + 1);
-                }
-            }
     }
 
     static void MakeContent(int biomeCount)
@@ -150,10 +116,10 @@ public static class RunScene
         Singleton<StatsManager>.Instance.SetHubTutorialCompleted(true);
         Character = HubScene.Character;
         Weapon = HubScene.Weapon;
-        Fill(Character);
-        Fill(Weapon);
-        Fill(HubScene.AlternateWeapon);
-        HubScene.Missions.ForEach(Fill);
+        HubScene.Fill(Character);
+        HubScene.Fill(Weapon);
+        HubScene.Fill(HubScene.AlternateWeapon);
+        HubScene.Missions.ForEach(m => HubScene.Fill(m));
         // The game player prefab as the editor holds it: its body and inner objects.
         GameObject player = Telrifen.PlatformOptions.APIHandling.APIHandlerModulePrefab.GetComponent<SRBTAPIHandlerModuleBase>()
             .GetNetworkRoomManagerPrefab().GetComponent<SRBTNetworkRoomManager>().playerPrefab;
@@ -610,8 +576,22 @@ public static class RunScene
     static void Pooled<T>(params string[] fields) where T : Component
     {
         foreach (string f in fields)
-            Boot.Set(Pool, f, Prefab<T>(f));
+        {
+            GameObject prefab = Prefab<T>(f);
+            if (EntityTypes.TryGetValue(typeof(T), out EntityType type))
+                Boot.Set(prefab.GetComponent<T>(), "entityType", type);
+            Boot.Set(Pool, f, prefab);
+        }
     }
+
+    // The entity type that the editor gives each helper's prefab.
+    static readonly Dictionary<Type, EntityType> EntityTypes = new Dictionary<Type, EntityType>
+    {
+        [typeof(EggAnimalController)] = EntityType.EggAnimal,
+        [typeof(SailorController)] = EntityType.Sailor,
+        [typeof(MercenaryController)] = EntityType.Mercenary,
+        [typeof(BarrelRescueController)] = EntityType.RescueBarrel,
+    };
 
     // A pooled effect's prefab, made many times over: the component with what it takes on waking.
     static void Effect<T>(params string[] fields) where T : Component

@@ -11,19 +11,6 @@ public class SavingTests : GameTest
 
     string SaveFile(string name) => Path.Combine(DataPath, name + ".json");
 
-    static void BootManagers()
-    {
-        Boot.Start();
-        Frames(1);
-    }
-
-    // The managers made again, as at the next launch.
-    static void BootAgain()
-    {
-        Engine.Reset();
-        BootManagers();
-    }
-
     [Fact]
     public void SavedValuesAreReadBackAfterTheManagersAreMadeAgain()
     {

@@ -25,19 +25,6 @@ public class ServicesTests : GameTest
     static SavingManager Saving => Singleton<SavingManager>.Instance;
     static AchievementManager Achievements => Singleton<AchievementManager>.Instance;
 
-    static void BootManagers()
-    {
-        Boot.Start();
-        Frames(1);
-    }
-
-    // The managers made again, as at the next launch.
-    static void BootAgain()
-    {
-        Engine.Reset();
-        BootManagers();
-    }
-
     // A Steam build: the platform options asset names Steam and its API module (set before the
     // managers start).
     internal static void UseSteam()
