@@ -20,6 +20,8 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(DataPath);
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
         Engine.Reset();
+        // The engine seeds its random numbers from the clock; a test starts from the same ones each time.
+        UnityEngine.Random.InitState(0);
     }
 
     void Log(LogType type, string text) => Logs.Add((type, text));
