@@ -1,11 +1,5 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using Leguar.TotalJSON;
 using Torrolin.Works;
 using Torrolin.Works.Systems.Popups;
@@ -182,9 +176,9 @@ public class EconomyTests : GameTest
     [Fact]
     public void TheWeeklyBuildRepeatsForTheSameWeekAndSquadSize()
     {
-        using TimeServer server = new TimeServer("2024-03-05T06:07:08", ",\"raft_2_active\":false");
+        using LocalServer server = TimeServer("2024-03-05T06:07:08", ",\"raft_2_active\":false");
         Boot.Start(server.Url);
-        Assert.True(Await(() => Singleton<RemoteConfigManager>.Instance != null && !Singleton<RemoteConfigManager>.Instance.IsDownloading()));
+        Assert.True(RealTimeUntil(() => Singleton<RemoteConfigManager>.Instance != null && !Singleton<RemoteConfigManager>.Instance.IsDownloading()));
         ContentManager content = Singleton<ContentManager>.Instance;
         List<CharacterContentObject> characters = new List<CharacterContentObject>();
         List<WeaponContentObject> weapons = new List<WeaponContentObject>();
@@ -237,49 +231,12 @@ public class EconomyTests : GameTest
 
     // Serves the remote config (the time API's address and `config`'s entries) and the time API on
     // 127.0.0.1, the time being `now`.
-    sealed class TimeServer : System.IDisposable
+    static LocalServer TimeServer(string now, string config = "")
     {
-        readonly HttpListener listener = new HttpListener();
-        public readonly string Url;
-
-        public TimeServer(string now, string config = "")
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            listener.Prefixes.Add(Url);
-            listener.Start();
-            config = "{\"time_api_url\":\"" + Url + "time\",\"time_api_key\":\"now\"" + config + "}";
-            Task.Run(async () =>
-            {
-                while (true)
-                {
-                    HttpListenerContext context;
-                    try { context = await listener.GetContextAsync(); }
-                    catch (System.Exception) { return; }
-                    string path = context.Request.Url.AbsolutePath;
-                    byte[] body = Encoding.UTF8.GetBytes(path == "/time" ? "{\"now\":\"" + now + "\"}" : path == "/data.json" ? config : "");
-                    context.Response.StatusCode = body.Length > 0 ? 200 : 404;
-                    await context.Response.OutputStream.WriteAsync(body, 0, body.Length);
-                    context.Response.Close();
-                }
-            });
-        }
-
-        public void Dispose() => listener.Close();
-    }
-
-    // Steps frames, giving HTTP requests real time, until the condition holds.
-    static bool Await(System.Func<bool> condition)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!condition() && clock.Elapsed.TotalSeconds < 10)
-        {
-            Engine.Step(1f / 60f);
-            Thread.Sleep(1);
-        }
-        return condition();
+        LocalServer server = new LocalServer();
+        server.Files["time"] = "{\"now\":\"" + now + "\"}";
+        server.Files["data.json"] = "{\"time_api_url\":\"" + server.Url + "time\",\"time_api_key\":\"now\"" + config + "}";
+        return server;
     }
 
     // J56: a daily run is seeded by the day of the internet time that the platform module sets its
@@ -288,12 +245,12 @@ public class EconomyTests : GameTest
     [Fact]
     public void ADailyRunIsSeededByTheInternetDayWithAStreamPerPurpose()
     {
-        using TimeServer server = new TimeServer("2024-03-05T06:07:08");
+        using LocalServer server = TimeServer("2024-03-05T06:07:08");
         Boot.Start(server.Url);
         TimeManager clock = Singleton<TimeManager>.Instance;
-        Assert.True(Await(() => Singleton<RemoteConfigManager>.Instance != null && !Singleton<RemoteConfigManager>.Instance.IsDownloading()));
+        Assert.True(RealTimeUntil(() => Singleton<RemoteConfigManager>.Instance != null && !Singleton<RemoteConfigManager>.Instance.IsDownloading()));
         clock.FetchInternetDateTime();
-        Assert.True(Await(() => clock.HasDownloadedInternetDateTime()));
+        Assert.True(RealTimeUntil(() => clock.HasDownloadedInternetDateTime()));
         SRBTAPIHandlerModuleBase module = Singleton<APIManager>.Instance.GetAPIHandlerModule().GetComponent<SRBTAPIHandlerModuleBase>();
         module.SetupChallengeTimes(clock.GetInternetDateTime(), true);
         Assert.Equal("SRBT_DAILY_202435_2", module.GetDailyLeaderboardName(2));

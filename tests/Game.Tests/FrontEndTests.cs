@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using I2.Loc;
 using Torrolin.Works;
 using Torrolin.Works.Spawnables;
@@ -20,7 +16,7 @@ using Mode = Torrolin.Works.ConfigManager.ConfigMode;
 public abstract class FrontEndTest : GameTest, IDisposable
 {
     protected readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
-    HttpListener server;
+    LocalServer server;
 
     protected FrontEndTest()
     {
@@ -33,7 +29,7 @@ public abstract class FrontEndTest : GameTest, IDisposable
     public new void Dispose()
     {
         SceneManager.sceneLoaded -= Build;
-        server?.Close();
+        server?.Dispose();
         base.Dispose();
     }
 
@@ -82,28 +78,10 @@ public abstract class FrontEndTest : GameTest, IDisposable
     // Serves the remote config "data.json" on 127.0.0.1; other files are not found.
     string Serve(string json)
     {
-        server?.Close();
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-        probe.Stop();
-        server = new HttpListener();
-        server.Prefixes.Add(url);
-        server.Start();
-        Task.Run(async () =>
-        {
-            while (true)
-            {
-                HttpListenerContext c;
-                try { c = await server.GetContextAsync(); } catch (Exception) { return; }
-                bool found = c.Request.Url.AbsolutePath == "/data.json";
-                byte[] body = Encoding.UTF8.GetBytes(found ? json : "not found");
-                c.Response.StatusCode = found ? 200 : 404;
-                await c.Response.OutputStream.WriteAsync(body, 0, body.Length);
-                c.Response.Close();
-            }
-        });
-        return url;
+        server?.Dispose();
+        server = new LocalServer();
+        server.Files["data.json"] = json;
+        return server.Url;
     }
 
     // Steps frames until the condition holds, giving HTTP requests real time to finish.

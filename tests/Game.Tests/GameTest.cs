@@ -59,4 +59,16 @@ public abstract class GameTest : IDisposable
         Engine.Reset();
         BootManagers();
     }
+
+    // Steps frames until the condition holds, giving HTTP requests real time to finish.
+    protected static bool RealTimeUntil(Func<bool> condition, double seconds = 10)
+    {
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition() && clock.Elapsed.TotalSeconds < seconds)
+        {
+            Engine.Step(1f / 60f);
+            System.Threading.Thread.Sleep(1);
+        }
+        return condition();
+    }
 }

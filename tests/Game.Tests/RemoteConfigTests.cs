@@ -1,11 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using Torrolin.Works;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -24,71 +18,10 @@ public class RemoteConfigTests : GameTest
     const string Plain = "{\"latest_version\":\"1.0\",\"contact_dev_link\":\"https://example.org/contact\",\"demo_online\":true}";
     const string Versioned = "{\"latest_version\":\"1.1\"}";
 
-    // Serves the files it holds (by path under its root) on 127.0.0.1 at a free port; 404 otherwise.
-    sealed class LocalServer : IDisposable
-    {
-        readonly HttpListener listener = new HttpListener();
-        public readonly Dictionary<string, string> Files = new Dictionary<string, string>();
-        public readonly List<string> Requested = new List<string>();
-        public readonly string Url = "http://127.0.0.1:" + FreePort() + "/";
-
-        public LocalServer()
-        {
-            listener.Prefixes.Add(Url);
-            listener.Start();
-            Task.Run(Serve);
-        }
-
-        async Task Serve()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try { context = await listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                string path = context.Request.Url.AbsolutePath.TrimStart('/');
-                string text;
-                lock (Files)
-                {
-                    Requested.Add(path);
-                    Files.TryGetValue(path, out text);
-                }
-                byte[] body = Encoding.UTF8.GetBytes(text ?? "not found");
-                context.Response.StatusCode = text == null ? 404 : 200;
-                context.Response.ContentType = "application/json";
-                await context.Response.OutputStream.WriteAsync(body, 0, body.Length);
-                context.Response.Close();
-            }
-        }
-
-        public void Dispose() => listener.Close();
-    }
-
-    static int FreePort()
-    {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return port;
-    }
-
-    // Steps frames until the condition holds, giving the HTTP requests real time to finish.
-    static bool Until(Func<bool> condition, double seconds = 10)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!condition() && clock.Elapsed.TotalSeconds < seconds)
-        {
-            Engine.Step(1f / 60f);
-            Thread.Sleep(1);
-        }
-        return condition();
-    }
-
     static void BootAndDownload(string url)
     {
         Boot.Start(url);
-        Assert.True(Until(() => Remote != null && !Remote.IsDownloading()));
+        Assert.True(RealTimeUntil(() => Remote != null && !Remote.IsDownloading()));
     }
 
     [Fact]
@@ -120,7 +53,7 @@ public class RemoteConfigTests : GameTest
             bool early = false;
 
             Boot.Start(server.Url);
-            Assert.True(Until(() =>
+            Assert.True(RealTimeUntil(() =>
             {
                 early |= Remote != null && Remote.IsDownloading() && SceneManager.GetSceneByName("Splash").IsValid();
                 return SceneManager.GetSceneByName("Splash").IsValid();
@@ -155,7 +88,7 @@ public class RemoteConfigTests : GameTest
     [Fact]
     public void WithNoServerAndNoCacheTheStatusIsFailedAndTheGameIsOffline()
     {
-        BootAndDownload("http://127.0.0.1:" + FreePort() + "/");
+        BootAndDownload("http://127.0.0.1:" + LocalServer.FreePort() + "/");
 
         Assert.Equal(Status.Failed, Remote.GetStatus());
         Assert.True(Remote.IsOffline());
@@ -209,7 +142,7 @@ public class RemoteConfigTests : GameTest
             Boot.Start(server.Url);
             Telrifen.Options.Configuration.DebugMode = debug;
             Telrifen.Options.RemoteConfig.DebugModeUsesProductionRemoteConfig = production;
-            Assert.True(Until(() => !Remote.IsDownloading()));
+            Assert.True(RealTimeUntil(() => !Remote.IsDownloading()));
 
             Assert.Equal(new[] { plain, Application.version + "f" + versionedEnd }, server.Requested);
         }
@@ -226,7 +159,7 @@ public class RemoteConfigTests : GameTest
 
             Clock.FetchInternetDateTime();
             Assert.True(Clock.IsFetchingInternetDateTime());
-            Assert.True(Until(() => !Clock.IsFetchingInternetDateTime()));
+            Assert.True(RealTimeUntil(() => !Clock.IsFetchingInternetDateTime()));
 
             Assert.True(Clock.HasDownloadedInternetDateTime());
             Assert.Equal(new DateTime(2024, 3, 5, 6, 7, 8), Clock.GetInternetDateTime());
@@ -247,7 +180,7 @@ public class RemoteConfigTests : GameTest
 
             Assert.False(Clock.IsPastRemoteConfigTime("festival_start", false));
             Clock.FetchInternetDateTime();
-            Assert.True(Until(() => Clock.HasDownloadedInternetDateTime()));
+            Assert.True(RealTimeUntil(() => Clock.HasDownloadedInternetDateTime()));
 
             Assert.True(Clock.IsPastRemoteConfigTime("festival_start", false));
             Assert.False(Clock.IsPastRemoteConfigTime("festival_end", true));

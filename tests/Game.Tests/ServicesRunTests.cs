@@ -392,7 +392,7 @@ public class ServicesRunTests : GameTest
     // A Steam build online, as OnlineTests sets it up at the first "Loading" scene; the title's
     // time fetch once the remote config is in, and the time that the title takes before the hub
     // (the hub sets the challenge day from that time).
-    static ServicesTests.LocalServer server;
+    static LocalServer server;
     static void SteamOnline(Scene scene, LoadSceneMode mode)
     {
         if (scene.name == "Loading" && Telrifen.PlatformOptions.Platform != Telrifen.Platforms.Steam)
@@ -412,7 +412,7 @@ public class ServicesRunTests : GameTest
     [Fact]
     public void ADailyRunsFinalScoreGoesToTheSquadAndCombinedBoards()
     {
-        using (server = new ServicesTests.LocalServer())
+        using (server = new LocalServer())
         {
             server.Files["data.json"] = "{\"time_api_url\":\"" + server.Url + "time\",\"time_api_key\":\"now\"}";
             server.Files["time"] = "{\"now\":\"2024-03-05T06:07:08\"}";
@@ -445,13 +445,13 @@ public class ServicesRunTests : GameTest
     [Fact]
     public void ARunPostsItsStartAndEndRecordsOnce()
     {
-        using (ServicesTests.LocalServer server = new ServicesTests.LocalServer())
+        using (LocalServer server = new LocalServer())
         {
             GameManager game = StartRun(() => Boot.Set(Singleton<AnalyticsManager>.Instance, "on", true));
             Frames(90);
             Die(RunScene.Player);
             Assert.True(FramesUntil(() => game.GetGameOver()));
-            Assert.True(ServicesTests.Until(() => server.Posts.Any(p => p.GetString("table") == "SRBT_Squad_RunEnd_V2")));
+            Assert.True(RealTimeUntil(() => server.Posts.Any(p => p.GetString("table") == "SRBT_Squad_RunEnd_V2")));
             Frames(30);
 
             string[] run = { "SRBT_Player_RunStart_V2", "SRBT_Player_RunEnd_V2", "SRBT_EnemyDamage_V2", "SRBT_Squad_RunEnd_V2" };

@@ -1,13 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using FMOD.Studio;
 using FMODUnity;
 using Leguar.TotalJSON;
@@ -46,75 +40,6 @@ public class ServicesTests : GameTest
     JSON SavedFile(string name) => JSON.ParseString(File.ReadAllText(Path.Combine(DataPath, name + ".json")));
 
     static float BusVolume(string path) => RuntimeManager.GetBus(path).Volume;
-
-    // Steps frames until the condition holds, giving HTTP requests real time to finish.
-    internal static bool Until(Func<bool> condition, double seconds = 10)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!condition() && clock.Elapsed.TotalSeconds < seconds)
-        {
-            Engine.Step(1f / 60f);
-            Thread.Sleep(1);
-        }
-        return condition();
-    }
-
-    // A local HTTP server on 127.0.0.1: answers GETs from its files and keeps the bodies POSTed to
-    // it. The analytics host is mapped to it while it runs.
-    internal sealed class LocalServer : IDisposable
-    {
-        readonly HttpListener listener = new HttpListener();
-        public readonly Dictionary<string, string> Files = new Dictionary<string, string>();
-        readonly List<JSON> posts = new List<JSON>();
-        public readonly string Url;
-
-        public LocalServer()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Url = "http://127.0.0.1:" + port + "/";
-            Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "analytics.example=127.0.0.1:" + port);
-            listener.Prefixes.Add(Url);
-            listener.Start();
-            Task.Run(Serve);
-        }
-
-        public List<JSON> Posts { get { lock (posts) return new List<JSON>(posts); } }
-
-        async Task Serve()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try { context = await listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                string text = null;
-                if (context.Request.HttpMethod == "POST")
-                {
-                    using (StreamReader reader = new StreamReader(context.Request.InputStream))
-                    {
-                        JSON body = JSON.ParseString(reader.ReadToEnd());
-                        lock (posts) posts.Add(body);
-                    }
-                    text = context.Request.Url.AbsolutePath == "/v1/log" ? "{}" : null;
-                }
-                else
-                    lock (Files) Files.TryGetValue(context.Request.Url.AbsolutePath.TrimStart('/'), out text);
-                byte[] body2 = Encoding.UTF8.GetBytes(text ?? "not found");
-                context.Response.StatusCode = text == null ? 404 : 200;
-                await context.Response.OutputStream.WriteAsync(body2, 0, body2.Length);
-                context.Response.Close();
-            }
-        }
-
-        public void Dispose()
-        {
-            listener.Close();
-            Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
-        }
-    }
 
     // ---------------------------------------------------------------- J49 Options
 
@@ -411,9 +336,9 @@ public class ServicesTests : GameTest
         server.Files["data.json"] = "{\"time_api_url\":\"" + server.Url + "time\",\"time_api_key\":\"now\"}";
         server.Files["time"] = "{\"now\":\"2024-03-05T06:07:08\"}";
         BootSteam(server.Url);
-        Assert.True(Until(() => !Singleton<RemoteConfigManager>.Instance.IsDownloading()));
+        Assert.True(RealTimeUntil(() => !Singleton<RemoteConfigManager>.Instance.IsDownloading()));
         Singleton<TimeManager>.Instance.FetchInternetDateTime();
-        Assert.True(Until(() => Singleton<TimeManager>.Instance.HasDownloadedInternetDateTime()));
+        Assert.True(RealTimeUntil(() => Singleton<TimeManager>.Instance.HasDownloadedInternetDateTime()));
         SteamModule.HubManagerStart();
     }
 
@@ -495,9 +420,9 @@ public class ServicesTests : GameTest
             Boot.Start();
             Boot.Set(Analytics, "on", true);
 
-            Assert.True(Until(() => server.Posts.Count == 1));
+            Assert.True(RealTimeUntil(() => server.Posts.Count == 1));
             Analytics.TutorialPrompt(false);
-            Assert.True(Until(() => server.Posts.Count == 2));
+            Assert.True(RealTimeUntil(() => server.Posts.Count == 2));
             Frames(30);
 
             string id = Singleton<APIManager>.Instance.GetPlayerIdentifier();
@@ -534,7 +459,7 @@ public class ServicesTests : GameTest
             Frames(40);
 
             Analytics.TutorialPrompt(true);
-            Until(() => server.Posts.Count == 2, 2);
+            RealTimeUntil(() => server.Posts.Count == 2, 2);
 
             Assert.Equal(sent ? 2 : 0, server.Posts.Count);
         }
@@ -547,12 +472,12 @@ public class ServicesTests : GameTest
         {
             Boot.Start();
             Boot.Set(Analytics, "on", true);
-            Assert.True(Until(() => server.Posts.Count == 1));
+            Assert.True(RealTimeUntil(() => server.Posts.Count == 1));
 
             Application.Quit();
             Frames(1);
             Analytics.TutorialPrompt(true);
-            Until(() => server.Posts.Count == 2, 1.5);
+            RealTimeUntil(() => server.Posts.Count == 2, 1.5);
 
             Assert.Single(server.Posts);
         }
