@@ -303,6 +303,17 @@ public class ServicesRunTests : GameTest
         Frames(1);
     }
 
+    // A first hub visit up to the tutorial prompt: the welcome dialogue is confirmed through.
+    static TutorialPromptPopupController TutorialPrompt()
+    {
+        StartHub();
+        Assert.True(FramesUntil(() => CurrentPopup is PortraitDialoguePopupController, 600));
+        PressConfirm();
+        PressConfirm();
+        Assert.True(FramesUntil(() => CurrentPopup is TutorialPromptPopupController, 600));
+        return (TutorialPromptPopupController)CurrentPopup;
+    }
+
     // After the welcome dialogue the prompt asks; skipping marks both tutorials done, and the next
     // visit offers nothing.
     [Fact]
@@ -310,13 +321,7 @@ public class ServicesRunTests : GameTest
     {
         try
         {
-            StartHub();
-            Assert.True(FramesUntil(() => CurrentPopup is PortraitDialoguePopupController, 600));
-            PressConfirm();
-            PressConfirm();
-            Assert.True(FramesUntil(() => CurrentPopup is TutorialPromptPopupController, 600));
-
-            ((TutorialPromptPopupController)CurrentPopup).SkipTutorial();
+            TutorialPrompt().SkipTutorial();
             Assert.True(SavedGame().GetBool("stats_game_tutorial_completed"));
             Assert.True(SavedGame().GetBool("stats_hub_tutorial_completed"));
             Assert.False(Singleton<CutsceneManager>.Instance.GetInCutscene());
@@ -338,13 +343,7 @@ public class ServicesRunTests : GameTest
     {
         try
         {
-            StartHub();
-            Assert.True(FramesUntil(() => CurrentPopup is PortraitDialoguePopupController, 600));
-            PressConfirm();
-            PressConfirm();
-            Assert.True(FramesUntil(() => CurrentPopup is TutorialPromptPopupController, 600));
-
-            ((TutorialPromptPopupController)CurrentPopup).ChooseTutorial();
+            TutorialPrompt().ChooseTutorial();
 
             Assert.True(Singleton<OptionsManager>.Instance.GetTutorialRun());
             Assert.True(Singleton<CutsceneManager>.Instance.GetTutorialPlayerPath());
