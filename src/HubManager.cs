@@ -673,7 +673,7 @@ public class HubManager : NetworkBehaviour
         localTimeSetup = true;
 
         // Set the festival day
-        FestivalManager.Instance.SetupFestival(localNextDailyTime);
+        FestivalManager.Instance.SetupFestival(localDailyTime);
     }
 
     // Sets if the local hub player has been assigned

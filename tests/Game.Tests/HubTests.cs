@@ -78,13 +78,13 @@ public class HubTests : GameTest
     [Fact]
     public void AFestivalWindowSetsTheFestivalAndTheHubWaterColour()
     {
-        DateTime today = DateTime.Today, tomorrow = today.AddDays(1);
+        DateTime today = DateTime.Today;
         FestivalContentObject winter = HubScene.Content<FestivalContentObject>("festival_winter");
         Boot.Set(winter, "festivalType", FestivalType.Winter);
-        Boot.Set(winter, "startMonth", Math.Min(today.Month, tomorrow.Month));
-        Boot.Set(winter, "endMonth", Math.Max(today.Month, tomorrow.Month));
-        Boot.Set(winter, "startDay", Math.Min(today.Day, tomorrow.Day));
-        Boot.Set(winter, "endDay", Math.Max(today.Day, tomorrow.Day));
+        Boot.Set(winter, "startMonth", today.Month);
+        Boot.Set(winter, "endMonth", today.Month);
+        Boot.Set(winter, "startDay", today.Day);
+        Boot.Set(winter, "endDay", today.Day);
         Boot.Set(winter, "waterColor", new Color(1f, 0f, 1f, 1f));
         HubScene.Start(() => Boot.Set(Singleton<FestivalManager>.Instance, "festivalContentObjects", new List<FestivalContentObject> { winter }));
 

@@ -141,15 +141,16 @@ public static class RunScene
             rafts.Add(Raft);
         }
 
-        // Three trinkets of each rarity, then four locked ones and one for multiplayer only.
+        // Five trinkets of each rarity (more than a chest shows, so that a taken slot can be refilled),
+        // then four locked ones and one for multiplayer only.
         TrinketContent = new List<TrinketContentObject>();
-        for (int i = 0; i < 17; i++)
+        for (int i = 0; i < 25; i++)
         {
             TrinketContentObject trinket = Content<TrinketContentObject>("trinket_" + (TrinketType)i);
             trinket.Trinket = (TrinketType)i;
-            trinket.TrinketRarity = i < 12 ? (RarityType)(i % 4) : RarityType.Common;
-            trinket.UnlockedByDefault = i < 12 || i == 16;
-            trinket.MultiplayerOnly = i == 16;
+            trinket.TrinketRarity = i < 20 ? (RarityType)(i % 4) : RarityType.Common;
+            trinket.UnlockedByDefault = i < 20 || i == 24;
+            trinket.MultiplayerOnly = i == 24;
             TrinketContent.Add(trinket);
         }
         Boot.Set(Singleton<ContentManager>.Instance, "allTrinkets", TrinketContent);

@@ -28,8 +28,8 @@ public class RunTests : GameTest
         Assert.True(Singleton<MainManager>.Instance.GetGameRoomStateIsGame());
         Assert.NotEqual(time, game.GetGameTime());
         Assert.Equal(1, game.WaveNumber);
-        Assert.Equal(RunScene.TrinketContent.Take(12).Select(t => t.Trinket), RunScene.Trinkets.activeTrinkets);
-        Assert.Equal(3, RunScene.Trinkets.cursedTrinkets.Count);
+        Assert.Equal(RunScene.TrinketContent.Take(20).Select(t => t.Trinket), RunScene.Trinkets.activeTrinkets);
+        Assert.Equal(5, RunScene.Trinkets.cursedTrinkets.Count);
         Assert.True(RunScene.Errors.Count == 0, string.Join("\n", RunScene.Errors.Distinct().Take(6)));
     }
 
@@ -40,7 +40,7 @@ public class RunTests : GameTest
     {
         RunScene.Start(configureGame: g => Singleton<OptionsManager>.Instance.SetRunModType(RunModType.Daily));
 
-        Assert.Equal(RunScene.TrinketContent.Take(16).Select(t => t.Trinket), RunScene.Trinkets.activeTrinkets);
+        Assert.Equal(RunScene.TrinketContent.Take(24).Select(t => t.Trinket), RunScene.Trinkets.activeTrinkets);
     }
 
     static List<EnemyController> WaveEnemies() =>
@@ -138,7 +138,7 @@ public class RunTests : GameTest
         Assert.False(controller.GetActive());
         Assert.True(Until(() => game.WaveNumber == 2, 1));
         Assert.Equal("L1 1-1", game.GetCurrentBiomeWaveCombo());
-        int added = RunScene.Trinkets.activeTrinkets.Count - 12;
+        int added = RunScene.Trinkets.activeTrinkets.Count - 20;
         Assert.InRange(added, 0, 3);
         Assert.True(RunScene.Errors.Count == 0, string.Join("\n", RunScene.Errors.Distinct().Take(6)));
     }
