@@ -28,8 +28,6 @@ public static class HubScene
     public static List<MissionContentObject> Missions;
     public static NPCContentObject Speaker;
 
-    public const int LandLayer = 8;
-
     public static HubManager Hub => HubManager.Instance;
     public static SRBTNetworkRoomManager RoomManager => SRBTNetworkRoomManager.Instance;
     public static SRBTNetworkRoomPlayer RoomPlayer => RoomManager != null && RoomManager.roomSlots.Count > 0 ? (SRBTNetworkRoomPlayer)RoomManager.roomSlots[0] : null;
@@ -186,34 +184,7 @@ public static class HubScene
             Missions.Add(mission);
         }
         Boot.Set(Singleton<MissionManager>.Instance, "dailyMissions", new List<MissionContentObject>(Missions));
-
-        // The room player prefab's four local slots; the persistent screens' canvas groups.
-        SRBTNetworkRoomPlayer roomPlayer = Telrifen.PlatformOptions.APIHandling.APIHandlerModulePrefab.GetComponent<SRBTAPIHandlerModuleBase>()
-            .GetNetworkRoomManagerPrefab().GetComponent<SRBTNetworkRoomManager>().roomPlayerPrefab.GetComponent<SRBTNetworkRoomPlayer>();
-        Boot.Set(roomPlayer, "hubPlayerRefs", new List<HubPlayer> { null, null, null, null });
-        Boot.Set(roomPlayer, "gamePlayerRefs", new List<GamePlayer> { null, null, null, null });
-        Screens(Singleton<MainManager>.Instance);
         Speaker = Content<NPCContentObject>("npc_crecia");
-        // The dialogue popup's prefab.
-        GameObject dialogue = Boot.Prefab<PortraitDialoguePopupController>("Portrait Dialogue Popup");
-        Wire(dialogue, true);
-        Screens(dialogue.GetComponent<PortraitDialoguePopupController>());
-        Boot.Set(Singleton<MainManager>.Instance, "dialoguePopupPrefab", dialogue);
-        // The UI's event system with its Rewired input module, live.
-        UnityEngine.EventSystems.EventSystem events = Singleton<MainManager>.Instance.GetEventSystem();
-        events.gameObject.AddComponent<Rewired.Integration.UnityUI.RewiredStandaloneInputModule>();
-        events.gameObject.SetActive(true);
-        // The locker's inventory list lays its buttons out under the loadout screen, whose parts are live.
-        LoadoutMenuController loadout = Singleton<MainManager>.Instance.GetLoadoutMenuController();
-        Boot.Set(loadout, "inventoryParent", loadout.transform);
-        Live(loadout, false);
-        // The character info screen and the text log are always there, shown by their canvas groups.
-        Live((Component)Get(Singleton<MainManager>.Instance, "characterInfoScreen"), true);
-        Live(Singleton<MainManager>.Instance.GetTextLogController(), true);
-        // The lobby banners: the local host's own, and the prefab for the others.
-        LobbyPlayerHandlerController banners = (LobbyPlayerHandlerController)Get(Singleton<MainManager>.Instance, "lobbyPlayerHandlerController");
-        Boot.Set(banners, "lobbyPlayers", new List<BannerPlayerDisplayController> { Boot.Prefab<BannerPlayerDisplayController>("Host Banner").GetComponent<BannerPlayerDisplayController>() });
-        Boot.Set(banners, "lobbyPlayerDisplay", Boot.Prefab<BannerPlayerDisplayController>("Lobby Banner"));
     }
 
     // The cutscenes that the editor's cutscene manager holds, one line each (the first kraken win two).
@@ -268,23 +239,9 @@ public static class HubScene
 
     static void AddRoom()
     {
-        // The hub player's prefab: its body, its parts, and the "loading" character it shows until its
-        // room player's loadout reaches it.
-        GameObject player = Boot.Prefab<HubPlayer>("Hub Player");
-        player.AddComponent<Rigidbody2D>();
-        Wire(player, true);
-        CharacterContentObject loading = Content<CharacterContentObject>("character_loading");
-        loading.Character = CharacterType.Loading;
-        loading.Skins.Add(Content<SkinContentObject>("skin_loading"));
-        Boot.Set(loading, "entityItemOffsetObject", ScriptableObject.CreateInstance<EntityItemOffsetObject>());
-        Boot.Set(player.GetComponent<HubPlayer>(), "characterContentObject", loading);
-        Boot.Set(player.GetComponent<HubPlayer>(), "groundLayer", (LayerMask)(1 << LandLayer));
-        Boot.Set(player.GetComponentInChildren<RaftCheckerController>(true), "groundLayer", (LayerMask)(1 << LandLayer));
-
         // Raftport's land, where players stand (the sea is outside it).
-        GameObject land = new GameObject("Raftport Land") { layer = LandLayer };
+        GameObject land = new GameObject("Raftport Land") { layer = Boot.GroundLayer };
         land.AddComponent<BoxCollider2D>().size = new Vector2(200, 200);
-        Boot.Set(RoomManager.roomPlayerPrefab, "hubPlayerPrefab", player);
 
         PoolManager pool = SceneObject<PoolManager>("Pool Manager");
         pool.InGame = false;
@@ -296,7 +253,7 @@ public static class HubScene
         message.AddComponent<CanvasGroup>();
         Boot.Set(pool, "textLogMessagePrefab", message);
         GameObject raft = Boot.Prefab<RaftController>("Raft");
-        Wire(raft);
+        Boot.Wire(raft);
         RaftManager rafts = SceneObject<RaftManager>("Raft Manager");
         rafts.gameObject.AddComponent<LineRenderer>().positionCount = 5;
         Boot.Set(rafts, "raft", raft);
@@ -304,7 +261,7 @@ public static class HubScene
         HubManager hub = SceneObject<HubManager>("Hub Manager");
         Boot.Set(hub, "hubBiomeContent", HubBiome);
         HubSpawnWellController well = hub.GetSpawnWellController();
-        Boot.Set(well, "playerSpawnDestinations", new List<Transform> { Child(well, "Spawn Destination") });
+        Boot.Set(well, "playerSpawnDestinations", new List<Transform> { Boot.Child(well, "Spawn Destination") });
         configure?.Invoke(hub);
     }
 
@@ -313,8 +270,8 @@ public static class HubScene
     public static T SceneObject<T>(string name) where T : Component
     {
         GameObject prefab = Boot.Prefab<T>(name);
-        Wire(prefab);
-        Screens(prefab.GetComponent<T>());
+        Boot.Wire(prefab);
+        Boot.Screens(prefab.GetComponent<T>());
         prefab.SetActive(false);
         GameObject go = UnityEngine.Object.Instantiate(prefab);
         go.name = name;
@@ -325,108 +282,12 @@ public static class HubScene
         return go.GetComponent<T>();
     }
 
-    // A screen's parts are active, as in the editor; the screen itself too when it is always there.
-    static void Live(Component screen, bool always)
-    {
-        foreach (Transform part in screen.GetComponentsInChildren<Transform>(true))
-            if (part != screen.transform || always)
-                part.gameObject.SetActive(true);
-    }
-
     // An effect's prefab for a pool: its script on a sprite, its particles where it has them.
     static GameObject Effect<T>(string name) where T : Component
     {
         GameObject prefab = Boot.Prefab<T>(name);
         prefab.AddComponent<SpriteRenderer>();
-        Wire(prefab, true);
+        Boot.Wire(prefab, true);
         return prefab;
-    }
-
-    // Screens in the editor sit on an object with their own canvas group, hidden until shown.
-    static void Screens(Component owner)
-    {
-        foreach (MonoBehaviour screen in owner.GetComponentsInChildren<MonoBehaviour>(true))
-            if (ScreenTypes.Contains(screen.GetType()) && screen.GetComponent<CanvasGroup>() == null)
-            {
-                CanvasGroup group = screen.gameObject.AddComponent<CanvasGroup>();
-                group.alpha = 0;
-                group.interactable = group.blocksRaycasts = false;
-            }
-    }
-
-    static readonly HashSet<Type> ScreenTypes = new HashSet<Type>
-    {
-        typeof(LoadoutMenuController), typeof(CharacterInfoScreenController), typeof(OptionsScreenController), typeof(TextLogController),
-        typeof(HubShopMenuController), typeof(MissionMenuController), typeof(NewsboardMenuController), typeof(PunchCardMenuController),
-        typeof(ShowControlsMenuController), typeof(LobbyGhostDisplayController), typeof(EmoteWheelController), typeof(EmoteLoadoutController),
-        typeof(ReadyCheckerController), typeof(MenuPlayerControlDisplayController), typeof(PromptHandlerController),
-        typeof(PortraitDialoguePopupController),
-    };
-
-    // The prefab's own points (Transform fields) are child objects, its curves an arc, its settings
-    // (like prompts) made, and its parts' references to a
-    // network behaviour (their entity, player) point at the prefab's own, or stay empty until play sets them.
-    static void Wire(GameObject prefab, bool activeParts = false)
-    {
-        if (activeParts)
-            foreach (Transform part in prefab.GetComponentsInChildren<Transform>(true))
-            {
-                part.gameObject.SetActive(true);
-                if (part.GetComponent<ParticleMaterialEditController>() != null && part.GetComponent<ParticleSystem>() == null)
-                    part.gameObject.AddComponent<ParticleSystemRenderer>().gameObject.AddComponent<ParticleSystem>();
-                if (part.GetComponent<GeneralAnimatorController>() != null && part.GetComponent<SpriteRenderer>() == null)
-                    part.gameObject.AddComponent<SpriteRenderer>();
-                if (part.GetComponent<PlayerDistanceSearcherController>() != null && part.GetComponent<CircleCollider2D>() == null)
-                    part.gameObject.AddComponent<CircleCollider2D>();
-            }
-        foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
-            for (Type t = c.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute)))
-                        continue;
-                    object value = f.GetValue(c);
-                    if (value == null && f.FieldType.IsClass && f.FieldType.IsDefined(typeof(SerializableAttribute), false) && f.FieldType.Assembly == typeof(HubManager).Assembly)
-                    {
-                        object made = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(f.FieldType);
-                        Fill(made);
-                        f.SetValue(c, made);
-                    }
-                    else if (f.FieldType == typeof(AnimationCurve) && value == null)
-                        f.SetValue(c, new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)));
-                    else if (activeParts && f.FieldType == typeof(Sprite[]) && ((Sprite[])value).Length == 0)
-                        f.SetValue(c, new[] { Boot.Blank() });
-                    else if (f.FieldType == typeof(Transform) && (Transform)value == null)
-                        f.SetValue(c, Child(c, f.Name));
-                    else if (f.FieldType == typeof(Transform[]))
-                    {
-                        Transform[] points = (Transform[])value;
-                        for (int i = 0; i < points.Length; i++)
-                            points[i] = points[i] != null ? points[i] : Child(c, f.Name + i);
-                    }
-                    else if (value is NetworkBehaviour part && part.gameObject != prefab)
-                    {
-                        part.transform.SetParent(null);
-                        f.SetValue(c, prefab.GetComponent(f.FieldType));
-                    }
-                }
-    }
-
-    static object Get(object target, string field)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-                return f.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
-
-    static Transform Child(Component parent, string name)
-    {
-        GameObject go = GameObject.CreatePrefab(name);
-        go.transform.SetParent(parent.transform);
-        return go.transform;
     }
 }

@@ -47,7 +47,6 @@ public static class RunScene
     // The errors and exceptions logged since the "Game" scene loaded.
     public static readonly List<string> Errors = new List<string>();
 
-    public const int RaftLayer = 8;
     static ulong sceneIds = 100;
     static readonly List<GameObject> made = new List<GameObject>();
 
@@ -120,11 +119,8 @@ public static class RunScene
         HubScene.Fill(Weapon);
         HubScene.Fill(HubScene.AlternateWeapon);
         HubScene.Missions.ForEach(m => HubScene.Fill(m));
-        // The game player prefab as the editor holds it: its body and inner objects.
         GameObject player = Telrifen.PlatformOptions.APIHandling.APIHandlerModulePrefab.GetComponent<SRBTAPIHandlerModuleBase>()
             .GetNetworkRoomManagerPrefab().GetComponent<SRBTNetworkRoomManager>().playerPrefab;
-        player.AddComponent<Rigidbody2D>();
-        Compose(player);
         Boot.Set(player.GetComponent<GamePlayer>(), "characterContentObject", Character);
         Boot.Set(player.GetComponent<GamePlayer>(), "skinContentObject", HubScene.Skin);
         Boot.Set(player.GetComponent<GamePlayer>(), "weaponContentObject", Weapon);
@@ -216,7 +212,7 @@ public static class RunScene
     {
         GameObject prefab = Boot.Prefab<T>(name);
         prefab.SetActive(false);
-        Compose(prefab);
+        Boot.Compose(prefab);
         GameObject go = UnityEngine.Object.Instantiate(prefab);
         go.name = name;
         NetworkIdentity id = go.GetComponent<NetworkIdentity>();
@@ -226,222 +222,14 @@ public static class RunScene
         return go.GetComponent<T>();
     }
 
-    // What the editor's prefab or scene object holds beyond Boot.Prefab's placeholders: its inner
-    // objects filled `depth` levels deeper, no nested network objects, and its points (child transforms).
-    public static void Compose(GameObject prefab, int depth = 2)
-    {
-        for (int i = 0; i < depth; i++)
-            foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
-                Deepen(c);
-        foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
-            Repoint(c);
-        foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
-            foreach ((FieldInfo field, Type needed) in Instances(c.GetType()))
-                if (field.GetValue(c) is GameObject inner && inner != null && inner.GetComponent(needed) == null)
-                {
-                    inner.AddComponent(needed);
-                    Compose(inner, 1);
-                }
-        Unnest(prefab);
-        foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
-            foreach (Type needed in Takes(c.GetType()))
-                if (c.GetComponent(needed) == null)
-                    c.gameObject.AddComponent(needed);
-        foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
-            Points(c);
-        // Raft checkers look for ground on the rafts' layer.
-        foreach (RaftCheckerController checker in prefab.GetComponentsInChildren<RaftCheckerController>(true))
-            Boot.Set(checker, "groundLayer", (LayerMask)(1 << RaftLayer));
-        // The prefab's inner parts are active, as the editor's are; prefabs that it holds (a GameObject
-        // field, a field named for a prefab) are not parts and stay inactive.
-        var held = new List<GameObject>();
-        foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
-            for (Type t = c.GetType(); t != null && t.Assembly == typeof(GameManager).Assembly; t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (f.GetValue(c) is GameObject g && g != null)
-                        held.Add(g);
-                    else if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && f.GetValue(c) is Component p && p != null)
-                        held.Add(p.gameObject);
-        foreach (Transform t in prefab.GetComponentsInChildren<Transform>(true))
-            if (t != prefab.transform && !held.Contains(t.gameObject))
-                t.gameObject.SetActive(true);
-    }
-
-    // The engine components that a script takes from its own object when it wakes or starts
-    // (GetComponent<T>() in Awake, OnEnable or Start): the editor's object has them.
-    static readonly Dictionary<Type, List<Type>> takes = new Dictionary<Type, List<Type>>();
-
-    static List<Type> Takes(Type type)
-    {
-        if (takes.TryGetValue(type, out List<Type> list))
-            return list;
-        list = new List<Type>();
-        for (Type t = type; t != null && t.Assembly == typeof(GameManager).Assembly; t = t.BaseType)
-            foreach (string name in new[] { "Awake", "OnEnable", "Start", "AwakeSetup" })
-            {
-                MethodInfo m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                byte[] il = m?.GetMethodBody()?.GetILAsByteArray();
-                for (int i = 0; il != null && i + 4 < il.Length; i++)
-                {
-                    if (il[i] != 0x28 && il[i] != 0x6F)
-                        continue;
-                    try
-                    {
-                        MethodBase called = t.Module.ResolveMethod(BitConverter.ToInt32(il, i + 1), t.GetGenericArguments(), null);
-                        if (called.Name == "GetComponent" && called.IsGenericMethod && called.DeclaringType.Assembly == typeof(GameObject).Assembly)
-                        {
-                            Type c = called.GetGenericArguments()[0];
-                            if (!c.IsAbstract && c.Assembly == typeof(GameObject).Assembly && !list.Contains(c))
-                                list.Add(c);
-                        }
-                    }
-                    catch (ArgumentException) { }
-                }
-            }
-        return takes[type] = list;
-    }
-
-    // The prefabs that a script instantiates and takes a component from (Instantiate(heartPrefab)
-    // .GetComponent<PlayerHeartController>()): the editor's prefab has that component.
-    static readonly Dictionary<Type, List<(FieldInfo, Type)>> instances = new Dictionary<Type, List<(FieldInfo, Type)>>();
-
-    static List<(FieldInfo, Type)> Instances(Type type)
-    {
-        if (instances.TryGetValue(type, out var list))
-            return list;
-        list = new List<(FieldInfo, Type)>();
-        for (Type t = type; t != null && t.Assembly == typeof(GameManager).Assembly; t = t.BaseType)
-            foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                byte[] il = m.GetMethodBody()?.GetILAsByteArray();
-                FieldInfo loaded = null;
-                int at = 0;
-                for (int i = 0; il != null && i + 4 < il.Length; i++)
-                    try
-                    {
-                        if (il[i] == 0x7B && t.Module.ResolveField(BitConverter.ToInt32(il, i + 1)) is FieldInfo f && f.FieldType == typeof(GameObject) && f.DeclaringType.IsAssignableFrom(type))
-                        {
-                            loaded = f;
-                            at = i;
-                        }
-                        else if ((il[i] == 0x28 || il[i] == 0x6F) && loaded != null && i - at < 40
-                            && t.Module.ResolveMethod(BitConverter.ToInt32(il, i + 1)) is MethodInfo called && called.Name == "GetComponent" && called.IsGenericMethod
-                            && called.GetGenericArguments()[0] is Type c && c.Assembly == typeof(GameManager).Assembly && !list.Contains((loaded, c)))
-                        {
-                            list.Add((loaded, c));
-                            loaded = null;
-                        }
-                    }
-                    catch (Exception e) when (e is ArgumentException || e is BadImageFormatException) { }
-            }
-        return instances[type] = list;
-    }
-
-    static readonly MethodInfo asset = typeof(Boot).GetMethod("Asset", BindingFlags.Static | BindingFlags.NonPublic);
-    static readonly MethodInfo placeholder = typeof(Boot).GetMethod("Placeholder", BindingFlags.Static | BindingFlags.NonPublic);
-
-    static void Deepen(Component c)
-    {
-        for (Type t = c.GetType(); t != null && t.Assembly == typeof(GameManager).Assembly; t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(HideInInspector)) && !f.IsInitOnly
-                    && (typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(GameObject)) && f.GetValue(c) is var v && (v == null || (v is UnityEngine.Object o && o == null)))
-                    f.SetValue(c, Holder(c, f.FieldType) ?? placeholder.Invoke(null, new object[] { f.FieldType, c, f.Name, 2 }));
-    }
-
-    // A part's reference to the object that holds it (its ship, its canvas, its entity).
-    static Component Holder(Component c, Type type)
-    {
-        if (!typeof(Component).IsAssignableFrom(type) || type == typeof(Transform))
-            return null;
-        for (Transform p = c.transform.parent; p != null; p = p.parent)
-            if (p.GetComponent(type) is Component holder && holder != null)
-                return holder;
-        return null;
-    }
-
-    // An inner object's reference to the object that holds it (a popup's canvas) points there, not at
-    // a placeholder of its own.
-    static void Repoint(Component c)
-    {
-        for (Type t = c.GetType(); t != null && t.Assembly == typeof(GameManager).Assembly; t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (f.GetValue(c) is Component r && r != null && r.transform.parent == c.transform && r.name == f.Name && c.transform.parent != null)
-                {
-                    Component holder = null;
-                    for (Transform p = c.transform.parent; p != null && holder == null; p = p.parent)
-                        holder = p.GetComponent(f.FieldType);
-                    if (holder != null)
-                    {
-                        f.SetValue(c, holder);
-                        r.transform.SetParent(null);
-                        UnityEngine.Object.Destroy(r.gameObject);
-                    }
-                }
-    }
-
-    // A network object holds no other network object, and an entity's raft is one of the raft manager's:
-    // a reference to one (another scene object, or state set at run time like the current boss or the
-    // raft stood on) starts empty, so the placeholders for them go.
-    static void Unnest(GameObject prefab)
-    {
-        var nested = new List<GameObject>();
-        foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
-            if ((c is NetworkIdentity || c is RaftController) && c.gameObject != prefab && !nested.Contains(c.gameObject))
-                nested.Add(c.gameObject);
-        foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
-            for (Type t = c.GetType(); t != null && t.Assembly == typeof(GameManager).Assembly; t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (f.GetValue(c) is Component r && r != null && nested.Exists(n => Under(r.transform, n.transform)))
-                        f.SetValue(c, null);
-        foreach (GameObject n in nested)
-        {
-            n.transform.SetParent(null);
-            UnityEngine.Object.Destroy(n);
-        }
-    }
-
-    static bool Under(Transform t, Transform parent)
-    {
-        for (; t != null; t = t.parent)
-            if (t == parent)
-                return true;
-        return false;
-    }
-
-    // The scene's points (spawn spots, ladders, rescue spots...): a child transform for each Transform
-    // field (or array slot) that the scene object's component leaves empty.
-    static void Points(Component c)
-    {
-        for (Type t = c.GetType(); t != null && t.Assembly == typeof(GameManager).Assembly; t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))))
-                    continue;
-                if (f.FieldType == typeof(Transform) && (Transform)f.GetValue(c) == null)
-                    f.SetValue(c, Child(c, f.Name));
-                else if (f.FieldType == typeof(Transform[]) && f.GetValue(c) is Transform[] points)
-                    for (int i = 0; i < points.Length; i++)
-                        if (points[i] == null)
-                            points[i] = Child(c, f.Name + i);
-            }
-    }
-
-    static Transform Child(Component parent, string name)
-    {
-        Transform t = new GameObject(name).transform;
-        t.SetParent(parent.transform, false);
-        return t;
-    }
-
     // A list of the scene's per-player UI objects (one for each of the four players).
     public static void Slots<T>(Component owner, string field, int count) where T : Component
     {
         var list = new List<T>();
         for (int i = 0; i < count; i++)
         {
-            T slot = (T)placeholder.Invoke(null, new object[] { typeof(T), owner, field + i, 0 });
-            Compose(slot.gameObject);
+            T slot = (T)Boot.Placeholder(typeof(T), owner, field + i, 0);
+            Boot.Compose(slot.gameObject);
             slot.gameObject.SetActive(true);
             list.Add(slot);
         }
@@ -492,14 +280,14 @@ public static class RunScene
         // The biome popup's map: a pool for each of a biome's three waves and one for its ship.
         BiomePopupController popup = Canvas.GetBiomePopup();
         RectTransform[] pools = (RectTransform[])Field(popup, "wavePopupPools");
-        Boot.Set(popup, "wavePopupPools", new[] { pools[0], pools[1], pools[2], (RectTransform)Child(popup, "wavePopupPools3").gameObject.AddComponent<RectTransform>() });
+        Boot.Set(popup, "wavePopupPools", new[] { pools[0], pools[1], pools[2], (RectTransform)Boot.Child(popup, "wavePopupPools3").gameObject.AddComponent<RectTransform>() });
         GamePlayerDisplayHandlerController displays = Canvas.GetGamePlayerDisplayHandler();
         Slots<LocalGamePlayerDisplayController>(displays, "localGamePlayerDisplays", 4);
         Slots<GamePlayerDisplayController>(displays, "onlineGamePlayerDisplays", 4);
-        Boot.Set(spawns, "startPositions", new List<Transform> { Child(spawns, "Start Position") });
+        Boot.Set(spawns, "startPositions", new List<Transform> { Boot.Child(spawns, "Start Position") });
         Rafts.GetComponent<LineRenderer>().positionCount = 5;
         GameObject raft = Prefab<RaftController>("Raft", typeof(BoxCollider2D));
-        raft.layer = RaftLayer;
+        raft.layer = Boot.GroundLayer;
         Boot.Set(raft.GetComponent<RaftController>(), "raftContentObject", Raft);
         Boot.Set(Field(raft.GetComponent<RaftController>(), "raftAnimator"), "raftContentObject", Raft);
         Boot.Set(Rafts, "raft", raft);
@@ -600,8 +388,8 @@ public static class RunScene
         foreach (string f in fields)
         {
             GameObject prefab = GameObject.CreatePrefab(f);
-            asset.Invoke(null, new object[] { prefab.AddComponent<T>(), 2 });
-            foreach (Type needed in Takes(typeof(T)))
+            Boot.Asset(prefab.AddComponent<T>(), 2);
+            foreach (Type needed in Boot.Takes(typeof(T)))
                 prefab.AddComponent(needed);
             Boot.Set(Pool, f, prefab);
         }
@@ -613,7 +401,7 @@ public static class RunScene
         GameObject prefab = Boot.Prefab<T>(name);
         foreach (Type t in with)
             prefab.AddComponent(t);
-        Compose(prefab);
+        Boot.Compose(prefab);
         return prefab;
     }
 
