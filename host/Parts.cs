@@ -284,8 +284,16 @@ public static partial class Boot
 
     public static Transform Child(Component parent, string name)
     {
-        Transform t = new GameObject(name).transform;
+        Transform t = GameObject.CreatePrefab(name).transform;
         t.SetParent(parent.transform, false);
         return t;
+    }
+
+    // The masks of the layers that a player, an ally or a pickup looks for.
+    public static void Masks(Component c)
+    {
+        foreach (var (field, layer) in new[] { ("groundLayer", GroundLayer), ("pickUpLayer", PickupLayer), ("chestLayer", ChestLayer), ("playerLayer", PlayerLayer), ("enemyHurtBoxLayer", EnemyLayer) })
+            if (c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) != null)
+                Set(c, field, (LayerMask)(1 << layer));
     }
 }

@@ -11,9 +11,7 @@ public class CombatTests : GameTest
     static RaftManager Rafts => RaftManager.Instance;
     static Rewired.Player Input0 => Singleton<InputHandlerManager>.Instance.GetInputPlayer(0);
 
-    // The editor's layers: rafts are ground, pickups, chests and bottles, players and enemy hurtboxes each
-    // have their own, and the masks of the player and pickups name them.
-    const int GroundLayer = 8, PickupLayer = 9, ChestLayer = 10, PlayerLayer = 11, EnemyLayer = 12;
+    const int GroundLayer = Boot.GroundLayer, PickupLayer = Boot.PickupLayer, ChestLayer = Boot.ChestLayer, PlayerLayer = Boot.PlayerLayer;
 
     // A run whose player rebuilds wood slowly (so a spent or gained plank shows), with the editor's layers, and
     // whose pool makes pickups (a body, a trigger, their drop type) and the effects that building and breaking show.
@@ -22,12 +20,6 @@ public class CombatTests : GameTest
         RunScene.Start(() =>
         {
             RunScene.Character.BuildCooldown = 60f;
-            GameObject player = Telrifen.PlatformOptions.APIHandling.APIHandlerModulePrefab.GetComponent<SRBTAPIHandlerModuleBase>()
-                .GetNetworkRoomManagerPrefab().GetComponent<SRBTNetworkRoomManager>().playerPrefab;
-            Masks(player.GetComponent<GamePlayer>());
-            Masks((Component)RunScene.Field(player.GetComponent<GamePlayer>(), "raftChecker"));
-            foreach (Collider2D c in player.GetComponentsInChildren<Collider2D>(true))
-                c.gameObject.layer = PlayerLayer;
             // The run's trinkets come after the content manager has indexed its lists: index them as its Start does.
             foreach (TrinketContentObject t in RunScene.TrinketContent)
                 Singleton<ContentManager>.Instance.GetAllTrinketDictionary()[t.Trinket] = t;
@@ -46,12 +38,12 @@ public class CombatTests : GameTest
             GameObject egg = (GameObject)RunScene.Field(RunScene.Pool, "eggAnimalPrefab");
             egg.layer = PlayerLayer;
             Boot.Set(egg.GetComponent<EggAnimalController>(), "entityType", EntityType.EggAnimal);
-            Masks(egg.GetComponent<EggAnimalController>());
-            Masks((Component)RunScene.Field(egg.GetComponent<EggAnimalController>(), "raftChecker"));
+            Boot.Masks(egg.GetComponent<EggAnimalController>());
+            Boot.Masks((Component)RunScene.Field(egg.GetComponent<EggAnimalController>(), "raftChecker"));
             Drop("trinketBottlePrefab", PickupDropType.Bottle);
             Drop("trinketChestPrefab", PickupDropType.Chest);
             GameObject ping = RunScene.Prefab<PingPopupController>("pingPrefab");
-            Masks(ping.GetComponent<PingPopupController>());
+            Boot.Masks(ping.GetComponent<PingPopupController>());
             Boot.Set(RunScene.Pool, "pingPrefab", ping);
             Boot.Set(RunScene.Pool, "playerBulletPrefab", RunScene.Prefab<BulletController>("playerBulletPrefab"));
             Attack("playerBulletPrefab", "Bullet");
@@ -64,13 +56,6 @@ public class CombatTests : GameTest
         // The mouse rests over the sea, not over the game's screens.
         Input.mousePosition = new Vector3(Screen.width * 0.75f, Screen.height * 0.5f);
         return P;
-    }
-
-    static void Masks(Component c)
-    {
-        foreach (var (field, layer) in new[] { ("groundLayer", GroundLayer), ("pickUpLayer", PickupLayer), ("chestLayer", ChestLayer), ("playerLayer", PlayerLayer), ("enemyHurtBoxLayer", EnemyLayer) })
-            if (c.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public) != null)
-                Boot.Set(c, field, (LayerMask)(1 << layer));
     }
 
     // A player's attack: its colliders are triggers under the tag that enemies and players look for.
@@ -94,8 +79,8 @@ public class CombatTests : GameTest
         foreach (System.Type t in new[] { typeof(Animator), typeof(UnityEngine.Rendering.SortingGroup) })
             if (sprite.GetComponent(t) == null)
                 sprite.AddComponent(t);
-        Masks(prefab.GetComponent<TrinketDropController>());
-        Masks((Component)RunScene.Field(prefab.GetComponent<TrinketDropController>(), "raftChecker"));
+        Boot.Masks(prefab.GetComponent<TrinketDropController>());
+        Boot.Masks((Component)RunScene.Field(prefab.GetComponent<TrinketDropController>(), "raftChecker"));
     }
 
     static void Pickup<T>(string field, PickupDropType type) where T : Component
@@ -109,8 +94,8 @@ public class CombatTests : GameTest
         Boot.Set(prefab.GetComponent<T>(), "dropType", type);
         if (type == PickupDropType.Coin)
             Boot.Set(prefab.GetComponent<T>(), "moneyDropType", MoneyDropType.Coin);
-        Masks(prefab.GetComponent<T>());
-        Masks((Component)RunScene.Field(prefab.GetComponent<T>(), "raftChecker"));
+        Boot.Masks(prefab.GetComponent<T>());
+        Boot.Masks((Component)RunScene.Field(prefab.GetComponent<T>(), "raftChecker"));
         Boot.Set(RunScene.Pool, field, prefab);
     }
 
@@ -134,20 +119,24 @@ public class CombatTests : GameTest
         RunScene.Frames(3);
     }
 
-    // J34: the player builds next to the raft; the server verifies it and only then takes the plank.
+    // J34: the player builds with the mouse and Fire next to the raft; the server verifies it and only then
+    // takes the plank.
     [Fact]
-    public void ABuildNextToTheRaftIsVerifiedAndTakesOnePlank()
+    public void ABuildWithTheMouseNextToTheRaftIsVerifiedAndTakesOnePlank()
     {
-        Run();
+        Run(() => RunScene.Character.BuildCooldown = 0.5f);
         int centre = Rafts.GetCenterRaftIndex(), target = centre + Rafts.GetGridHeight() * 2 + 3;
         Grid(centre, centre + Rafts.GetGridHeight(), target - 1);
         P.transform.position = Rafts.rafts[target].GetTransform().position;
         Assert.True(Rafts.rafts[target].CheckIfAbleToBuildOnBlank(P.GetLocalIndex()));
+        Assert.True(FramesUntil(() => P.GetIfRaftsAreMaxed(), 120));
         int planks = P.GetRaftsAvailable();
 
-        Rafts.CmdBuildNewRaft(RaftType.Default, target, P.GetPlayerIndex(), 1f, P.transform.position.x, SpecialRaftBuildType.Blank);
+        Input.mousePosition = Singleton<CursorManager>.Instance.GetCamera().WorldToScreenPoint(Rafts.rafts[target].GetTransform().position);
+        Input0.SetButton("Fire", true);
+        Assert.True(FramesUntil(() => Rafts.GetRaftType(target) == RaftType.Default, 30));
+        Input0.SetButton("Fire", false);
         RunScene.Frames(3);
-        Assert.Equal(RaftType.Default, Rafts.GetRaftType(target));
         Assert.Equal(RaftType.Default, Rafts.rafts[target].GetRaftType());
         Assert.Equal(planks - 1, P.GetRaftsAvailable());
         Assert.Equal(1, RunScene.Stats.GetRaftsBuilt(P.GetStatIndex()));
@@ -219,14 +208,22 @@ public class CombatTests : GameTest
         Assert.Equal(2f, P.GetHealth());
         Assert.False(heart.isActiveAndEnabled);
 
-        int planks = P.GetRaftsAvailable();
+        // Wood gives a player short of planks one a piece until the stock is full; then it stays, and
+        // is taken once a plank is spent.
+        int stock = RunScene.Character.RaftStock;
+        for (int planks = P.GetRaftsAvailable(); planks < stock; planks++)
+        {
+            RunScene.Pool.SpawnRaftWood(new SpawnValues(P.GetCenterTransform().position));
+            RunScene.Frames(5);
+            Assert.Equal(planks + 1, P.GetRaftsAvailable());
+        }
         RunScene.Pool.SpawnRaftWood(new SpawnValues(P.GetCenterTransform().position));
         RunScene.Frames(5);
-        Assert.Equal(planks, P.GetRaftsAvailable());
+        Assert.Equal(stock, P.GetRaftsAvailable());
         Assert.Contains(Object.FindAll<PickupRaftWoodController>(), w => w.isActiveAndEnabled);
         Rafts.CmdBuildNewRaft(RaftType.Default, Rafts.GetCenterRaftIndex() + 1, P.GetPlayerIndex(), 1f, 0f, SpecialRaftBuildType.Blank);
         RunScene.Frames(5);
-        Assert.Equal(planks, P.GetRaftsAvailable());
+        Assert.Equal(stock, P.GetRaftsAvailable());
 
         RunScene.Pool.RpcSpawnMoney(new SpawnValues(P.GetCenterTransform().position), 1);
         RunScene.Pool.RpcSpawnCoin(new SpawnValues(P.GetCenterTransform().position), 1);
@@ -274,6 +271,7 @@ public class CombatTests : GameTest
         Run(() => HubScene.Emotes.ForEach(e => e.EmoteSprite = Boot.Blank()));
         EmoteController shown = (EmoteController)RunScene.Field(P, "emoteController");
         EmoteContentObject[] slots = (EmoteContentObject[])RunScene.Field(P, "emoteContentObjects");
+        Assert.Equal(HubScene.Emotes, slots);
 
         Press("Emote2");
         RunScene.Frames(20);
@@ -301,6 +299,9 @@ public class CombatTests : GameTest
         PingPopupController ping = Object.FindAll<PingPopupController>().Single(m => m.isActiveAndEnabled);
         Assert.Equal(PingPopupType.Heart, ping.PingType);
         Assert.Same(heart.GetTransform(), ping.followTrans);
+        Color heartColor = Singleton<OptionsManager>.Instance.GetPingColor(PingPopupType.Heart);
+        Assert.Equal(1f, heartColor.a);
+        Assert.Equal(heartColor, ((SpriteRenderer)RunScene.Field(ping, "lensFlare")).color);
         RunScene.Frames(30);
         Assert.Equal(heart.transform.position, ping.transform.position);
     }

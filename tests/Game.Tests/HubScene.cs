@@ -252,8 +252,11 @@ public static class HubScene
         GameObject message = Effect<TextLogMessageController>("Text Log Message");
         message.AddComponent<CanvasGroup>();
         Boot.Set(pool, "textLogMessagePrefab", message);
-        GameObject raft = Boot.Prefab<RaftController>("Raft");
-        Boot.Wire(raft);
+        GameObject raft = RunScene.Prefab<RaftController>("Raft", typeof(BoxCollider2D));
+        raft.layer = Boot.GroundLayer;
+        raft.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+        Boot.Set(raft.GetComponent<RaftController>(), "raftContentObject", Rafts[0]);
+        Boot.Set(Boot.Get(raft.GetComponent<RaftController>(), "raftAnimator"), "raftContentObject", Rafts[0]);
         RaftManager rafts = SceneObject<RaftManager>("Raft Manager");
         rafts.gameObject.AddComponent<LineRenderer>().positionCount = 5;
         Boot.Set(rafts, "raft", raft);

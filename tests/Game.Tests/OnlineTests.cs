@@ -49,14 +49,6 @@ public class OnlineTests : GameTest
     static void HostHub(Action booted = null) => OnSteam(() => HubScene.Start(booted));
 
     // The host's lobby banner as part of MainManager's live UI (awake, so it has its portrait's rect).
-    static void LiveHostBanner()
-    {
-        MainManager main = Singleton<MainManager>.Instance;
-        GameObject banner = UnityEngine.Object.Instantiate(main.GetLocalLobbyPlayerDisplay(0).gameObject, main.transform);
-        object handler = typeof(MainManager).GetField("lobbyPlayerHandlerController", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(main);
-        Boot.Set(handler, "lobbyPlayers", new List<BannerPlayerDisplayController> { banner.GetComponent<BannerPlayerDisplayController>() });
-    }
-
     static string Presence(string key) => SteamFriends.GetFriendRichPresence(SteamUser.GetSteamID(), key);
 
     // The Matchmaker NPC's interaction opens the menu (its prefab lists lobbies with entry rows).
@@ -347,7 +339,7 @@ public class OnlineTests : GameTest
         Engine.Reset();
         Logs.Clear();
         SteamFriends.s_PersonaName = "Ahoy";
-        HostHub(LiveHostBanner);
+        HostHub();
         SRBTNetworkRoomPlayer player = HubScene.RoomPlayer;
         Assert.Equal(4, player.GetRoomPlayerPropertiesCount());
         Assert.Equal("Ahoy", player.GetRoomPlayerProperties(0).PlayerName);

@@ -119,12 +119,6 @@ public static class RunScene
         HubScene.Fill(Weapon);
         HubScene.Fill(HubScene.AlternateWeapon);
         HubScene.Missions.ForEach(m => HubScene.Fill(m));
-        GameObject player = Telrifen.PlatformOptions.APIHandling.APIHandlerModulePrefab.GetComponent<SRBTAPIHandlerModuleBase>()
-            .GetNetworkRoomManagerPrefab().GetComponent<SRBTNetworkRoomManager>().playerPrefab;
-        Boot.Set(player.GetComponent<GamePlayer>(), "characterContentObject", Character);
-        Boot.Set(player.GetComponent<GamePlayer>(), "skinContentObject", HubScene.Skin);
-        Boot.Set(player.GetComponent<GamePlayer>(), "weaponContentObject", Weapon);
-        Boot.Set(player.GetComponent<GamePlayer>(), "currentWeaponContentObject", Weapon);
         Character.Character = CharacterType.Human;
         Weapon.Weapon = WeaponType.Pistol;
 
@@ -195,16 +189,7 @@ public static class RunScene
         typeof(ContentManager).GetMethod("SetupContentDictionaries", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Singleton<ContentManager>.Instance, null);
     }
 
-    public static object Field(object target, string name)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-                return f.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
-    }
+    public static object Field(object target, string name) => Boot.Get(target, name);
 
     // A scene object: made inactive from its prefab so that the whole scene exists before any Awake,
     // a scene network object (sceneId) where it has a NetworkIdentity.
@@ -288,6 +273,7 @@ public static class RunScene
         Rafts.GetComponent<LineRenderer>().positionCount = 5;
         GameObject raft = Prefab<RaftController>("Raft", typeof(BoxCollider2D));
         raft.layer = Boot.GroundLayer;
+        raft.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f); // one cell of the raft manager's grid
         Boot.Set(raft.GetComponent<RaftController>(), "raftContentObject", Raft);
         Boot.Set(Field(raft.GetComponent<RaftController>(), "raftAnimator"), "raftContentObject", Raft);
         Boot.Set(Rafts, "raft", raft);

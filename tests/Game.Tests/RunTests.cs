@@ -30,7 +30,9 @@ public class RunTests : GameTest
         Assert.Equal(1, game.WaveNumber);
         Assert.Equal(RunScene.TrinketContent.Take(20).Select(t => t.Trinket), RunScene.Trinkets.activeTrinkets);
         Assert.Equal(5, RunScene.Trinkets.cursedTrinkets.Count);
-        Assert.True(RunScene.Errors.Count == 0, string.Join("\n", RunScene.Errors.Distinct().Take(6)));
+        // Nothing logged an error from the boot through the hub to here.
+        string[] errors = Logs.Where(l => l.Type == LogType.Error || l.Type == LogType.Exception).Select(l => l.Text).Distinct().ToArray();
+        Assert.True(errors.Length == 0, string.Join("\n", errors.Take(6)));
     }
 
     // J27: a daily run ignores progression, so locked trinkets join the pool (multiplayer-only ones
@@ -138,6 +140,7 @@ public class RunTests : GameTest
         Assert.False(controller.GetActive());
         Assert.True(Until(() => game.WaveNumber == 2, 1));
         Assert.Equal("L1 1-1", game.GetCurrentBiomeWaveCombo());
+        Assert.True(Until(() => Singleton<AchievementManager>.Instance.HasAchievement("loop_1"), 1));
         int added = RunScene.Trinkets.activeTrinkets.Count - 20;
         Assert.InRange(added, 0, 3);
         Assert.True(RunScene.Errors.Count == 0, string.Join("\n", RunScene.Errors.Distinct().Take(6)));

@@ -18,23 +18,11 @@ public class ServicesRunTests : GameTest
 
     JSON SavedGame() => JSON.ParseString(File.ReadAllText(Path.Combine(DataPath, "save.json")));
 
-    // A popup prefab as the editor holds it: the part that scales in is its own transform.
-    static GameObject Popup<T>(string name) where T : MessagePopupController
-    {
-        GameObject prefab = Boot.Prefab<T>(name);
-        Boot.Set(prefab.GetComponent<T>(), "scaleSection", prefab.transform);
-        return prefab;
-    }
-
     // A run whose Game scene canvas holds the popup spawner, with the quit prompt's prefab; returns
     // once the run's stat lists are set up.
     static GameManager StartRun(Action content = null)
     {
-        GameManager game = RunScene.Start(() =>
-        {
-            Boot.Set(Singleton<MainManager>.Instance, "quitRunPopupPrefab", Popup<QuitRunPromptPopupController>("Quit Run Popup"));
-            content?.Invoke();
-        }, g => new GameObject("Popup Spawner").AddComponent<PopupSpawnerController>());
+        GameManager game = RunScene.Start(content, g => new GameObject("Popup Spawner").AddComponent<PopupSpawnerController>());
         Assert.True(FramesUntil(() => RunStats.playerKills.Count > 0));
         return game;
     }
@@ -131,7 +119,6 @@ public class ServicesRunTests : GameTest
         I2.Loc.LocalizationManager.Sources.Add(english);
         GameManager game = StartRun();
         TextLogController log = Singleton<MainManager>.Instance.GetTextLogController();
-        log.gameObject.SetActive(true);
         GamePlayer player = RunScene.Player;
         int before = LogLines(log).Length;
 
@@ -170,6 +157,7 @@ public class ServicesRunTests : GameTest
 
         PressPause();
         Assert.True(pause.Paused);
+        Assert.Equal(1f, ((CanvasGroup)RunScene.Field(pause, "masterCanvasGroup")).alpha);
         Assert.True(Singleton<TimeManager>.Instance.GetPaused());
         Assert.Equal(0f, Time.timeScale);
         Assert.EndsWith(": 2", RunScene.Field(pause, "pauseKillText") is TMPro.TMP_Text kills ? kills.text : "");
@@ -280,11 +268,7 @@ public class ServicesRunTests : GameTest
             I2.Loc.LanguageSourceData english = new I2.Loc.LanguageSourceData();
             english.SetTranslation("tutorial_intro", "English", "Welcome to Raftport!");
             I2.Loc.LocalizationManager.Sources.Add(english);
-            GameObject dialogue = Boot.Prefab<PortraitDialoguePopupController>("Dialogue Popup");
-            dialogue.AddComponent<CanvasGroup>();
-            Boot.Set(Singleton<MainManager>.Instance, "dialoguePopupPrefab", dialogue);
             CutsceneManager cutscenes = Singleton<CutsceneManager>.Instance;
-            Boot.Set(cutscenes, "tutorialPromptPopup", Popup<TutorialPromptPopupController>("Tutorial Prompt Popup"));
             Dialogue line = new Dialogue();
             Boot.Set(line, "term", "tutorial_intro");
             Boot.Set(cutscenes, "gameTutorialCutscene", new Cutscene(CutsceneType.GameIntroTutorial, line,

@@ -43,11 +43,9 @@ public class ServicesTests : GameTest
 
     // ---------------------------------------------------------------- J49 Options
 
-    // The credits panel of the options screen carries its canvas group, as in the editor.
     static OptionsScreenController OpenOptions()
     {
         OptionsScreenController screen = MainManager.Instance.GetOptionsScreen();
-        ((CreditsPanelController)RunScene.Field(screen, "creditsPanelController")).gameObject.AddComponent<CanvasGroup>();
         MainManager.Instance.ToggleOptionsScreen(true);
         return screen;
     }
@@ -65,6 +63,11 @@ public class ServicesTests : GameTest
         Frames(1);
         Assert.True(MainManager.Instance.GetOptionsScreenEnabled());
 
+        // Between the pages the credits panel fades in and out.
+        screen.ToggleCreditsCanvasGroup(true);
+        screen.ToggleAudioCanvasGroup(true);
+        Frames(30);
+        Assert.DoesNotContain(Logs, l => l.Type == LogType.Exception);
         screen.SetAudioMusic(true);
         screen.ToggleDamageNumbers();
         Assert.Equal(0.6f, Options.GetMusicVolume(), 4);
@@ -230,36 +233,15 @@ public class ServicesTests : GameTest
 
     // ---------------------------------------------------------------- J54 Achievements
 
-    static AchievementManager.Achievement Achievement(string index, string steamName)
-    {
-        return new AchievementManager.Achievement
-        {
-            Index = index,
-            PlatformIdentifiers = new[]
-            {
-                new AchievementManager.AchievementPlatformIdentifier { Platform = Telrifen.Platforms.Steam, Identifier = steamName },
-            },
-        };
-    }
-
-    static void DefineAchievements()
-    {
-        Telrifen.Options.Achievements.Achievements = new[]
-        {
-            Achievement("run_first", "ACH_RUN_FIRST"), Achievement("run_novice", "ACH_RUN_NOVICE"), Achievement("daily", ""),
-        };
-    }
-
     [Fact]
     public void TheFirstRunsAchievementIsSavedLocallyAndPushedToSteamOnce()
     {
         BootSteam();
-        DefineAchievements();
 
         Stats.SaveSquadRunStats(new SquadRunStatEntry());
         Assert.True(SavedFile("achievements").GetBool("achievement_run_first_unlocked"));
-        Assert.Contains("ACH_RUN_FIRST", SteamUserStats.s_StoredAchievements);
-        Assert.DoesNotContain("ACH_RUN_NOVICE", SteamUserStats.s_Achievements);
+        Assert.Contains("run_first", SteamUserStats.s_StoredAchievements);
+        Assert.DoesNotContain("run_novice", SteamUserStats.s_Achievements);
 
         SteamUserStats.s_Achievements.Clear();
         Stats.SaveSquadRunStats(new SquadRunStatEntry());
@@ -267,7 +249,6 @@ public class ServicesTests : GameTest
 
         Engine.Reset();
         BootSteam();
-        DefineAchievements();
         Assert.True(Achievements.HasAchievement("run_first"));
         Assert.False(Achievements.HasAchievement("run_novice"));
     }
@@ -281,14 +262,13 @@ public class ServicesTests : GameTest
     public void OnlyTheOwnersUnlocksAreSentToThePlatformAgain(string owner, string player, bool resent)
     {
         BootSteam();
-        DefineAchievements();
         Achievements.UnlockAchievement("run_first");
         Saving.SetData("achievements", "player_identifier", owner);
         SteamUserStats.s_Achievements.Clear();
 
         Achievements.ValidateAchievementsOnPlatform(player);
 
-        Assert.Equal(resent, SteamUserStats.s_Achievements.Contains("ACH_RUN_FIRST"));
+        Assert.Equal(resent, SteamUserStats.s_Achievements.Contains("run_first"));
         Assert.Equal(owner == "" ? player : owner, Saving.GetDataAsString("achievements", "player_identifier", ""));
     }
 
@@ -298,7 +278,6 @@ public class ServicesTests : GameTest
     public void EnteringTheGameResendsOnlyThisSteamUsersAchievements()
     {
         BootSteam();
-        DefineAchievements();
         Singleton<QueueManager>.Instance.EnterGame(new GameObject("Title Screen"), StartGameType.Offline);
         Achievements.UnlockAchievement("run_first");
         Assert.Equal(SteamUser.GetSteamID().ToString(), SavedFile("achievements").GetString("player_identifier"));
@@ -306,7 +285,6 @@ public class ServicesTests : GameTest
         Engine.Reset();
         SteamUser.s_Id = (CSteamID)76561197960265730UL;
         BootSteam();
-        DefineAchievements();
         Singleton<QueueManager>.Instance.EnterGame(new GameObject("Title Screen"), StartGameType.Offline);
 
         Assert.Empty(SteamUserStats.s_Achievements);
@@ -316,7 +294,6 @@ public class ServicesTests : GameTest
     public void ABetaBuildKeepsAchievementsLocal()
     {
         BootSteam();
-        DefineAchievements();
         Telrifen.Options.Configuration.ConfigMode = ConfigManager.ConfigMode.Beta;
 
         Achievements.UnlockAchievement("run_first");
