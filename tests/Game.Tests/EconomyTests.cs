@@ -205,8 +205,6 @@ public class EconomyTests : GameTest
         Boot.Set(content, "characters", characters);
         Boot.Set(content, "weapons", weapons);
         Boot.Set(content, "allRafts", rafts);
-        // No room player exists outside the hub (the start's placeholder stands in for one).
-        Boot.Set(Singleton<MainManager>.Instance, "localRoomPlayerRef", null);
         (CharacterContentObject, WeaponContentObject, RaftContentObject) Build() => (content.GetWeeklyCharacter(), content.GetWeeklyWeapon(), content.GetWeeklyRaft());
 
         Singleton<OptionsManager>.Instance.SetRunModType(RunModType.Weekly);

@@ -139,11 +139,9 @@ public abstract class FrontEndTest : GameTest, IDisposable
         throw new MissingFieldException(owner.GetType().Name, name);
     }
 
-    // The connecting scene: its popup spawner and the controller with its text. MainManager's
-    // timeout popup is a message popup.
+    // The connecting scene: its popup spawner and the controller with its text.
     protected static void Offline(bool controller = true)
     {
-        Boot.Set(Main, "timeoutPopupPrefab", PopupPrefab<MessagePopupController>());
         new GameObject("Popup Spawner").AddComponent<PopupSpawnerController>();
         if (controller)
             UnityEngine.Object.Instantiate(Boot.Prefab<OfflineSceneController>("Offline Scene"));
@@ -301,8 +299,6 @@ public class FrontEndTests : FrontEndTest
         Assert.Equal("English", LocalizationManager.CurrentLanguage);
         Assert.Equal("Language", LocalizationManager.GetTermTranslation("menu_language"));
 
-        // The credits panel's object holds its canvas group in the editor.
-        Field<Component>(Main.GetOptionsScreen(), "creditsPanelController").gameObject.AddComponent<CanvasGroup>();
         CanvasGroup titleUI = Field<CanvasGroup>(title, "titleUICanvasGroup");
         title.ClickOptionsButton(false);
         Assert.Equal(0f, titleUI.alpha);
@@ -360,7 +356,6 @@ public class FrontEndTests : FrontEndTest
         title.ClickDiscordButton();
         Assert.Equal("https://studio.example/discord", Application.LastOpenedUrl);
 
-        Boot.Set(Main, "demoPopupPrefab", PopupPrefab<DemoPopupController>());
         Main.DemoPopup(DemoPopupType.Kraken);
         DemoPopupController demo = Assert.IsType<DemoPopupController>(Popup);
         demo.ClickTwitter();
