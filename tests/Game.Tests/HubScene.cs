@@ -1,7 +1,7 @@
 // Test helper: brings up the hub ("Room" scene) as the game does: boot, the title's AttemptStart
 // (first local player, EnterGame(Host)) through the "Offline" scene to the DRM-free module's host, and
 // the content that the editor's "Offline" and "Room" scenes hold (HubManager with its references,
-// PoolManager, RaftManager, the hub player prefab on the room player), with a small content set.
+// PoolManager, RaftManager), with a small content set.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
