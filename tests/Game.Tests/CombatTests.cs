@@ -430,7 +430,8 @@ public class CombatTests : GameTest
         RunScene.Frames(3 * 60);
         Assert.Equal(EggAnimalState.Egg, egg.GetEggAnimalState());
 
-        egg.transform.position = new Vector3(1f, 0f);
+        // Onto the middle of the starting raft, so that the wind (random in each run) can't carry it off first.
+        egg.transform.position = new Vector3(0f, 0.5f);
         Assert.True(FramesUntil(() => RunScene.Stats.GenerateSquadRunEntry().EggsRescued == 1, 600));
         Assert.True(egg.GetEggStateActive());
         Assert.Same(RunScene.Weapon, egg.GetCurrentWeaponContentObject());
