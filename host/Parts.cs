@@ -26,11 +26,7 @@ public static partial class Boot
     {
         foreach (MonoBehaviour screen in owner.GetComponentsInChildren<MonoBehaviour>(true))
             if (ScreenTypes.Contains(screen.GetType()) && screen.GetComponent<CanvasGroup>() == null)
-            {
-                CanvasGroup group = screen.gameObject.AddComponent<CanvasGroup>();
-                group.alpha = 0;
-                group.interactable = group.blocksRaycasts = false;
-            }
+                screen.gameObject.AddComponent<CanvasGroup>().DisplayCanvasGroup(false);
     }
 
     static readonly HashSet<Type> ScreenTypes = new HashSet<Type>
@@ -58,6 +54,8 @@ public static partial class Boot
                     part.gameObject.AddComponent<CircleCollider2D>();
             }
         foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
+        {
+            Points(c);
             for (Type t = c.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -68,20 +66,13 @@ public static partial class Boot
                         f.SetValue(c, new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)));
                     else if (activeParts && f.FieldType == typeof(Sprite[]) && ((Sprite[])value).Length == 0)
                         f.SetValue(c, new[] { Blank() });
-                    else if (f.FieldType == typeof(Transform) && (Transform)value == null)
-                        f.SetValue(c, Child(c, f.Name));
-                    else if (f.FieldType == typeof(Transform[]))
-                    {
-                        Transform[] points = (Transform[])value;
-                        for (int i = 0; i < points.Length; i++)
-                            points[i] = points[i] != null ? points[i] : Child(c, f.Name + i);
-                    }
                     else if (value is NetworkBehaviour part && part.gameObject != prefab)
                     {
                         part.transform.SetParent(null);
                         f.SetValue(c, prefab.GetComponent(f.FieldType));
                     }
                 }
+        }
     }
 
     // What the editor's prefab or scene object holds beyond Prefab's placeholders: its inner

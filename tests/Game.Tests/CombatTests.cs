@@ -11,8 +11,6 @@ public class CombatTests : GameTest
     static RaftManager Rafts => RaftManager.Instance;
     static Rewired.Player Input0 => Singleton<InputHandlerManager>.Instance.GetInputPlayer(0);
 
-    const int GroundLayer = Boot.GroundLayer, PickupLayer = Boot.PickupLayer, ChestLayer = Boot.ChestLayer, PlayerLayer = Boot.PlayerLayer;
-
     // A run whose player rebuilds wood slowly (so a spent or gained plank shows), with the editor's layers, and
     // whose pool makes pickups (a body, a trigger, their drop type) and the effects that building and breaking show.
     static GamePlayer Run(System.Action content = null)
@@ -27,7 +25,7 @@ public class CombatTests : GameTest
         }, game =>
         {
             GameObject raft = (GameObject)RunScene.Field(RunScene.Rafts, "raft");
-            raft.layer = GroundLayer;
+            raft.layer = Boot.GroundLayer;
             raft.tag = "Raft";
             Pickup<PickupHeartController>("heartPrefab", PickupDropType.Heart);
             Pickup<PickupRaftWoodController>("raftWoodPrefab", PickupDropType.RaftWood);
@@ -36,7 +34,7 @@ public class CombatTests : GameTest
             foreach (string f in new[] { "buildPoofEffect", "bigBuildPoofEffect", "raftDestroyEffect", "rockShardParticle" })
                 Boot.Set(RunScene.Pool, f, RunScene.Prefab<ParticleMaterialEditController>(f, typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
             GameObject egg = (GameObject)RunScene.Field(RunScene.Pool, "eggAnimalPrefab");
-            egg.layer = PlayerLayer;
+            egg.layer = Boot.PlayerLayer;
             Boot.Set(egg.GetComponent<EggAnimalController>(), "entityType", EntityType.EggAnimal);
             Boot.Masks(egg.GetComponent<EggAnimalController>());
             Boot.Masks((Component)RunScene.Field(egg.GetComponent<EggAnimalController>(), "raftChecker"));
@@ -72,7 +70,7 @@ public class CombatTests : GameTest
     {
         GameObject prefab = (GameObject)RunScene.Field(RunScene.Pool, field);
         prefab.tag = "Chest";
-        prefab.layer = ChestLayer;
+        prefab.layer = Boot.ChestLayer;
         prefab.GetComponent<CircleCollider2D>().isTrigger = true;
         Boot.Set(prefab.GetComponent<TrinketDropController>(), "dropType", type);
         GameObject sprite = ((Component)RunScene.Field(prefab.GetComponent<TrinketDropController>(), "sr")).gameObject;
@@ -87,7 +85,7 @@ public class CombatTests : GameTest
     {
         GameObject prefab = RunScene.Prefab<T>(field, typeof(Rigidbody2D), typeof(CircleCollider2D));
         prefab.tag = "Pickup";
-        prefab.layer = PickupLayer;
+        prefab.layer = Boot.PickupLayer;
         CircleCollider2D c = prefab.GetComponent<CircleCollider2D>();
         c.isTrigger = true;
         c.radius = 0.25f;
