@@ -92,10 +92,7 @@ public static partial class Boot
                     Compose(inner, 1);
                 }
         Unnest(prefab);
-        foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
-            foreach (Type needed in Takes(c.GetType()))
-                if (c.GetComponent(needed) == null)
-                    c.gameObject.AddComponent(needed);
+        Take(prefab);
         foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
             Points(c);
         // Raft checkers look for ground on the ground layer (land and rafts).
@@ -116,15 +113,24 @@ public static partial class Boot
                 t.gameObject.SetActive(true);
     }
 
-    // The engine components that a script takes from its own object when it wakes or starts
-    // (GetComponent<T>() in Awake, OnEnable or Start): the editor's object has them.
-    static readonly Dictionary<Type, List<Type>> takes = new Dictionary<Type, List<Type>>();
-
-    public static List<Type> Takes(Type type)
+    // The engine components that a script takes when it wakes or starts (GetComponent<T>() in Awake,
+    // OnEnable or Start), from its own object or from the object of the field that it calls it on
+    // (sr.GetComponent<Animator>()): the editor's objects have them.
+    public static void Take(GameObject prefab)
     {
-        if (takes.TryGetValue(type, out List<Type> list))
+        foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
+            foreach ((FieldInfo from, Type needed) in Takes(c.GetType()))
+                if ((from == null ? c : from.GetValue(c)) is Component on && on != null && on.GetComponent(needed) == null)
+                    on.gameObject.AddComponent(needed);
+    }
+
+    static readonly Dictionary<Type, List<(FieldInfo, Type)>> takes = new Dictionary<Type, List<(FieldInfo, Type)>>();
+
+    static List<(FieldInfo, Type)> Takes(Type type)
+    {
+        if (takes.TryGetValue(type, out var list))
             return list;
-        list = new List<Type>();
+        list = new List<(FieldInfo, Type)>();
         for (Type t = type; t != null && t.Assembly == typeof(GameManager).Assembly; t = t.BaseType)
             foreach (string name in new[] { "Awake", "OnEnable", "Start", "AwakeSetup" })
             {
@@ -140,8 +146,11 @@ public static partial class Boot
                         if (called.Name == "GetComponent" && called.IsGenericMethod && called.DeclaringType.Assembly == typeof(GameObject).Assembly)
                         {
                             Type c = called.GetGenericArguments()[0];
-                            if (!c.IsAbstract && c.Assembly == typeof(GameObject).Assembly && !list.Contains(c))
-                                list.Add(c);
+                            // The call right after loading one of the script's own fields (ldfld) is made on that field's object.
+                            FieldInfo from = i >= 5 && il[i - 5] == 0x7B && t.Module.ResolveField(BitConverter.ToInt32(il, i - 4)) is FieldInfo f
+                                && typeof(Component).IsAssignableFrom(f.FieldType) && f.DeclaringType.IsAssignableFrom(type) ? f : null;
+                            if (!c.IsAbstract && c.Assembly == typeof(GameObject).Assembly && !list.Contains((from, c)))
+                                list.Add((from, c));
                         }
                     }
                     catch (ArgumentException) { }

@@ -3,6 +3,7 @@
 using System.Linq;
 using Torrolin.Works;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class CombatTests : GameTest
@@ -33,19 +34,11 @@ public class CombatTests : GameTest
             Pickup<PickupMoneyController>("coinPrefab", PickupDropType.Coin);
             foreach (string f in new[] { "buildPoofEffect", "bigBuildPoofEffect", "raftDestroyEffect", "rockShardParticle" })
                 Boot.Set(RunScene.Pool, f, RunScene.Prefab<ParticleMaterialEditController>(f, typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
-            GameObject egg = (GameObject)RunScene.Field(RunScene.Pool, "eggAnimalPrefab");
-            egg.layer = Boot.PlayerLayer;
-            Boot.Set(egg.GetComponent<EggAnimalController>(), "entityType", EntityType.EggAnimal);
-            Boot.Masks(egg.GetComponent<EggAnimalController>());
-            Boot.Masks((Component)RunScene.Field(egg.GetComponent<EggAnimalController>(), "raftChecker"));
             Drop("trinketBottlePrefab", PickupDropType.Bottle);
             Drop("trinketChestPrefab", PickupDropType.Chest);
             GameObject ping = RunScene.Prefab<PingPopupController>("pingPrefab");
             Boot.Masks(ping.GetComponent<PingPopupController>());
             Boot.Set(RunScene.Pool, "pingPrefab", ping);
-            Boot.Set(RunScene.Pool, "playerBulletPrefab", RunScene.Prefab<BulletController>("playerBulletPrefab"));
-            Attack("playerBulletPrefab", "Bullet");
-            Attack("playerExplosionPrefab", "PlayerAttack");
             Boot.Set(RunScene.Pool, "deathPoof", RunScene.Prefab<EnemyDeathPoof>("deathPoof", typeof(SpriteRenderer)));
             Boot.Set(RunScene.Pool, "audioRaftDestroys", new System.Collections.Generic.List<FMODAudio> { new FMODAudio() });
             Boot.Set(RunScene.Pool, "raftBuildEffect", RunScene.Prefab<Animator>("raftBuildEffect", typeof(SpriteRenderer)));
@@ -56,15 +49,6 @@ public class CombatTests : GameTest
         return P;
     }
 
-    // A player's attack: its colliders are triggers under the tag that enemies and players look for.
-    static void Attack(string field, string tag)
-    {
-        GameObject prefab = (GameObject)RunScene.Field(RunScene.Pool, field);
-        prefab.tag = tag;
-        foreach (Collider2D c in prefab.GetComponents<Collider2D>())
-            c.isTrigger = true;
-    }
-
     // A bottle or chest: a trigger tagged "Chest" on the chest layer, landing on rafts.
     static void Drop(string field, PickupDropType type)
     {
@@ -73,10 +57,6 @@ public class CombatTests : GameTest
         prefab.layer = Boot.ChestLayer;
         prefab.GetComponent<CircleCollider2D>().isTrigger = true;
         Boot.Set(prefab.GetComponent<TrinketDropController>(), "dropType", type);
-        GameObject sprite = ((Component)RunScene.Field(prefab.GetComponent<TrinketDropController>(), "sr")).gameObject;
-        foreach (System.Type t in new[] { typeof(Animator), typeof(UnityEngine.Rendering.SortingGroup) })
-            if (sprite.GetComponent(t) == null)
-                sprite.AddComponent(t);
         Boot.Masks(prefab.GetComponent<TrinketDropController>());
         Boot.Masks((Component)RunScene.Field(prefab.GetComponent<TrinketDropController>(), "raftChecker"));
     }
@@ -262,7 +242,8 @@ public class CombatTests : GameTest
         Assert.Equal(4f, P.GetHealth());
     }
 
-    // J43: an emote key shows that emote above the player; another key while it shows is not sent.
+    // J43: an emote key shows that emote above the player; another key while it shows is not sent; nothing
+    // logs an error.
     [Fact]
     public void AnEmoteKeyShowsThatEmoteAboveThePlayer()
     {
@@ -280,6 +261,7 @@ public class CombatTests : GameTest
         RunScene.Frames(80);
         Press("Emote3");
         Assert.Same(slots[2].EmoteSprite, shown.GetComponent<SpriteRenderer>().sprite);
+        AssertNoErrors();
     }
 
     // J44: a ping over a heart makes a heart marker that sticks to the heart.
@@ -302,6 +284,21 @@ public class CombatTests : GameTest
         Assert.Equal(heartColor, ((SpriteRenderer)RunScene.Field(ping, "lensFlare")).color);
         RunScene.Frames(30);
         Assert.Equal(heart.transform.position, ping.transform.position);
+    }
+
+    // J44: a ping at a shark near the player (within its magnet's reach) is a target ping that sticks to the shark.
+    [Fact]
+    public void APingAtASharkNearThePlayerTargetsTheShark()
+    {
+        Run();
+        EnemyController shark = RunScene.Spawner.SpawnEnemy(EnemyTokenType.Enemy, EnemyName.Shark, P.GetCenterTransform().position + new Vector3(4f, 0f));
+        RunScene.Frames(2);
+        Input.mousePosition = Singleton<CursorManager>.Instance.GetCamera().WorldToScreenPoint(shark.GetCenterTransform().position);
+
+        Press("Ping");
+        PingPopupController ping = Object.FindAll<PingPopupController>().Single(m => m.isActiveAndEnabled);
+        Assert.Equal(PingPopupType.Target, ping.PingType);
+        Assert.Same(shark.GetCenterTransform(), ping.followTrans);
     }
 
     // J33: the roll needs the cooldown: a second roll right after the first does nothing.
@@ -362,17 +359,22 @@ public class CombatTests : GameTest
         Assert.True(P.GetBreathLeft() > left);
     }
 
-    // J36: a player out of health dies, the death is counted, and alone there is no ghost to come back as.
+    // J36: a player out of health dies, the death is counted, its display's icon takes the ghost tint, and alone
+    // there is no ghost to come back as.
     [Fact]
     public void APlayerOutOfHealthDiesAndTheDeathIsCounted()
     {
-        Run();
+        Color ghost = new Color(0.5f, 0.8f, 1f, 0.5f);
+        Run(() => RunScene.Character.GhostColor = ghost);
         P.Damaged(EnemyType.Shark, EnemyName.Shark, 5f);
         RunScene.Frames(2);
         Assert.Equal(LivingState.Dead, P.GetLivingState());
         Assert.Equal(1, RunScene.Stats.GetDeaths(P.GetStatIndex()));
         RunScene.Frames(60);
         Assert.Equal(LivingState.Dead, P.GetLivingState());
+        GamePlayerDisplayController display = Object.FindAll<GamePlayerDisplayController>().First(d => (GamePlayer)RunScene.Field(d, "gamePlayerRef") == P);
+        Assert.Equal(ghost, ((Image)RunScene.Field(display, "characterIcon")).material.GetColor("_ColorOveride"));
+        AssertNoErrors();
     }
 
     // J32: swapped to the gun, the player fires at a shark under the cursor until it dies; its health,
@@ -435,6 +437,33 @@ public class CombatTests : GameTest
         Assert.Same(RunScene.Weapon, egg.GetCurrentWeaponContentObject());
     }
 
+    // J42: a hatched egg on the raft walks about it, and shoots a shark in its reach until the shark's health
+    // falls; the egg's damage is counted.
+    [Fact]
+    public void AHatchedEggShootsASharkInReach()
+    {
+        Run(() =>
+        {
+            RunScene.EggAnimal.EggHatchTime = 0.5f;
+            RunScene.EggAnimal.MovementActionTime = new Vector2(0.1f, 0.1f);
+            RunScene.EggAnimal.WeaponOptions = new[] { RunScene.Weapon };
+            RunScene.Enemy.Health = 100f;
+            RunScene.Enemy.Damage = 0f;
+        });
+        RunScene.Spawner.SetActive(false);
+        PoolManager.Instance.CmdSpawnEgg(true);
+        EggAnimalController egg = null;
+        Assert.True(FramesUntil(() => (egg = Object.FindAll<EggAnimalController>().FirstOrDefault(e => e.isActiveAndEnabled)) != null, 60));
+        egg.transform.position = new Vector3(0f, 0.5f);
+        Assert.True(FramesUntil(egg.GetEggStateActive, 600));
+        Vector3 hatched = egg.transform.position;
+        Assert.True(FramesUntil(() => egg.transform.position != hatched, 300));
+
+        EnemyController shark = RunScene.Spawner.SpawnEnemy(EnemyTokenType.Enemy, EnemyName.Shark, new Vector3(2f, 0.5f));
+        Assert.True(FramesUntil(() => shark.GetHealth() < 100f, 600));
+        Assert.True(RunScene.Stats.GetEggAnimalDamageDealt() > 0f);
+    }
+
     // J37: a chest in reach opens with the interact button; the player takes one of its trinkets, and only one.
     [Fact]
     public void APlayerTakesOneTrinketFromAChest()
@@ -459,5 +488,6 @@ public class CombatTests : GameTest
         P.CallChooseChestTrinket(1);
         RunScene.Frames(30);
         Assert.Equal(1, TrinketManager.Instance.GetTrinketTotalCount(P.GetStatIndex()));
+        AssertNoErrors();
     }
 }

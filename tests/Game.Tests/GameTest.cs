@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -25,6 +26,13 @@ public abstract class GameTest : IDisposable
     }
 
     void Log(LogType type, string text) => Logs.Add((type, text));
+
+    // Nothing logged an error or an exception (the first few are shown if something did).
+    protected void AssertNoErrors()
+    {
+        string[] errors = Logs.Where(l => l.Type == LogType.Error || l.Type == LogType.Exception).Select(l => l.Text).Distinct().ToArray();
+        Assert.True(errors.Length == 0, string.Join("\n", errors.Take(6)));
+    }
 
     public void Dispose()
     {

@@ -467,4 +467,21 @@ public class HubTests : GameTest
         Interact(new Vector2(-10, -15));
         Assert.True(FramesUntil(() => HubScene.Hub.GetShowControlsScreenEnabled(), 60));
     }
+
+    // J43 in the hub: an emote key shows that emote above the hub player, and nothing logs an error.
+    [Fact]
+    public void AnEmoteKeyShowsThatEmoteAboveTheHubPlayer()
+    {
+        HubScene.Start(() => { TutorialsDone(); HubScene.Emotes.ForEach(e => e.EmoteSprite = Boot.Blank()); });
+        HubPlayer player = Landed();
+        Rewired.Player input = Singleton<InputHandlerManager>.Instance.GetInputPlayer(0);
+        input.SetButton("Emote2", true);
+        Frames(1);
+        input.SetButton("Emote2", false);
+        Frames(20);
+
+        EmoteController shown = (EmoteController)Boot.Get(player, "emoteController");
+        Assert.Same(HubScene.Emotes[1].EmoteSprite, shown.GetComponent<SpriteRenderer>().sprite);
+        AssertNoErrors();
+    }
 }

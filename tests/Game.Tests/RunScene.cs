@@ -163,6 +163,17 @@ public static class RunScene
         Enemy.PoolWarmup = 0;
         Enemy.EnemyPrefab = Prefab<EnemyController>("Shark", typeof(Rigidbody2D));
         Boot.Set(Enemy.EnemyPrefab.GetComponent<EnemyController>(), "enemyContentObject", Enemy);
+        // Its hitbox and hurtbox: triggers tagged "Enemy" whose box controller names the shark; the hurtbox on the enemy layer.
+        foreach (string box in new[] { "hitbox", "hurtbox" })
+        {
+            Collider2D c = (Collider2D)Field(Enemy.EnemyPrefab.GetComponent<EnemyController>(), box);
+            c.isTrigger = true;
+            c.gameObject.tag = "Enemy";
+            EnemyHurtHitBoxController controller = c.gameObject.AddComponent<EnemyHurtHitBoxController>();
+            Boot.Asset(controller, 1);
+            Boot.Set(controller, "enemyController", Enemy.EnemyPrefab.GetComponent<EnemyController>());
+            c.gameObject.layer = box == "hurtbox" ? Boot.EnemyLayer : 0;
+        }
 
         Waves = new List<WaveContentObject>();
         for (int i = 0; i < 3; i++)
@@ -269,6 +280,14 @@ public static class RunScene
         GamePlayerDisplayHandlerController displays = Canvas.GetGamePlayerDisplayHandler();
         Slots<LocalGamePlayerDisplayController>(displays, "localGamePlayerDisplays", 4);
         Slots<GamePlayerDisplayController>(displays, "onlineGamePlayerDisplays", 4);
+        // The displays tint their player's icon through its shader (art: blank).
+        foreach (GamePlayerDisplayController display in displays.GetComponentsInChildren<GamePlayerDisplayController>(true))
+            Boot.Set(display, "iconShader", Activator.CreateInstance(typeof(Shader), true));
+        Slots<TrinketChoiceButtonController>(Canvas.GetChestTrinketScreen(), "trinketButtons", 4);
+        // The rescue ship's harpoon hooks the sailor that it touches.
+        Transform harpoon = (Transform)Field(SailorShip, "harpoonTrans");
+        harpoon.gameObject.tag = "Harpoon";
+        harpoon.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
         Boot.Set(spawns, "startPositions", new List<Transform> { Boot.Child(spawns, "Start Position") });
         Rafts.GetComponent<LineRenderer>().positionCount = 5;
         GameObject raft = Prefab<RaftController>("Raft", typeof(BoxCollider2D));
@@ -309,8 +328,10 @@ public static class RunScene
     // the effects left as they are (plain placeholders).
     static void Pools()
     {
-        Effect<BulletController>("playerBulletPrefab");
+        Boot.Set(Pool, "playerBulletPrefab", Prefab<BulletController>("playerBulletPrefab"));
+        PlayerAttack("playerBulletPrefab", "Bullet");
         Effect<PlayerAttackController>("playerExplosionPrefab", "robotoDeathExplosionPrefab", "betaHiFiveHitsparkPrefab", "boomFishExplosionPrefab", "sodaExplosionPrefab", "miniSodaExplosionPrefab");
+        PlayerAttack("playerExplosionPrefab", "PlayerAttack");
         Effect<GhostSlowPortalController>("playerGhostPortalPrefab");
         Pooled<BottleTrinketController>("trinketBottlePrefab");
         Pooled<ChestTrinketController>("trinketChestPrefab");
@@ -333,6 +354,9 @@ public static class RunScene
         Effect<BossExplosionParticleController>("bossExplosionParticlePrefab");
         Effect<TextLogMessageController>("textLogMessagePrefab");
         Effect<TrinketObtainedDisplayController>("trinketsObtainedDisplayPrefab");
+        // A trinket icon shows its art on its own image (the selectable's target graphic).
+        GameObject icon = (GameObject)Field(Pool, "trinketsObtainedDisplayPrefab");
+        icon.GetComponent<TrinketObtainedDisplayController>().image = icon.AddComponent<UnityEngine.UI.Image>();
         Effect<EnemyDeathPoof>("deathPoof");
         Effect<DamageNumberController>("damageNumberEffect");
         Effect<ParticleMaterialEditController>("rockShardParticle", "buildPoofEffect", "bigBuildPoofEffect", "raftDestroyEffect", "bulletImpactEffect", "criticalImpactEffect");
@@ -348,15 +372,32 @@ public static class RunScene
         Attack<GodOnionNuclearBallController>("nuclearBallContent");
     }
 
+    // A pooled prefab; a helper (egg animal, sailor, mercenary, barrel) is an entity on the player layer that
+    // looks for the editor's layers, and its enemy searcher is a trigger.
     static void Pooled<T>(params string[] fields) where T : Component
     {
         foreach (string f in fields)
         {
             GameObject prefab = Prefab<T>(f);
-            if (EntityTypes.TryGetValue(typeof(T), out EntityType type))
-                Boot.Set(prefab.GetComponent<T>(), "entityType", type);
+            if (prefab.GetComponent<T>() is HelperAllyController helper)
+            {
+                Boot.Set(helper, "entityType", EntityTypes[typeof(T)]);
+                prefab.layer = Boot.PlayerLayer;
+                Boot.Masks(helper);
+                Boot.Masks((Component)Field(helper, "raftChecker"));
+                ((Component)Field(helper, "enemySearcher")).GetComponent<CircleCollider2D>().isTrigger = true;
+            }
             Boot.Set(Pool, f, prefab);
         }
+    }
+
+    // A player's attack: its colliders are triggers under the tag that enemies and players look for.
+    static void PlayerAttack(string field, string tag)
+    {
+        GameObject prefab = (GameObject)Field(Pool, field);
+        prefab.tag = tag;
+        foreach (Collider2D c in prefab.GetComponents<Collider2D>())
+            c.isTrigger = true;
     }
 
     // The entity type that the editor gives each helper's prefab.
@@ -375,8 +416,7 @@ public static class RunScene
         {
             GameObject prefab = GameObject.CreatePrefab(f);
             Boot.Asset(prefab.AddComponent<T>(), 2);
-            foreach (Type needed in Boot.Takes(typeof(T)))
-                prefab.AddComponent(needed);
+            Boot.Take(prefab);
             Boot.Set(Pool, f, prefab);
         }
     }

@@ -31,8 +31,7 @@ public class RunTests : GameTest
         Assert.Equal(RunScene.TrinketContent.Take(20).Select(t => t.Trinket), RunScene.Trinkets.activeTrinkets);
         Assert.Equal(5, RunScene.Trinkets.cursedTrinkets.Count);
         // Nothing logged an error from the boot through the hub to here.
-        string[] errors = Logs.Where(l => l.Type == LogType.Error || l.Type == LogType.Exception).Select(l => l.Text).Distinct().ToArray();
-        Assert.True(errors.Length == 0, string.Join("\n", errors.Take(6)));
+        AssertNoErrors();
     }
 
     // J27: a daily run ignores progression, so locked trinkets join the pool (multiplayer-only ones
@@ -53,7 +52,7 @@ public class RunTests : GameTest
     [Fact]
     public void WaveSpawnsItsTokensAndEndsWhenItsEnemiesAreKilled()
     {
-        GameManager game = RunScene.Start();
+        GameManager game = RunScene.Start(content: () => RunScene.Enemy.Damage = 0);
         Frames(1);
         Assert.True(FramesUntil(() => game.GetTotalWaveTokensLeftToSpawn() == 0, 1200));
         Frames(60);
@@ -269,6 +268,24 @@ public class RunTests : GameTest
         RunScene.Pool.CmdSpawnSailor(true);
         Frames(2);
         Assert.Equal(1, RunScene.Pool.GetSailorCount());
+    }
+
+    // J41: once the run reaches the sailor's home biome, the rescue ship harpoons the sailor and secures it; a
+    // reward chest drops and the sailor count returns to 0.
+    [Fact]
+    public void TheRescueShipHarpoonsTheSailorInItsHomeBiomeAndDropsAChest()
+    {
+        GameManager game = RunScene.Start(content: () => RunScene.Enemy.Damage = 0);
+        RunScene.Pool.CmdSpawnSailor(true);
+        Assert.True(Until(() => RunScene.Pool.GetCurrentSailor() != null, 1));
+        SailorController sailor = RunScene.Pool.GetCurrentSailor();
+
+        game.NewBiome();
+        Assert.True(Until(() => RunScene.Pool.GetSailorCount() == 0, 15));
+        Assert.Equal(1, RunScene.Stats.GenerateSquadRunEntry().SailorsRescued);
+        Assert.False(sailor.isActiveAndEnabled);
+        Assert.Contains(Object.FindAll<ChestTrinketController>(), c => c.isActiveAndEnabled);
+        Assert.True(RunScene.Errors.Count == 0, string.Join("\n", RunScene.Errors.Distinct().Take(6)));
     }
 
     // J30: the boss pool draws a boss not yet met in this loop; a new loop lets them come again.
