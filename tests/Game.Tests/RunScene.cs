@@ -44,9 +44,6 @@ public static class RunScene
     // Called when the "Game" scene's objects are made, before any of them wakes (to change content or fields).
     static Action<GameManager> configure;
 
-    // The errors and exceptions logged since the "Game" scene loaded.
-    public static readonly List<string> Errors = new List<string>();
-
     static ulong sceneIds = 100;
     static readonly List<GameObject> made = new List<GameObject>();
 
@@ -66,15 +63,8 @@ public static class RunScene
         return Game;
     }
 
-    static void Log(LogType type, string text)
-    {
-        if (type == LogType.Error || type == LogType.Exception)
-            Errors.Add(text);
-    }
-
     static void Stop()
     {
-        Debug.Logged -= Log;
         SceneManager.sceneLoaded -= AddSceneContent;
         Engine.Resetting -= Stop;
         configure = null;
@@ -162,18 +152,19 @@ public static class RunScene
         Enemy.BasicEnemyType = BasicEnemyType.Enemy;
         Enemy.PoolWarmup = 0;
         Enemy.EnemyPrefab = Prefab<EnemyController>("Shark", typeof(Rigidbody2D));
-        Boot.Set(Enemy.EnemyPrefab.GetComponent<EnemyController>(), "enemyContentObject", Enemy);
+        EnemyController shark = Enemy.EnemyPrefab.GetComponent<EnemyController>();
+        Boot.Set(shark, "enemyContentObject", Enemy);
         // Its hitbox and hurtbox: triggers tagged "Enemy" whose box controller names the shark; the hurtbox on the enemy layer.
         foreach (string box in new[] { "hitbox", "hurtbox" })
         {
-            Collider2D c = (Collider2D)Field(Enemy.EnemyPrefab.GetComponent<EnemyController>(), box);
+            Collider2D c = (Collider2D)Field(shark, box);
             c.isTrigger = true;
             c.gameObject.tag = "Enemy";
             EnemyHurtHitBoxController controller = c.gameObject.AddComponent<EnemyHurtHitBoxController>();
             Boot.Asset(controller, 1);
-            Boot.Set(controller, "enemyController", Enemy.EnemyPrefab.GetComponent<EnemyController>());
-            c.gameObject.layer = box == "hurtbox" ? Boot.EnemyLayer : 0;
+            Boot.Set(controller, "enemyController", shark);
         }
+        ((Component)Field(shark, "hurtbox")).gameObject.layer = Boot.EnemyLayer;
 
         Waves = new List<WaveContentObject>();
         for (int i = 0; i < 3; i++)
@@ -245,9 +236,6 @@ public static class RunScene
     {
         if (scene.name != "Game")
             return;
-        Errors.Clear();
-        Debug.Logged -= Log;
-        Debug.Logged += Log;
         Scene active = SceneManager.GetActiveScene();
         SceneManager.SetActiveScene(scene);
         made.Clear();

@@ -71,7 +71,7 @@ public class RunTests : GameTest
         Assert.Equal(2, game.WaveNumberInBiome);
         Assert.Equal(3, game.GetEnemyWaveTokensLeftToKill());
         Assert.Equal(3, RunScene.Stats.GetKills(0));
-        Assert.True(RunScene.Errors.Count == 0, string.Join("\n", RunScene.Errors.Distinct().Take(6)));
+        AssertNoErrors();
     }
 
     // J28: a wave's tokens: Manual = limit (+ per extra player), Equation = 35 + wave·(players·0.8)·6
@@ -142,7 +142,7 @@ public class RunTests : GameTest
         Assert.True(Until(() => Singleton<AchievementManager>.Instance.HasAchievement("loop_1"), 1));
         int added = RunScene.Trinkets.activeTrinkets.Count - 20;
         Assert.InRange(added, 0, 3);
-        Assert.True(RunScene.Errors.Count == 0, string.Join("\n", RunScene.Errors.Distinct().Take(6)));
+        AssertNoErrors();
     }
 
     // J30: a swarm wave's boss bar holds its tokens, each kill empties it by the enemy's tokens, and
@@ -163,7 +163,7 @@ public class RunTests : GameTest
             return game.WaveNumber == 2;
         }, 30));
         Assert.Equal(0, game.GetBossHealth());
-        Assert.True(RunScene.Errors.Count == 0, string.Join("\n", RunScene.Errors.Distinct().Take(6)));
+        AssertNoErrors();
     }
 
     // J31: the hazard level is the Kraken swarm wins, capped at 5; a daily run plays at 5.
@@ -285,7 +285,7 @@ public class RunTests : GameTest
         Assert.Equal(1, RunScene.Stats.GenerateSquadRunEntry().SailorsRescued);
         Assert.False(sailor.isActiveAndEnabled);
         Assert.Contains(Object.FindAll<ChestTrinketController>(), c => c.isActiveAndEnabled);
-        Assert.True(RunScene.Errors.Count == 0, string.Join("\n", RunScene.Errors.Distinct().Take(6)));
+        AssertNoErrors();
     }
 
     // J30: the boss pool draws a boss not yet met in this loop; a new loop lets them come again.
