@@ -119,6 +119,7 @@ public class BigBoneSharkEnemyController : SharkEnemyController
 					raftTargets4[1] = raftTarget.GetRaftRight();
 				}
 
+				raftTargets4[3] = null;
 				if (_fromAbove) {
 					raftTargets4[2] = raftTarget.GetRaftBelow();
 					// The diagonal is reached through the side neighbour, so with no side
