@@ -74,6 +74,12 @@ public class BossWaveHolderController : MonoBehaviour
             }
         }
 
+        // Past MAX_CHECKER with nothing picked (no entry in range, or a blank one), the default boss is used.
+        if (_callCount > MAX_CHECKER)
+        {
+            return -1;
+        }
+
         return GetRandomBossWaveIndex(_callCount + 1);
     }
 

@@ -288,7 +288,8 @@ public class RunTests : GameTest
         AssertNoErrors();
     }
 
-    // J30: the boss pool draws a boss not yet met in this loop; a new loop lets them come again.
+    // J30: the boss pool draws a boss not yet met in this loop; a new loop lets them come again; a wave no
+    // entry covers gets the default boss.
     [Fact]
     public void BossPoolDoesNotRepeatWithinALoop()
     {
@@ -315,6 +316,10 @@ public class RunTests : GameTest
         game.LoopCount = 1;
         pool.CheckIfNewLoop();
         Assert.False(pool.GetBossIsInList(EnemyType.Shark) || pool.GetBossIsInList(EnemyType.Pirate));
+
+        // A wave outside every entry's range draws none: -1, the default boss.
+        game.WaveNumber = 100;
+        Assert.Equal(-1, pool.GetRandomBossWaveIndex());
     }
 
     // J31, J39: with four Kraken swarm wins the Super Kraken is unlocked, and clearing the Blood Sea
