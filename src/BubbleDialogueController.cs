@@ -56,6 +56,7 @@ public class BubbleDialogueController : MonoBehaviour
 
         // Killing running tweens and restarting from zero scale lets a new call cut off a shrink
         // or grow already in progress.
+        StopAllCoroutines();
         trans.DOKill();
         trans.localScale = Vector3.zero;
         iconTrans.localScale = iconScale;
@@ -78,6 +79,7 @@ public class BubbleDialogueController : MonoBehaviour
     {
         bubbleOn = true;
 
+        StopAllCoroutines();
         trans.DOKill();
         trans.localScale = Vector3.zero;
         iconTrans.localScale = iconScale;
@@ -101,6 +103,7 @@ public class BubbleDialogueController : MonoBehaviour
     {
         bubbleOn = true;
 
+        StopAllCoroutines();
         trans.DOKill();
         trans.localScale = Vector3.zero;
         iconTrans.localScale = iconScale;
