@@ -72,9 +72,9 @@ public class BulletController : PlayerAttackController
             // The the status effects with the bullet move it to the side
             if (weaponContentObject.Weapon == WeaponType.Sniper)
             {
-                // The status effect transform is shifted 0.65 units along its local right every
-                // physics step for the sniper, so its particles trail further out the longer the
-                // bullet lives; ResetValues puts it back at zero.
+                // The status effect transform is held 0.65 units along its local right for the
+                // sniper, so its particles keep a fixed side offset; ResetValues puts it back at zero.
+                statusEffectController.GetTransform().localPosition = Vector3.zero;
                 statusEffectController.GetTransform().Translate(0.65f * Vector2.right);
             }
 
