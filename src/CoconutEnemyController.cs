@@ -66,6 +66,7 @@ public class CoconutEnemyController : EnemyBulletController //This kinda abuses 
 
         sr.color = Color.white;
         hitbox.SetCircleColliderEnabled(true);
+        shadowSprite.enabled = true;
 
         bounceRight = CoolFunctions.RandomBoolean();
         bouncePosX = 0f;
