@@ -111,7 +111,9 @@ public class ConnectingGameplayScreenController : MonoBehaviour
         }
         else
         {
+            canvasGroup.DOKill(false);
             canvasGroup.alpha = 0;
+            SetActive(false);
         }
         // Input is blocked at once, not after the fade-out.
         canvasGroup.blocksRaycasts = false;
