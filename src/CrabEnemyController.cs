@@ -56,8 +56,14 @@ public class CrabEnemyController : EnemyController
         {
             SetCrabState(CrabState.Smash);
         }
-        else if (crabState != CrabState.Smash)
+        // Out of reach, the server leaves Smash and starts the smash over; clients keep the synced state.
+        else if (crabState != CrabState.Smash || isServer)
         {
+            if (crabState == CrabState.Smash)
+            {
+                smashTime = 0f;
+            }
+
             CrabAniStateGround();
         }
 
