@@ -94,7 +94,11 @@ public class CreditsPanelController : MonoBehaviour
             content.anchoredPosition = new Vector2(0, -content.rect.height * 0.5f);
         // If anchors coincide, sizeDelta.y equals the rect height, so a height of 1000 scrolls
         // from -500 to 2000. Completion restarts the scroll, so it loops until killed.
-        content.DOAnchorPos(new Vector2(0, content.sizeDelta.y + content.rect.height), scrollTime).SetEase(scrollEase).SetUpdate(true).OnComplete(() => StartScroll());
+        content.DOAnchorPos(new Vector2(0, content.sizeDelta.y + content.rect.height), scrollTime).SetEase(scrollEase).SetUpdate(true).OnComplete(() =>
+        {
+            content.anchoredPosition = new Vector2(0, -content.rect.height * 0.5f);
+            StartScroll();
+        });
     }
 
     public void StopScroll()
