@@ -1610,7 +1610,7 @@ public class EntityBase : NetworkBehaviour
     {
         foreach (BulletController playerAttack in attackList)
         {
-            if (playerAttack.GetAttackIndex() == _attackIndex && this.playerIndex != playerAttack.GetPlayerIndex())
+            if (playerAttack.GetAttackIndex() == _attackIndex && this.playerIndex == playerAttack.GetPlayerIndex())
             {
                 if (!playerAttack.GetReal())
                 {
