@@ -36,7 +36,7 @@ public class FMODAudio
             {
                 // An instance that is still playing is left alone, so repeated calls never stack
                 // copies of the event.
-                if (state == PLAYBACK_STATE.PLAYING)
+                if (state == PLAYBACK_STATE.PLAYING || state == PLAYBACK_STATE.STARTING)
                     return;
 
                 // A finished or stopping instance is released before its handle is overwritten, so
@@ -60,7 +60,7 @@ public class FMODAudio
             EventInstance.getPlaybackState(out state);
             if (EventInstance.isValid())
             {
-                if (state == PLAYBACK_STATE.PLAYING)
+                if (state == PLAYBACK_STATE.PLAYING || state == PLAYBACK_STATE.STARTING)
                     return;
 
                 EventInstance.release();
