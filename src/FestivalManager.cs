@@ -61,10 +61,12 @@ public class FestivalManager : Singleton<FestivalManager>
         // stays as it was.
         for (int i = 0; i < festivalContentObjects.Count; i++)
         {
-            // Month and day are bounded separately, so the same day range applies in every month;
-            // e.g. start 12/20, end 1/5 never matches because no month is at least 12 and at most
-            // 1.
-            if (_today.Month >= festivalContentObjects[i].GetStartMonth() && _today.Month <= festivalContentObjects[i].GetEndMonth() && _today.Day >= festivalContentObjects[i].GetStartDay() && _today.Day <= festivalContentObjects[i].GetEndDay())
+            // Month and day are compared together as one date; a window whose end comes before its
+            // start, e.g. start 12/20, end 1/5, wraps over the new year.
+            int todayKey = _today.Month * 100 + _today.Day;
+            int startKey = festivalContentObjects[i].GetStartMonth() * 100 + festivalContentObjects[i].GetStartDay();
+            int endKey = festivalContentObjects[i].GetEndMonth() * 100 + festivalContentObjects[i].GetEndDay();
+            if (startKey <= endKey ? (todayKey >= startKey && todayKey <= endKey) : (todayKey >= startKey || todayKey <= endKey))
             {
                 SetFestivalType(festivalContentObjects[i].GetFestivalType());
                 return;
