@@ -118,9 +118,9 @@ public class FridgeBossController : EnemyController
         EnemyBulletController bullet = PoolManager.Instance.GetDolphinRockPool().Spawn(_pos)
             .GetComponent<EnemyBulletController>();
         bullet.Activate(isServer, _angle, _scale);
-        // Copies the boss's scale onto the rock after Activate, so a flipped or resized boss
-        // yields matching bullets.
-        bullet.GetTransform().localScale = trans.localScale;
+        // Copies the boss's scale, times the shot scale, onto the rock after Activate, so a
+        // flipped or resized boss yields matching bullets.
+        bullet.GetTransform().localScale = trans.localScale * _scale;
     }
     #endregion
     #region State
