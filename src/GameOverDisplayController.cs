@@ -91,8 +91,8 @@ public class GameOverDisplayController : MonoBehaviour
 
     #region Ready Up
     /// <summary>
-    /// The ready button label is rewritten every frame, so the single-player check always picks
-    /// between retry and ready, even if the player count changes while the screen is open.
+    /// The ready button label is rewritten every frame, so single player always shows retry and
+    /// multiplayer shows ready or unready from the local host's flag, even if the player count changes.
     /// </summary>
     private void Update()
     {
@@ -105,6 +105,11 @@ public class GameOverDisplayController : MonoBehaviour
             if (GameManager.Instance.IsSinglePlayer())
             {
                 gameOverReadyButtonText.text = LocalizationManager.GetTermTranslation(TERM_RETRY);
+            }
+            else if (gameCanvasController.GetLocalHostGamePlayer() != null &&
+                gameCanvasController.GetLocalHostGamePlayer().GetRetryReadyUp())
+            {
+                gameOverReadyButtonText.text = LocalizationManager.GetTermTranslation(TERM_UNREADY);
             }
             else
             {
