@@ -54,14 +54,14 @@ public class GhostSlowPortalController : MonoBehaviour, ISlow {
 
     private void FixedUpdate() {
         float tempRotateAmount = rotateAmountBase;
+        bool tempNegative = baseNegative;
         foreach (Transform layer in portalLayer) {
             // Each layer spins faster than the last and in the opposite direction: with base 2 and
             // add 2, layers turn -2, +4, -6 degrees per step.
-            layer.localEulerAngles += new Vector3(0, 0, tempRotateAmount * ((baseNegative) ? -1 : 1));
+            layer.localEulerAngles += new Vector3(0, 0, tempRotateAmount * ((tempNegative) ? -1 : 1));
             tempRotateAmount += rotateAmountLayerAdd;
-            // The toggle persists across steps, so with an odd layer count the direction flips
-            // every FixedUpdate.
-            baseNegative = !baseNegative;
+            // The toggle is local, so every FixedUpdate starts again from baseNegative.
+            tempNegative = !tempNegative;
         }
 
         // Closes the portal once its owner is destroyed.
