@@ -439,7 +439,7 @@ public class HubManager : NetworkBehaviour
     // Returns true if we're single player or not
     public bool IsSinglePlayer()
     {
-        return hubPlayers.Count <= 1;
+        return GetHubPlayersCount() <= 1;
     }
     // Returns all the biome content and such
     public BiomeContentObject GetHubBiomeContent()
