@@ -339,9 +339,10 @@ public class InfoPopupController : MonoBehaviour
 		}
 
 		// The cost is only checked against the player's coins here; spending is recorded and the
-		// choice is sent to the server, and compassAvailable is cleared only by CompassUsed.
+		// choice is sent to the server, and compassAvailable is cleared so it is sent only once.
 		if (compassBird != null && compassAvailable && GameStatsManager.Instance.GetCurrentCoins(_playerIndex) >= compassCost)
 		{
+            compassAvailable = false;
             ContentManager.Instance.PlayAudioBuyItem();
             GameStatsManager.Instance.AddCoinsSpent(_playerIndex, compassCost);
             GameManager.Instance.CmdSetCompassChoice(_choice);
@@ -389,6 +390,7 @@ public class InfoPopupController : MonoBehaviour
 		// before the server confirms.
 		if (merc != null && !merc.GetMercBought() && mercAvailable && GameStatsManager.Instance.GetCurrentCoins(_playerIndex) >= mercCost)
 		{
+            mercAvailable = false;
             ContentManager.Instance.PlayAudioBuyItem();
             GameStatsManager.Instance.AddCoinsSpent(_playerIndex, mercCost);
 			merc.CmdBought(_playerIndex);
