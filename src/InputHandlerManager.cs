@@ -525,7 +525,7 @@ public class InputHandlerManager : Singleton<InputHandlerManager>
     }
     public bool GetInputPressed_MenuCancel()
     {
-        if (!CheckIfInputExists(0)) return false;
+        if (!CheckIfInputExists(GetMenuPlayerInControl())) return false;
         return inputPlayers[GetMenuPlayerInControl()].GetPlayerInput().GetButtonDown(INPUT_CANCEL);
     }
     public bool GetInput_LookBeyond(int _index)
