@@ -55,6 +55,7 @@ public class LoadoutMenuController : MenuBase
         loadoutCanvasGroup = GetComponent<CanvasGroup>();
 
         characterImageRectTrans = characterImage.GetComponent<RectTransform>();
+        characterImageStartPos = characterImageRectTrans.anchoredPosition;
         // The menu starts hidden whatever its state in the scene.
         CoolFunctions.DisplayCanvasGroup(loadoutCanvasGroup, false);
     }
