@@ -49,6 +49,7 @@ public class MainManager : Singleton<MainManager>
     bool returningToLobby = false, returnedToLobbyFromGame;
     Coroutine timeOutConnectionCoroutine;
     TitleScreenController titleScreenController;
+    int[] equippedRaftIndexes = new int[MAX_PLAYER_COUNT];
 
     private void Start()
     {
@@ -1102,7 +1103,7 @@ public class MainManager : Singleton<MainManager>
             {
                 _characterOrder = GetEquippedCharacterIndex(i);
                 _weaponOrder = GetEquippedWeaponIndex(i);
-                _raftOrder = GetRaftIndex(i);
+                _raftOrder = equippedRaftIndexes[i];
             }
             loadoutScreen.SelectCharacter(i, _characterOrder, false, false);
             loadoutScreen.SelectWeapon(i, _weaponOrder, false, false);
@@ -1239,6 +1240,10 @@ public class MainManager : Singleton<MainManager>
         {
             LocalLoadoutValues _loadoutValues = localLoadoutValues[_localIndex];
             _loadoutValues.RaftIndex = _index;
+            if (!OptionsManager.Instance.GetWeeklyActive() && GameManager.Instance == null && _localIndex < equippedRaftIndexes.Length)
+            {
+                equippedRaftIndexes[_localIndex] = _index;
+            }
             localLoadoutValues[_localIndex] = _loadoutValues;
         }
     }
