@@ -582,6 +582,7 @@ public class MerchantShipController : EventShipController
   public void CmdRestockTableItem(int _shopItemIndex)
   {
     if (!IsValidShopItemIndex(_shopItemIndex)) { return; }
+    if (tableItemsLeft[_shopItemIndex] <= 0) { return; }
 
     ShopItemController shopItem = shopItems[_shopItemIndex];
 
@@ -702,6 +703,8 @@ public class MerchantShipController : EventShipController
   [Command(requiresAuthority = false)]
   public void CmdRestockPassengerItem_Raft(bool _leftOption)
   {
+    if (raftSwapper.GetStockLeft() <= 1) { return; }
+
     RaftType stockItem = GetNextAvailableRaft(); // this one already exists in the raft stock
     raftStock.Remove(stockItem);
 
@@ -795,6 +798,8 @@ public class MerchantShipController : EventShipController
   [Command(requiresAuthority = false)]
   public void CmdRestockPassengerItem_Weapon(bool _leftOption)
   {
+    if (weaponSwapper.GetStockLeft() <= 1) { return; }
+
     WeaponType stockItem = GetNextAvailableWeapon(); // this one already exists in the weapon stock
     weaponStock.Remove(stockItem);
 
@@ -920,6 +925,8 @@ public class MerchantShipController : EventShipController
   [Command(requiresAuthority = false)]
   public void CmdRestockPassengerItem_Trinket(bool _fishShopkeep, bool _leftOption)
   {
+    if (GetTrinketPassengerShopkeep(_fishShopkeep).GetStockLeft() <= 1) { return; }
+
     // grab our random trinket
     TrinketType stockItem = GetNextAvailableTrinket(); // this one already exists in the trinket stock
     trinketStock.Remove(stockItem);
@@ -1029,6 +1036,8 @@ public class MerchantShipController : EventShipController
   [Command(requiresAuthority = false)]
   public void CmdRestockPassengerItem_Egg(bool _leftOption)
   {
+    if (eggPassenger.GetStockLeft() <= 1) { return; }
+
     EggAnimalType stockItem = GetNextAvailableEgg(); // this one already exists in the egg stock
     eggStock.Remove(stockItem);
 
