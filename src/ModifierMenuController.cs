@@ -143,7 +143,8 @@ public class ModifierMenuController : MonoBehaviour
 
     /// <summary>
     /// Challenge times are rebuilt only after internet time has been downloaded. The deadline is
-    /// compared with local DateTime.Now, and the reset is fed the internet time.
+    /// compared with local DateTime.Now, and the reset is fed the deadline, so the times move on
+    /// by one day.
     /// </summary>
     void CheckIfNextDayLogic()
     {
@@ -152,7 +153,7 @@ public class ModifierMenuController : MonoBehaviour
             if (GetAPIHandler().GetNextDailyTime() < System.DateTime.Now)
             {
                 Debug.Log("It's a new day for a new daily at Raftport!");
-                GetAPIHandler().SetupChallengeTimes(Singleton<TimeManager>.Instance.GetInternetDateTime());
+                GetAPIHandler().SetupChallengeTimes(GetAPIHandler().GetNextDailyTime());
             }
         }
     }
@@ -447,9 +448,8 @@ public class ModifierMenuController : MonoBehaviour
 
     public void DestroyLeaderboard()
     {
-        // Entries are destroyed only when dailies are available, even while a weekly board is
-        // shown.
-        if (GetAPIHandler().GetAbleToDaily())
+        // Entries are destroyed when dailies or weeklies are available.
+        if (GetAPIHandler().GetAbleToDaily() || GetAPIHandler().GetAbleToWeekly())
         {
             for (int i = 0; i < leaderboardList.Count; i++)
             {
