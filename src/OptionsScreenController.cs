@@ -86,6 +86,7 @@ public class OptionsScreenController : MonoBehaviour
     private CreditsPanelController creditsPanelController = null;
 
     private CanvasGroup creditsCanvasGroup = null;
+    private bool masterBlockedByInfo = false;
 
     [Header("Buttons")]
     [SerializeField]
@@ -235,14 +236,21 @@ public class OptionsScreenController : MonoBehaviour
     {
         CheckForCancel();
 
-        if (GetMasterEnabled() == true)
+        if (GetMasterEnabled() == true || masterBlockedByInfo == true)
         {
-            // While the character info screen is open, the master group is told to disable event
-            // system input but stay shown. updateChange is true so the page under it is not reset
-            // to the main options page every frame.
-            bool enableEventSystem = !MainManager.Instance.GetCharacterInfoScreenEnabled();
+            // While the character info screen is open, the master group takes no event system
+            // input but stays shown, and comes back when it closes. updateChange is true so the
+            // page under it is not reset to the main options page every frame.
+            masterBlockedByInfo = MainManager.Instance.GetCharacterInfoScreenEnabled();
 
-            ToggleMasterCanvasGroup(enableEventSystem, true);
+            if (masterBlockedByInfo == false)
+            {
+                ToggleMasterCanvasGroup(true, true);
+            }
+            else
+            {
+                CoolFunctions.ToggleInteractableCanvasGroup(masterCanvasGroup, false);
+            }
 
             // The key binding page has no back button of its own. Once Rewired's control mapper
             // closes itself, this detects the page still being interactable with the mapper shut
@@ -288,6 +296,7 @@ public class OptionsScreenController : MonoBehaviour
         // these canvas groups. The pending bindings are saved when it closes.
         if (on == false)
         {
+            masterBlockedByInfo = false;
             CloseKeybindingsMenu(true);
         }
     }
