@@ -209,7 +209,7 @@ public class GameOverDisplayController : MonoBehaviour
         // Ends an active pause so the pause menu does not sit over the results.
         if (Singleton<PauseManager>.Instance.Paused)
         {
-            Singleton<PauseManager>.Instance.CallPause();
+            Singleton<PauseManager>.Instance.CallResume();
         }
 
         Singleton<MainManager>.Instance.SetInMenu(true);

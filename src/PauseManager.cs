@@ -149,7 +149,7 @@ public class PauseManager : Singleton<PauseManager>
         {
             // Resuming goes through CallPause with the current menu player so the toggle, time and
             // canvases all unwind the same way.
-            CallPause(InputHandlerManager.Instance.GetMenuPlayerInControl());
+            CallPause(InputHandlerManager.Instance.GetMenuPlayerInControl(), true);
         }
     }
 
