@@ -157,6 +157,7 @@ public class PirateCaptainEnemyController : EnemyController
 
             if (!lockShot)
             {
+                createdWarningShootLine = false;
                 facingDirection = (centerTransform.position - enemyTarget.position);
                 facingDirection = new Vector2(facingDirection.x, -facingDirection.y).normalized;
 
@@ -166,8 +167,8 @@ public class PirateCaptainEnemyController : EnemyController
             }
             else
             {
-                // The line is drawn once per lock with the frozen angle. The server clears the
-                // flag after the shot. On clients the flag is cleared only in Activate.
+                // The line is drawn once per lock with the frozen angle. Every peer clears the
+                // flag while the aim is unlocked.
                 if (!createdWarningShootLine)
                 {
                     CreatePirateShootWarningLine(shootAngle);
