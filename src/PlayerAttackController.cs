@@ -175,9 +175,9 @@ public class PlayerAttackController : MonoBehaviour {
             } else if (GameManager.Instance.GetLocalGamePlayer() != null) {
                 float distance = CoolFunctions.SmartDistance(trans.position, GameManager.Instance.GetLocalGamePlayer().GetTransform().position);
                 // The squared distance is divided by 9, so the shake reaches zero at a distance of
-                // 3. Beyond that the factor goes negative, for example at distance 4 it is 1 -
-                // 16/9, about -0.78.
-                shakeAmount = shakeAmount * (1 - Mathf.Pow(distance, 2f) / MAX_EXPLOSION_SHAKE_DISTANCE);
+                // 3. Beyond that the factor would go negative, for example at distance 4 it would be
+                // 1 - 16/9, about -0.78, so it is clamped to zero.
+                shakeAmount = shakeAmount * Mathf.Max(0f, 1 - Mathf.Pow(distance, 2f) / MAX_EXPLOSION_SHAKE_DISTANCE);
                 GameManager.Instance.GetMainCamera().CameraShake(shakeAmount);
             }
         }
