@@ -3302,7 +3302,7 @@ public class PlayerBase : EntityBase
 		CmdDestroySelf();
 	}
 
-	[Command(requiresAuthority = false)]
+	[Command(requiresAuthority = true)]
 	public void CmdDestroySelf()
 	{
 		NetworkServer.Destroy(base.gameObject);
