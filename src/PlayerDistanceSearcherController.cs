@@ -63,9 +63,9 @@ public class PlayerDistanceSearcherController : MonoBehaviour {
                 //Same closest entity, but a different distance
                 entitySearchDistance = distance;
             }
-        } else {
-            // Any overlap that is not an entity resets the closest target, even while the list
-            // still holds entities.
+        } else if (entitiesFound.Count <= 0) {
+            // Any overlap that is not an entity resets the closest target, but only while the list
+            // holds no entities.
             ResetNothingFound();
         }
     }
