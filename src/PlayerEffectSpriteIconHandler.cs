@@ -151,9 +151,9 @@ public class PlayerEffectSpriteIconHandler : MonoBehaviour
             }
         }
 
-        // With no visible icons the previous count is left as it was, so the next call lays icons
-        // out again.
-        if (isChanged)
+        // With no visible icons the previous count is recorded as zero, so the next icon shown is
+        // laid out.
+        if (isChanged || fullIconCount == 0)
         {
             prevFullIconCount = fullIconCount;
         }
