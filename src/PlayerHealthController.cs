@@ -99,9 +99,11 @@ public class PlayerHealthController : MonoBehaviour
     /// </summary>
     public void SetHealthMax(float _healthMax)
     {
+        float currentHealth = health;
         healthMax = _healthMax;
         ResetHearts();
         SetupHearts(healthMax);
+        health = currentHealth;
         UpdateHeartDisplay();
     }
 }
