@@ -384,7 +384,7 @@ public class PortraitDialoguePopupController : PopupBase
 
             Vector3 rotation = new Vector3(0, 0, Random.Range(-boxRotation, boxRotation));
             textBoxRectTrans.DOAnchorPos(new Vector3(0, boxOffsetY), animTime).SetEase(disappearSlideEase).SetUpdate(true);
-            textBoxRectTrans.DORotate(rotation, animTime).SetEase(disappearSlideEase).SetUpdate(true).OnComplete(Nuke);
+            textBoxRectTrans.DORotate(rotation, animTime).SetEase(disappearSlideEase).SetUpdate(true);
         }
     }
 
