@@ -24,6 +24,7 @@ public class QueueManager : Singleton<QueueManager>
     [ReadOnly]
     private QueueBehaviorType currentBehavior;
     private Coroutine currentQueueCoroutine;
+    private Coroutine currentBehaviorCoroutine;
 
     // LOBBY
     public const string LOBBY_DATA_NAME = "name";
@@ -326,6 +327,10 @@ public class QueueManager : Singleton<QueueManager>
         {
             StopCoroutine(currentQueueCoroutine);
         }
+        if(currentBehaviorCoroutine != null)
+        {
+            StopCoroutine(currentBehaviorCoroutine);
+        }
 
         // Switch to new behavior
         SetCurrentBehavior(_behavior);
@@ -343,13 +348,13 @@ public class QueueManager : Singleton<QueueManager>
             case QueueBehaviorType.Idle:
                 break;
             case QueueBehaviorType.Offline:
-                StartCoroutine(QueueLogicOffline());
+                currentBehaviorCoroutine = StartCoroutine(QueueLogicOffline());
                 break;
             case QueueBehaviorType.Host:
-                StartCoroutine(QueueLogicHost());
+                currentBehaviorCoroutine = StartCoroutine(QueueLogicHost());
                 break;
             case QueueBehaviorType.Join:
-                StartCoroutine(QueueLogicJoin());
+                currentBehaviorCoroutine = StartCoroutine(QueueLogicJoin());
                 break;
         }
 
@@ -379,8 +384,7 @@ public class QueueManager : Singleton<QueueManager>
             // Wait until loading is done
             if (LoadingManager.Instance.GetLoading())
             {
-                // With no load running and no title screen controller, the loop spins without
-                // yielding until the scene changes.
+                // Wait a frame while the load runs.
                 yield return null;
             }
 
@@ -400,6 +404,12 @@ public class QueueManager : Singleton<QueueManager>
                     Debug.Log("Stopping the queue due to an error starting the game!");
                     yield break;
                 }
+            }
+
+            // Wait a frame until the scene changes
+            else
+            {
+                yield return null;
             }
         }
         stoppingProcesses = false;
