@@ -100,12 +100,12 @@ public class RaftCheckerController : MonoBehaviour
 
     private void CircleCheckLogic()
     {
-        // The returned count is ignored and every slot is walked, so slots past this query's hits
-        // may still hold colliders from an earlier query. ResetCurrentRaft replaces the array to
+        // Only the slots filled by this query are walked, since later slots may still hold
+        // colliders from an earlier query. ResetCurrentRaft replaces the array to
         // empty them. Without a lock, each match overwrites the last, so the highest slot wins.
-        Physics2D.OverlapCircleNonAlloc(trans.position, checkRadius, inUpdateLandColliderResults, groundLayer);
+        int _hitCount = Physics2D.OverlapCircleNonAlloc(trans.position, checkRadius, inUpdateLandColliderResults, groundLayer);
 
-        for (int i = 0; i < inUpdateLandColliderResults.Length; i++)
+        for (int i = 0; i < _hitCount; i++)
         {
             if (inUpdateLandColliderResults[i] != null)
             {
@@ -124,9 +124,14 @@ public class RaftCheckerController : MonoBehaviour
     // used to check if the player is on an active net raft : the net raft state should remain off if the raft controller is not active
     private void FixedUpdate()
     {
-        // Returning early keeps onNetRaft at its last value, which starts true.
+        // An inactive checker clears onNetRaft; otherwise returning early keeps its last value, which starts true.
         if (!detectAllRafts || !active)
         {
+            if (!active)
+            {
+                onNetRaft = false;
+            }
+
             return;
         }
 
