@@ -171,10 +171,9 @@ public class RaftController : MonoBehaviour
                 // Charging Anim
                 if (GetRaftType() == RaftType.Computer && GetRaftPhase() == RaftPhase.Idle && canBeCharged)
                 {
-                    // The attack component is fetched again from the collider itself, not from a
-                    // parent. The special progress check below uses this second lookup, which can
-                    // be null when the component sits only on a parent.
-                    _playerAttack = _other.GetComponent<PlayerAttackController>();
+                    // The attack component is fetched again from the collider or one of its
+                    // parents. The special progress check below uses this second lookup.
+                    _playerAttack = _other.GetComponentInParent<PlayerAttackController>();
 
                     // The half-second cooldown starts on any qualifying hit, even when no progress
                     // is added. This caps charging at one hit per 0.5 s while the trigger stays in
