@@ -454,7 +454,7 @@ public class RaftManager : NetworkBehaviour
 
     public int GetCenterRaftIndex()
     {
-        return Mathf.CeilToInt(rafts.Length / 2f) + centerRaftOffset;
+        return Mathf.FloorToInt(rafts.Length / 2f) + centerRaftOffset;
     }
 
     public bool GetGridIndexCornerMiddle(int _gridIndex)

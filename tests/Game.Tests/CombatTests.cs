@@ -139,7 +139,7 @@ public class CombatTests : GameTest
     [InlineData(4, 10, 5, 0, 0f, false)]  // top of a column, bottom of the next
     [InlineData(5, 5, 5, 6, 4f, false)]   // out of reach
     [InlineData(-1, -1, 0, 0, 0f, true)]  // empty grid: corner
-    [InlineData(-1, -1, 5, 5, 0f, false)] // empty grid: elsewhere
+    [InlineData(-1, -1, 5, 6, 0f, false)] // empty grid: elsewhere (the centre of 11 x 11 is 5, 5)
     public void BlankCellsAreBuildableOnlyBesideARaftAndInReach(int builtColumn, int builtRow, int column, int row, float away, bool buildable)
     {
         Run();
