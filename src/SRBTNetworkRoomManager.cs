@@ -14,8 +14,10 @@ public class SRBTNetworkRoomManager : NetworkRoomManager
     public override void Awake()
     {
         base.Awake();
-        // Instance points at the most recently awakened manager. SlowUpdate belongs to this object
+        // Instance points at the manager kept as the network singleton. SlowUpdate belongs to this object
         // and stops when it is destroyed.
+        if (NetworkManager.singleton != this)
+            return;
         Instance = this;
         StartCoroutine(SlowUpdate());
     }

@@ -8,7 +8,7 @@ namespace Mirror
     public class NetworkManager : MonoBehaviour
     {
         internal enum Mode { Offline, ServerOnly, ClientOnly, Host }
-        internal static NetworkManager singleton;
+        public static NetworkManager singleton { get; internal set; }
         internal static string networkSceneName = "";
         internal static AsyncOperation loadingSceneAsync;
         static readonly List<Transform> startPositions = new List<Transform>();
