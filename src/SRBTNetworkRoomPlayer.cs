@@ -159,7 +159,7 @@ public class SRBTNetworkRoomPlayer : NetworkRoomPlayer
         roomPlayerProperties[_localIndex] = _roomPlayerProperties;
     }
 
-    [Command(requiresAuthority = false)]
+    [Command]
     public void CmdDestroyRoomPlayer()
     {
         NetworkServer.Destroy(this.gameObject);
