@@ -235,6 +235,12 @@ public class StatusEffectController : MonoBehaviour {
     /// </summary>
     public void ClearStatusEffects() {
         
+        foreach (Coroutine _coroutine in statusEffectDictionary.Values) {
+            if (_coroutine != null) {
+                StopCoroutine(_coroutine);
+            }
+        }
+        
         statusEffectDictionary.Clear();
         statusEffectList.Clear();
         statusEffectCounter = 0;
