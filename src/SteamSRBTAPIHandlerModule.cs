@@ -212,9 +212,8 @@ public class SteamSRBTAPIHandlerModule : SRBTAPIHandlerModuleBase {
                 }
         }
 
-        // Filters added with AddRequestLobbyList* apply only to the next RequestLobbyList, and
-        // CallGetLobbiesList does not add this one again. A list requested later falls back to
-        // Steam's default distance.
+        // Filters added with AddRequestLobbyList* apply only to the next RequestLobbyList, so
+        // CallGetLobbiesList adds this one again before every request.
         SteamMatchmaking.AddRequestLobbyListDistanceFilter(steamDistanceFilterType);
     }
 
@@ -405,6 +404,7 @@ public class SteamSRBTAPIHandlerModule : SRBTAPIHandlerModuleBase {
         // Limits each request to 60 lobbies. Steam lobby filters apply only to the next
         // RequestLobbyList call, so this is set again every time.
         SteamMatchmaking.AddRequestLobbyListResultCountFilter(60);
+        SteamMatchmaking.AddRequestLobbyListDistanceFilter(steamDistanceFilterType);
         SteamMatchmaking.RequestLobbyList();
     }
 
@@ -482,13 +482,12 @@ public class SteamSRBTAPIHandlerModule : SRBTAPIHandlerModuleBase {
                     int spawnIndex = 0;
 
                     for(int i = 0; i < _lobbyIDs.Count; i++) {
-                        // Index i, not spawnIndex, picks the ghost slot. A filtered-out lobby
-                        // therefore leaves its slot unfilled, while only the first spawnIndex
-                        // slots are kept active by DeactivateLobbyGhosts.
-                        if(CheckIfLobbyCanShowUp(_lobbyIDs[i].m_SteamID) && i < lobbyGhostHandler.GetLobbyGhostMax()) {
+                        // spawnIndex picks the ghost slot, so visible lobbies fill the first
+                        // spawnIndex slots, which DeactivateLobbyGhosts keeps active.
+                        if(CheckIfLobbyCanShowUp(_lobbyIDs[i].m_SteamID) && spawnIndex < lobbyGhostHandler.GetLobbyGhostMax()) {
                             CSteamID thisLobby = (CSteamID)_lobbyIDs[i].m_SteamID;
 
-                            LobbyGhostController lobbyGhostController = lobbyGhostHandler.GetLobbyGhostController(i);
+                            LobbyGhostController lobbyGhostController = lobbyGhostHandler.GetLobbyGhostController(spawnIndex);
 
                             lobbyGhostController.gameObject.SetActive(true);
 
@@ -628,6 +627,12 @@ public class SteamSRBTAPIHandlerModule : SRBTAPIHandlerModuleBase {
         // A host also receives LobbyEnter for its own lobby. Returning while the server is active
         // stops the host from starting itself as a client.
         if(NetworkServer.active) { return; }
+
+        // A refused join (full or gone) starts no client; the queue goes back to idle so it can host again.
+        if(_callback.m_EChatRoomEnterResponse != (uint)EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess) {
+            Singleton<QueueManager>.Instance.SetCurrentBehavior(QueueBehaviorType.Idle);
+            return;
+        }
 
         Singleton<QueueManager>.Instance.SetLobbyID(_callback.m_ulSteamIDLobby);
 

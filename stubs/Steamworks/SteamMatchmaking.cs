@@ -42,7 +42,7 @@ namespace Steamworks
         {
             var lobby = AddLobby(SteamUser.s_Id, eLobbyType, cMaxMembers);
             var call = SteamAPI.Post(new LobbyCreated_t { m_eResult = EResult.k_EResultOK, m_ulSteamIDLobby = lobby.Id.m_SteamID });
-            SteamAPI.Post(new LobbyEnter_t { m_ulSteamIDLobby = lobby.Id.m_SteamID });
+            SteamAPI.Post(new LobbyEnter_t { m_ulSteamIDLobby = lobby.Id.m_SteamID, m_EChatRoomEnterResponse = (uint)EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess });
             return call;
         }
 
@@ -113,12 +113,14 @@ namespace Steamworks
             return true;
         }
 
-        // The local user becomes a member when the lobby exists and has room; LobbyEnter_t follows either way, as Steam sends it.
+        // The local user becomes a member when the lobby exists and has room; LobbyEnter_t follows either way, as Steam sends it, with the answer.
         public static SteamAPICall_t JoinLobby(CSteamID steamIDLobby)
         {
             var lobby = Find(steamIDLobby);
             if (lobby != null && !lobby.Members.Contains(SteamUser.s_Id) && lobby.Members.Count < lobby.MaxMembers) lobby.Members.Add(SteamUser.s_Id);
-            return SteamAPI.Post(new LobbyEnter_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID });
+            var response = lobby == null ? EChatRoomEnterResponse.k_EChatRoomEnterResponseDoesntExist
+                : lobby.Members.Contains(SteamUser.s_Id) ? EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess : EChatRoomEnterResponse.k_EChatRoomEnterResponseFull;
+            return SteamAPI.Post(new LobbyEnter_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_EChatRoomEnterResponse = (uint)response });
         }
 
         // The owner's leaving hands the lobby to the next member; the last member's leaving ends it.

@@ -33,7 +33,8 @@ namespace Steamworks
 
     public struct LobbyCreated_t { public EResult m_eResult; public ulong m_ulSteamIDLobby; }
     public struct LobbyDataUpdate_t { public ulong m_ulSteamIDLobby; public ulong m_ulSteamIDMember; public byte m_bSuccess; }
-    public struct LobbyEnter_t { public ulong m_ulSteamIDLobby; }
+    public enum EChatRoomEnterResponse { k_EChatRoomEnterResponseSuccess = 1, k_EChatRoomEnterResponseDoesntExist = 2, k_EChatRoomEnterResponseFull = 4 }
+    public struct LobbyEnter_t { public ulong m_ulSteamIDLobby; public uint m_EChatRoomEnterResponse; }
     public struct LobbyMatchList_t { public uint m_nLobbiesMatching; }
     public struct GameLobbyJoinRequested_t { public CSteamID m_steamIDLobby; }
     public struct GameRichPresenceJoinRequested_t { public CSteamID m_steamIDFriend; }
