@@ -93,9 +93,9 @@ public class SuperKrakenAnimatorController : GeneralAnimatorController
 
     protected override void EndOfAnimationActions()
     {
-        // Idle loops back onto itself. Bite and Screech return to Idle through FullSetAniState, so
-        // the boss controller is updated as well.
-        if(aniState == SuperKrakenState.Idle || aniState == SuperKrakenState.Bite || aniState == SuperKrakenState.Screech)
+        // Idle loops back onto itself. Screech returns to Idle through FullSetAniState, so
+        // the boss controller is updated as well. Bite returns to Idle only if the boss is still in Bite.
+        if(aniState == SuperKrakenState.Idle || aniState == SuperKrakenState.Screech)
         {
             FullSetAniState(SuperKrakenState.Idle);
         }
