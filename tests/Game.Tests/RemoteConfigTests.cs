@@ -85,6 +85,28 @@ public class RemoteConfigTests : GameTest
         Assert.Equal("https://example.org/contact", Remote.GetData("contact_dev_link", ""));
     }
 
+    // A reply that isn't JSON ends the download all the same, and the cached copy is used.
+    [Fact]
+    public void AReplyThatIsNotJsonFallsBackToTheCachedCopy()
+    {
+        using (LocalServer server = new LocalServer())
+        {
+            server.Files["data.json"] = Plain;
+            server.Files[VersionedFile] = Versioned;
+            BootAndDownload(server.Url);
+
+            server.Files["data.json"] = "<html>not json</html>";
+            server.Files[VersionedFile] = "<html>not json</html>";
+            Engine.Reset();
+            BootAndDownload(server.Url);
+        }
+
+        Assert.Equal(Status.LoadedLocalCache, Remote.GetStatus());
+        Assert.True(Remote.IsOffline());
+        Assert.Equal("1.1", Remote.GetData("latest_version", ""));
+        Assert.Equal("https://example.org/contact", Remote.GetData("contact_dev_link", ""));
+    }
+
     [Fact]
     public void WithNoServerAndNoCacheTheStatusIsFailedAndTheGameIsOffline()
     {

@@ -84,18 +84,26 @@ namespace Torrolin.Works {
 				// Json dictionary.
 				Dictionary<string, object> jsonDictionary = new Dictionary<string, object>();
 
+				bool downloaded = false;
 				if (webRequest.error == null) {
 					// Download successfull!
 					Telrifen.Core.Log("Downloaded \"" + uriSplit[splitIndex] + "\"! Caching and converting it now...", gameObject);
-					// The raw text is cached before parsing. A reply that fails to parse is still
-					// stored and will be used as the fallback next time.
-					CacheRemoteConfig(webRequest.downloadHandler.text, _versioned);
-					jsonDictionary = JSON.ParseString(webRequest.downloadHandler.text).AsDictionary();
-					status = RemoteConfigStatus.Downloaded;
+					// The raw text is cached only after it parses, so the fallback next time is
+					// always a readable reply; a reply that doesn't parse falls back to the cache.
+					try {
+						jsonDictionary = JSON.ParseString(webRequest.downloadHandler.text).AsDictionary();
+						CacheRemoteConfig(webRequest.downloadHandler.text, _versioned);
+						status = RemoteConfigStatus.Downloaded;
+						downloaded = true;
+					} catch (System.Exception e) {
+						Telrifen.Core.LogWarning("Unable to parse the remote config at \"" + _uri + "\": " + e.Message + "\n\nLoading cached data.", gameObject);
+					}
 				} else {
 					// Download fail!
 					Telrifen.Core.LogWarning("Failed to download the remote config at \"" + _uri + "\"... Web request returned this error: \"" + webRequest.error + "\"\n\nLoading cached data.", gameObject);
+				}
 
+				if (!downloaded) {
 					// Load cached data.
 					string cacheData = GetCachedRemoteConfig(_versioned);
 					if (cacheData == "") {
@@ -106,9 +114,18 @@ namespace Torrolin.Works {
 							offline = true;
 						}
 					} else {
-						jsonDictionary = JSON.ParseString(cacheData).AsDictionary();
-						status = RemoteConfigStatus.LoadedLocalCache;
-						offline = true;
+						try {
+							jsonDictionary = JSON.ParseString(cacheData).AsDictionary();
+							status = RemoteConfigStatus.LoadedLocalCache;
+							offline = true;
+						} catch (System.Exception e) {
+							Telrifen.Core.LogWarning("Unable to parse the cached remote config: " + e.Message, gameObject);
+							jsonDictionary = new Dictionary<string, object>();
+							if (!_versioned) {
+								status = RemoteConfigStatus.Failed;
+								offline = true;
+							}
+						}
 					}
 				}
 
