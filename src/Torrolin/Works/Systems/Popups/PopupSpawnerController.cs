@@ -13,6 +13,7 @@ namespace Torrolin.Works.Systems.Popups {
 		[SerializeField]private EventSystem eventSystem;
 
 		PopupBase currentPopup;
+		bool currentPopupStopsTime;
 
 		private void Start() {
 			Singleton<PopupManager>.Instance.ConnectPopupSpawner(this);
@@ -28,6 +29,7 @@ namespace Torrolin.Works.Systems.Popups {
 				// Setup.
 				currentPopup.Setup(eventSystem);
 
+				currentPopupStopsTime = _stopTime;
 				if (_stopTime)
 					Singleton<TimeManager>.Instance.SetObjectStoppingTime(currentPopup.gameObject);
 
@@ -44,7 +46,9 @@ namespace Torrolin.Works.Systems.Popups {
 		public void LosePopup() {
 			if (currentPopup != null) {
 				currentPopup = null;
-				Singleton<TimeManager>.Instance.SetObjectStoppingTime(null);
+				if (currentPopupStopsTime)
+					Singleton<TimeManager>.Instance.SetObjectStoppingTime(null);
+				currentPopupStopsTime = false;
 			}
 		}
 
