@@ -82,7 +82,7 @@ public class TrinketScreenController : TrinketScreenBase
             {
                 _statIndex = Singleton<MainManager>.Instance.GetLocalRoomPlayer().GetPlayerIndex(Singleton<InputHandlerManager>.Instance.GetMenuPlayerInControl());
             }
-            else if (GameManager.Instance.GetLocalGamePlayer() != null)
+            else if (GameManager.Instance != null && GameManager.Instance.GetLocalGamePlayer() != null)
             {
                 _statIndex = GameManager.Instance.GetLocalGamePlayer().GetStatIndex();
             }
