@@ -119,7 +119,7 @@ public class TutorialInfoController : MonoBehaviour
 
 		// Swapping to shoot mode is the goal of the CommandSwap step; Event_Shoot changes the
 		// type, so this fires only once.
-		if (currentTutorialPromptType == TutorialPromptType.CommandSwap && playerRef != null && playerRef.GetCommandState() == CommandState.Shoot)
+		if (currentTutorialPromptType == TutorialPromptType.CommandSwap && playerRef != null && playerRef.GetCommandState() == CommandState.Shoot && CanShowTutorialPrompt())
 		{
 			Event_Shoot();
 		}
@@ -515,10 +515,10 @@ public class TutorialInfoController : MonoBehaviour
 				score = playerRef.GetAbilityUsedCount();
 				scoreCounterText.text = score.ToString() + "/" + TUTORIAL_ABILITY_USE.ToString();
                 
-				if (score >= TUTORIAL_ABILITY_USE)
+				// The type changes to Breath inside the coroutine once prompts can show, so this
+				// starts only once.
+				if (score >= TUTORIAL_ABILITY_USE && CanShowTutorialPrompt())
 				{
-					// The type only changes to Breath inside the coroutine, so this can start on
-					// every frame until then.
 					StartCoroutine(Event_Breath());
 				}
 			}
@@ -530,7 +530,7 @@ public class TutorialInfoController : MonoBehaviour
 				timeSinceBreathEvent += Time.deltaTime;
 				
 				// Moves on when breath runs out or after 15 seconds, whichever comes first.
-				if (playerRef.GetBreathLeft() <= 0.0f || timeSinceBreathEvent > 15.0f)
+				if ((playerRef.GetBreathLeft() <= 0.0f || timeSinceBreathEvent > 15.0f) && CanShowTutorialPrompt())
 				{
 					Event_ChestSpawn();	
 				}
@@ -542,11 +542,14 @@ public class TutorialInfoController : MonoBehaviour
 		{
 			timeSinceLastChestSpawn += Time.deltaTime;
 
-			// Picking up any trinket ends the tutorial; the type stays the same, so this coroutine
-			// can start again on later frames.
+			// Picking up any trinket ends the tutorial once prompts can show; the game end prompt
+			// then changes the type, so this coroutine starts only once.
 			if (TrinketManager.Instance.GetTrinketTotalCount() > 0)
 			{
-				StartCoroutine(Event_EndTutorial());
+				if (CanShowTutorialPrompt())
+				{
+					StartCoroutine(Event_EndTutorial());
+				}
 			}
 			else
 			{
