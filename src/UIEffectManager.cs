@@ -119,8 +119,8 @@ public class UIEffectManager : Singleton<UIEffectManager>
                 fadeScreen.DOFade(0, hideTime).SetEase(hideEase);
             }
 
-            fadeScreen.blocksRaycasts = true;
-            fadeScreen.interactable = true;
+            fadeScreen.blocksRaycasts = check;
+            fadeScreen.interactable = check;
         }
     }
     #endregion
