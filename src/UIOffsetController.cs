@@ -25,6 +25,7 @@ public class UIOffsetController : MonoBehaviour
     }
 
     private void Update() {
+        if (!IsRunning) return;
         // Unscaled time keeps scrolling while the game is paused. The offset grows without bound,
         // and ResetPosition sets it back to zero.
         offsetPosition += new Vector4(OffsetSpeed.x * Time.unscaledDeltaTime, OffsetSpeed.y * Time.unscaledDeltaTime);
