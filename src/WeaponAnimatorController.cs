@@ -34,9 +34,8 @@ public class WeaponAnimatorController : GeneralAnimatorController {
 	}
 
 	public override bool GetLoopingOn() {
-		// Reads the content without a null check, so a content object must be set before looping
-		// is queried.
-		return loopingOn || weaponSpriteContent.GetAniLoop();
+		// Uses only the looping flag when no content object is set.
+		return loopingOn || (weaponSpriteContent != null && weaponSpriteContent.GetAniLoop());
 	}
 
 	#endregion
