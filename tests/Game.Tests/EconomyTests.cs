@@ -227,6 +227,23 @@ public class EconomyTests : GameTest
         Singleton<OptionsManager>.Instance.SetRunModType(RunModType.Default);
     }
 
+    // J56: while the weekly is on the loadout holds the weekly raft; turning it off gives the player
+    // back the raft they had picked.
+    [Fact]
+    public void TurningTheWeeklyOffGivesBackThePlayersOwnRaft()
+    {
+        Boot.Start();
+        HubScene.MakeContent();
+        Frames(1);
+        MainManager main = Singleton<MainManager>.Instance;
+        main.SetRaftIndex(0, 1);
+
+        Singleton<OptionsManager>.Instance.SetRunModType(RunModType.Weekly);
+        Assert.Equal(Singleton<ContentManager>.Instance.GetWeeklyRaft().RaftOrder, main.GetRaftIndex(0));
+        Singleton<OptionsManager>.Instance.SetRunModType(RunModType.Default);
+        Assert.Equal(1, main.GetRaftIndex(0));
+    }
+
     // Serves the remote config (the time API's address and `config`'s entries) and the time API on
     // 127.0.0.1, the time being `now`.
     static LocalServer TimeServer(string now, string config = "")

@@ -55,6 +55,23 @@ public class HubTests : GameTest
         Assert.Equal(2, Singleton<InputHandlerManager>.Instance.GetLocalPlayerCount());
     }
 
+    // J13: a pad unplugged below the player who holds the menu drops its player; the menu's cancel check stays in range.
+    [Fact]
+    public void UnpluggingAPadBelowTheMenuPlayerKeepsMenuCancelInRange()
+    {
+        HubScene.Start(TutorialsDone);
+        Joystick second = Join(2);
+        Join(3);
+        InputHandlerManager input = Singleton<InputHandlerManager>.Instance;
+        input.SetMenuPlayerInControl(2); // as a hub NPC's menu does for the player who opens it
+
+        ReInput.DisconnectJoystick(second);
+
+        Assert.True(FramesUntil(() => input.GetLocalPlayerCount() == 2, 300));
+        Assert.Equal(2, input.GetMenuPlayerInControl());
+        Assert.False(input.GetInputPressed_MenuCancel());
+    }
+
     // J13: until the game tutorial is done only player one may join; no one joins during the countdown.
     [Theory]
     [InlineData(false, false)]
@@ -264,6 +281,26 @@ public class HubTests : GameTest
         Assert.True(FramesUntil(() => !main.GetCharacterInfoScreenEnabled(), 10));
         keys.SetButton("Interact", true);
         Assert.True(FramesUntil(() => main.GetLoadoutScreenEnabled(), 30));
+    }
+
+    // J17: the info screen opened over the options leaves them shown; they take input again once it closes.
+    [Fact]
+    public void TheOptionsComeBackAfterTheInfoScreenCloses()
+    {
+        HubScene.Start(TutorialsDone);
+        MainManager main = Singleton<MainManager>.Instance;
+        main.ToggleOptionsScreen(true);
+        CanvasGroup options = (CanvasGroup)Boot.Get(main.GetOptionsScreen(), "masterCanvasGroup");
+
+        main.ToggleCharacterInfoScreen(true);
+        Frames(5);
+        Assert.Equal(1f, options.alpha);
+        Assert.False(options.interactable);
+
+        main.ToggleCharacterInfoScreen(false);
+        Frames(5);
+        Assert.Equal(1f, options.alpha);
+        Assert.True(main.GetOptionsScreenEnabled());
     }
 
     // Walks the first player onto an interactable and presses Interact on the keyboard.

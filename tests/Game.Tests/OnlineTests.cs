@@ -261,6 +261,23 @@ public class OnlineTests : GameTest
         AssertJoined(good);
     }
 
+    // J10: choosing a full lobby in the browser starts no client, keeps the lobby out of the queue and leaves it idle.
+    [Fact]
+    public void ChoosingAFullLobbyStartsNoClient()
+    {
+        HostHub();
+        ulong full = FriendLobby();
+        SteamMatchmaking.Find((CSteamID)full).MaxMembers = 1; // the friend alone fills it
+        MatchmakerMenuController menu = OpenMatchmaker();
+        menu.ToggleLobbies(true);
+        Frames(2);
+        Assert.Single(menu.GetListOfLobbies()).GetComponent<LobbyDataEntryController>().JoinLobby();
+        Assert.True(FramesUntil(() => !NetworkServer.active && Queue.GetCurrentBehavior() == QueueBehaviorType.Idle, 600));
+        Assert.False(NetworkClient.active);
+        Assert.NotEqual(full, Queue.GetLobbyID());
+        Assert.Equal(QueueBehaviorType.Idle, Queue.GetCurrentBehavior());
+    }
+
     // J10: in the hub a lobby ghost stands for a public lobby (when the option allows ghosts);
     // walking up to it and releasing interact joins that lobby.
     [Theory]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Leguar.TotalJSON;
@@ -199,6 +200,28 @@ public class ServicesRunTests : GameTest
         Assert.False(Singleton<PauseManager>.Instance.Paused);
     }
 
+    // A pause pressed on the frame that the run ends (a long frame) outlasts the run; the pause menu's
+    // resume (its punch card shows the character's card) still ends it and time runs again.
+    [Fact]
+    public void ResumeEndsAPauseThatOutlastsTheRun()
+    {
+        GameManager game = StartRun(() => Boot.Set(Singleton<ContentManager>.Instance, "punchCards",
+            new List<PunchCardContentObject> { RunScene.Content<PunchCardContentObject>("card_human") }));
+        Die(RunScene.Player);
+        Rewired.Player input = Singleton<InputHandlerManager>.Instance.GetInputPlayer(0);
+        input.SetButton("Pause", true);
+        Frames(1, 0.5f);
+        input.SetButton("Pause", false);
+        Assert.True(game.GetGameOver());
+        Assert.True(Singleton<PauseManager>.Instance.Paused);
+
+        Singleton<PauseManager>.Instance.CallResume();
+        Frames(2);
+
+        Assert.False(Singleton<PauseManager>.Instance.Paused);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
     // ---------------------------------------------------------------- J59 Debug panel
 
     [Fact]
@@ -368,6 +391,45 @@ public class ServicesRunTests : GameTest
 
         Assert.True(SavedGame().GetBool("stats_game_tutorial_completed"));
         Assert.Equal("Tutorial complete!", ((TMPro.TMP_Text)RunScene.Field(RunScene.Canvas.GetGameOverDisplay(), "gameOverText")).text);
+    }
+
+    // At the command swap step, swap and pause pressed together: the swap counts once the pause ends,
+    // and the shooting step's six dummies come once.
+    [Fact]
+    public void ASwapToShootWhilePausedStartsTheShootingStepOnce()
+    {
+        RunScene.Start(TutorialPrompts, g =>
+        {
+            Singleton<OptionsManager>.Instance.SetRunModType(RunModType.Tutorial);
+            EnemyContentObject dummy = RunScene.Content<EnemyContentObject>("enemy_tutorial_dummy");
+            dummy.TypeName = EnemyName.TutorialDummy;
+            dummy.EnemyPrefab = RunScene.Prefab<TutorialDummyEnemyController>("Tutorial Dummy", typeof(Rigidbody2D));
+            Boot.Set(dummy.EnemyPrefab.GetComponent<TutorialDummyEnemyController>(), "enemyContentObject", dummy);
+            ((List<EnemyContentObject>)RunScene.Field(RunScene.Spawner, "enemyContentObjects")).Add(dummy);
+        });
+        TutorialInfoController tutorial = Singleton<MainManager>.Instance.GetTutorialInfoController();
+        Assert.True(FramesUntil(() => tutorial.GetTutorialPromptType() == TutorialPromptType.Build));
+        for (int i = 0; i < 6; i++)
+            RunStats.AddRaftsBuilt(RunScene.Player.GetStatIndex());
+        Assert.True(FramesUntil(() => tutorial.GetTutorialPromptType() == TutorialPromptType.SuperBuild));
+        for (int i = 0; i < 2; i++)
+            RunStats.AddSuperRaftsBuilt(RunScene.Player.GetStatIndex());
+        Assert.True(FramesUntil(() => tutorial.GetTutorialPromptType() == TutorialPromptType.CommandSwap));
+
+        Rewired.Player input = Singleton<InputHandlerManager>.Instance.GetInputPlayer(0);
+        input.SetButton("Command Swap", true);
+        input.SetButton("Pause", true);
+        Frames(1);
+        input.SetButton("Command Swap", false);
+        input.SetButton("Pause", false);
+        Frames(10);
+        Assert.True(Singleton<PauseManager>.Instance.Paused);
+        Assert.Equal(CommandState.Shoot, RunScene.Player.GetCommandState());
+        PressPause();
+        Frames(2);
+
+        Assert.Equal(TutorialPromptType.Shoot, tutorial.GetTutorialPromptType());
+        Assert.Equal(6, UnityEngine.Object.FindAll<TutorialDummyEnemyController>().Count(d => d.isActiveAndEnabled));
     }
 
     // ---------------------------------------------------------------- J57 Challenge upload
