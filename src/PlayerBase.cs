@@ -837,12 +837,12 @@ public class PlayerBase : EntityBase
 
 	protected void Movement()
 	{
-		float speedMax;
+		float heightTopOffset;
 		if (IsActionable() && !lockMovement)
 		{
 			RaftType currentRaftType = raftChecker.GetCurrentRaftType();
-			float num2;
-			bool flag = false;
+			float accel;
+			bool slippery = false;
 			if (characterContentObject != null && characterContentObject.Character == CharacterType.Penguin && livingState == LivingState.Normal)
 			{
 				if (activeAbilityState == ActiveAbilityState.Advanced)
@@ -899,16 +899,16 @@ public class PlayerBase : EntityBase
 				{
 					movingDirection.Normalize();
 				}
-				bool flag2 = inputMoving;
+				bool wasInputMoving = inputMoving;
 				inputMoving = Mathf.Abs(trueMovingDirection.x) >= 0.1f || Mathf.Abs(trueMovingDirection.y) >= 0.1f;
-				if (!flag2 && inputMoving && !IsHelvetiRolling())
+				if (!wasInputMoving && inputMoving && !IsHelvetiRolling())
 				{
 					EmitDashEffect();
 				}
 			}
 			if (currentRaftType == RaftType.Frozen)
 			{
-				flag = true;
+				slippery = true;
 				if (currentMoveFric == 0.2f)
 				{
 					currentMoveFric = 0.9f;
@@ -925,32 +925,32 @@ public class PlayerBase : EntityBase
 					lastMovingDirection = Vector2.zero;
 					SetMoving(_moving: true);
 				}
-				float num = 0f;
+				float targetSpeed = 0f;
 				if (livingState == LivingState.Ghost)
 				{
-					num = characterContentObject.GhostSpeed;
+					targetSpeed = characterContentObject.GhostSpeed;
 				}
 				else if (groundState == GroundState.Land)
 				{
-					num = ((!(HubManager.Instance != null)) ? characterContentObject.GroundSpeed : 8f);
+					targetSpeed = ((!(HubManager.Instance != null)) ? characterContentObject.GroundSpeed : 8f);
 				}
 				else if (groundState == GroundState.Water)
 				{
-					num = characterContentObject.SwimSpeed;
+					targetSpeed = characterContentObject.SwimSpeed;
 				}
 				if (currentRaftType == RaftType.Buddy)
 				{
-					num += 2f;
+					targetSpeed += 2f;
 				}
 				if (lastTrueMovingDirection == -trueMovingDirection && trueMovingDirection != Vector2.zero && !IsHelvetiRolling())
 				{
-					StartCoroutine(MoveFricSlow(flag));
+					StartCoroutine(MoveFricSlow(slippery));
 					EmitDashEffect();
 				}
 				lastMovingDirection = movingDirection;
 				lastTrueMovingDirection = trueMovingDirection;
-				num2 = (flag ? 0.003125f : 0.125f);
-				SetMovementSpeed(num2, num, movingDirection);
+				accel = (slippery ? 0.003125f : 0.125f);
+				SetMovementSpeed(accel, targetSpeed, movingDirection);
 			}
 			else if (moving)
 			{
@@ -958,8 +958,8 @@ public class PlayerBase : EntityBase
 			}
 			else if (!moving)
 			{
-				num2 = (flag ? 0.0075000003f : MOVE_DECEL);
-				SetMovementSpeed(num2, 0f, lastMovingDirection);
+				accel = (slippery ? 0.0075000003f : MOVE_DECEL);
+				SetMovementSpeed(accel, 0f, lastMovingDirection);
 			}
 			SetMovingDirectionZ();
 		}
@@ -967,42 +967,42 @@ public class PlayerBase : EntityBase
 		{
 			rb.velocity = Vector2.zero;
 		}
-		speedMax = CheckForMovementHeightTopOffset();
-		trans.position = new Vector3(Mathf.Clamp(trans.position.x, (0f - maxDistanceSize.x) + maxDistanceOffset.x, maxDistanceSize.x + maxDistanceOffset.x), Mathf.Clamp(trans.position.y, (0f - maxDistanceSize.y) + maxDistanceOffset.y, maxDistanceSize.y + maxDistanceOffset.y + speedMax), trans.position.z);
+		heightTopOffset = CheckForMovementHeightTopOffset();
+		trans.position = new Vector3(Mathf.Clamp(trans.position.x, (0f - maxDistanceSize.x) + maxDistanceOffset.x, maxDistanceSize.x + maxDistanceOffset.x), Mathf.Clamp(trans.position.y, (0f - maxDistanceSize.y) + maxDistanceOffset.y, maxDistanceSize.y + maxDistanceOffset.y + heightTopOffset), trans.position.z);
 	}
 
 	protected void SetMovementSpeed(float _accel, float _speedMovingTo, Vector2 _direction)
 	{
 		moveSpeed = Mathf.Lerp(moveSpeed, _speedMovingTo, _accel);
 		moveSpeed *= currentMoveFric;
-		Vector2 vector;
+		Vector2 velocityDirection;
 		if (IsHelvetiRolling())
 		{
 			if (Mathf.Abs(_direction.x) >= 0.1f || Mathf.Abs(_direction.y) >= 0.1f)
 			{
 				currentSpeed = characterContentObject.GroundSpeed * mutateAbilitySpeed;
-				vector = rollingDirection.normalized + _direction.normalized * moveSpeed;
+				velocityDirection = rollingDirection.normalized + _direction.normalized * moveSpeed;
 			}
 			else
 			{
 				currentSpeed = characterContentObject.GroundSpeed * mutateAbilitySpeed;
-				vector = rollingDirection.normalized;
+				velocityDirection = rollingDirection.normalized;
 			}
 		}
 		else if (IsBetaSliding())
 		{
 			currentSpeed = characterContentObject.GroundSpeed * mutateAbilitySpeed;
-			vector = _direction.normalized;
+			velocityDirection = _direction.normalized;
 		}
 		else if (GetActiveAbilityActive())
 		{
 			currentSpeed = moveSpeed * mutateAbilitySpeed;
-			vector = _direction;
+			velocityDirection = _direction;
 		}
 		else
 		{
 			currentSpeed = moveSpeed;
-			vector = _direction;
+			velocityDirection = _direction;
 		}
 		if (GetTrinketCount(TrinketType.LightningRod) > 0)
 		{
@@ -1022,8 +1022,8 @@ public class PlayerBase : EntityBase
 		}
 		currentSpeed *= GetStatusSlowSpeed();
 		currentSpeed = Mathf.Min(currentSpeed, 0.75f);
-		Vector2 vector2 = currentSpeed * vector;
-		rb.velocity = (vector2 + GetKnockbackValue()) * 45f;
+		Vector2 baseVelocity = currentSpeed * velocityDirection;
+		rb.velocity = (baseVelocity + GetKnockbackValue()) * 45f;
 	}
 
 	protected IEnumerator MoveFricSlow(bool _slippery)
@@ -1048,18 +1048,18 @@ public class PlayerBase : EntityBase
 
 	protected void PlayerWindSpeedInWater()
 	{
-		float num = 1.5f;
+		float maxWindSpeed = 1.5f;
 		if (GetTrinketCount(TrinketType.DeadFish) > 0)
 		{
-			num -= Mathf.Min(1.5f, TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.DeadFish), 0.25f, _includeOne: false));
+			maxWindSpeed -= Mathf.Min(1.5f, TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.DeadFish), 0.25f, _includeOne: false));
 		}
-		if (windSpeedInWater < num)
+		if (windSpeedInWater < maxWindSpeed)
 		{
 			windSpeedInWater += 1.25f * Time.deltaTime;
 		}
-		else if (windSpeedInWater > num)
+		else if (windSpeedInWater > maxWindSpeed)
 		{
-			windSpeedInWater = num;
+			windSpeedInWater = maxWindSpeed;
 		}
 		if (!GetAwesome())
 		{
@@ -1095,7 +1095,7 @@ public class PlayerBase : EntityBase
 		{
 			return;
 		}
-		float _target = 1f;
+		float aimLerp = 1f;
 		float _newAngle;
 		if (Singleton<InputHandlerManager>.Instance.GetKeyboardOrMouseActive(localIndex))
 		{
@@ -1109,15 +1109,15 @@ public class PlayerBase : EntityBase
 		}
 		if (inputShooting && currentWeaponContentObject != null)
 		{
-			_target = currentWeaponContentObject.AimShootSlower;
+			aimLerp = currentWeaponContentObject.AimShootSlower;
 		}
 		if (inputAiming)
 		{
-			SetFacingAngle(Mathf.LerpAngle(GetFacingAngle(), _newAngle, _target));
+			SetFacingAngle(Mathf.LerpAngle(GetFacingAngle(), _newAngle, aimLerp));
 		}
 		else if (inputMoving)
 		{
-			SetFacingAngle(Mathf.LerpAngle(GetFacingAngle(), movingAngle, _target));
+			SetFacingAngle(Mathf.LerpAngle(GetFacingAngle(), movingAngle, aimLerp));
 		}
 		SetFacingAngle(CoolFunctions.ClampAngle360(GetFacingAngle()));
 		if (!lockFacingRight)
