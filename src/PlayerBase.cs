@@ -1198,7 +1198,7 @@ public class PlayerBase : EntityBase
 
 	protected void ShootLogic()
 	{
-		bool flag = false;
+		bool canShoot = false;
 		if (currentWeaponContentObject != null)
 		{
 			if (livingState != LivingState.Dead && !CheckIfStunned())
@@ -1207,7 +1207,7 @@ public class PlayerBase : EntityBase
 				Overheat();
 				if (commandState == CommandState.Shoot && !GetOverheated() && !AbilityBlocksCommands() && !GetOnEventShip() && !Singleton<MainManager>.Instance.GetCharacterInfoScreenEnabled() && IsActionable() && shootCooldown >= currentWeaponContentObject.ShootCooldown && (groundState == GroundState.Land || canShootOnWater || livingState == LivingState.Ghost))
 				{
-					flag = true;
+					canShoot = true;
 					if (inputShooting || (currentWeaponContentObject.ChargeShot && Singleton<OptionsManager>.Instance.GetAutoCharge()))
 					{
 						if (!currentWeaponContentObject.ChargeShot)
@@ -1225,7 +1225,7 @@ public class PlayerBase : EntityBase
 					}
 				}
 			}
-			if (!flag && currentWeaponContentObject.ChargeShot && shootCharge >= 0.1f)
+			if (!canShoot && currentWeaponContentObject.ChargeShot && shootCharge >= 0.1f)
 			{
 				ShootAction();
 			}
@@ -1238,64 +1238,64 @@ public class PlayerBase : EntityBase
 		shootCooldown = 0f;
 		float facingAngle = GetFacingAngle();
 		int bulletAmount = currentWeaponContentObject.BulletAmount;
-		int num = bulletAmount;
-		int num2 = 0;
+		int totalBulletCount = bulletAmount;
+		int backShotCount = 0;
 		int trinketCount = GetTrinketCount(TrinketType.YVBlessing);
 		int trinketCount2 = GetTrinketCount(TrinketType.RearViewMirror);
 		if (trinketCount > 0)
 		{
-			num = ((bulletAmount <= 1) ? (num + trinketCount) : Mathf.CeilToInt((float)bulletAmount * ((float)trinketCount + MOVE_DECEL)));
+			totalBulletCount = ((bulletAmount <= 1) ? (totalBulletCount + trinketCount) : Mathf.CeilToInt((float)bulletAmount * ((float)trinketCount + MOVE_DECEL)));
 		}
 		if (trinketCount2 > 0)
 		{
-			num2 = ((bulletAmount <= 1) ? trinketCount2 : Mathf.CeilToInt((float)bulletAmount * ((float)trinketCount2 * 0.5f)));
+			backShotCount = ((bulletAmount <= 1) ? trinketCount2 : Mathf.CeilToInt((float)bulletAmount * ((float)trinketCount2 * 0.5f)));
 		}
-		num += num2;
+		totalBulletCount += backShotCount;
 		if (mainCamera != null)
 		{
 			mainCamera.CameraShake(currentWeaponContentObject.ShakeAmount);
 		}
 		BulletPackage _bulletPackage = default(BulletPackage);
-		_bulletPackage.BulletValues = new BulletValues[num];
-		for (int i = 0; i < num; i++)
+		_bulletPackage.BulletValues = new BulletValues[totalBulletCount];
+		for (int i = 0; i < totalBulletCount; i++)
 		{
-			bool flag = false;
-			if (num2 > 0)
+			bool isBackShot = false;
+			if (backShotCount > 0)
 			{
-				flag = true;
-				num2--;
+				isBackShot = true;
+				backShotCount--;
 			}
-			bool flag2 = false;
+			bool isCritical = false;
 			if (Random.Range(0f, 1f) < CalculateCriticalChance())
 			{
-				flag2 = true;
+				isCritical = true;
 			}
-			float num3 = currentWeaponContentObject.BulletOffshoot;
+			float offshoot = currentWeaponContentObject.BulletOffshoot;
 			if (trinketCount > 0)
 			{
-				num3 += (float)trinketCount * 1.5f + 1f;
+				offshoot += (float)trinketCount * 1.5f + 1f;
 			}
-			if (flag)
+			if (isBackShot)
 			{
-				num3 += (float)trinketCount2 * 3f + 2f;
+				offshoot += (float)trinketCount2 * 3f + 2f;
 			}
-			float num4 = facingAngle + (float)(flag ? 180 : 0) + Random.Range(0f - num3, num3);
-			float num5 = currentWeaponContentObject.BulletSpeed * ((!flag) ? 1f : 0.8f) + Random.Range(0f - currentWeaponContentObject.BulletOffspeed, currentWeaponContentObject.BulletOffspeed);
-			BulletValues bulletValues = CreateBulletValues(weaponShootPoint.position, CalculateBaseDamageDealt() * ((!flag) ? 1f : 0.66f), num5, num4, shootCharge, flag2);
+			float angle = facingAngle + (float)(isBackShot ? 180 : 0) + Random.Range(0f - offshoot, offshoot);
+			float speed = currentWeaponContentObject.BulletSpeed * ((!isBackShot) ? 1f : 0.8f) + Random.Range(0f - currentWeaponContentObject.BulletOffspeed, currentWeaponContentObject.BulletOffspeed);
+			BulletValues bulletValues = CreateBulletValues(weaponShootPoint.position, CalculateBaseDamageDealt() * ((!isBackShot) ? 1f : 0.66f), speed, angle, shootCharge, isCritical);
 			if (currentWeaponContentObject.Weapon == WeaponType.GrenadeLauncher)
 			{
-				Vector2 vector = grenadeEndPoint;
-				float num6 = currentWeaponContentObject.BulletOffshoot;
+				Vector2 grenadeTarget = grenadeEndPoint;
+				float grenadeOffshoot = currentWeaponContentObject.BulletOffshoot;
 				if (trinketCount > 0)
 				{
-					num6 += (float)trinketCount * 0.2f + 1f;
+					grenadeOffshoot += (float)trinketCount * 0.2f + 1f;
 				}
-				if (flag)
+				if (isBackShot)
 				{
-					vector = -vector;
-					num6 += (float)trinketCount2 * 0.25f + 1.5f;
+					grenadeTarget = -grenadeTarget;
+					grenadeOffshoot += (float)trinketCount2 * 0.25f + 1.5f;
 				}
-				Vector2 offsetPos = vector + new Vector2(Random.Range(0f - num6, num6), Random.Range(0f - num6, num6));
+				Vector2 offsetPos = grenadeTarget + new Vector2(Random.Range(0f - grenadeOffshoot, grenadeOffshoot), Random.Range(0f - grenadeOffshoot, grenadeOffshoot));
 				bulletValues.OffsetPos = offsetPos;
 			}
 			_bulletPackage.BulletValues[i] = bulletValues;
@@ -1329,38 +1329,38 @@ public class PlayerBase : EntityBase
 		{
 			if (Singleton<MainManager>.Instance.GetGameRoomStateIsGame())
 			{
-				float num = (currentWeaponContentObject.Overheat ? (1f + overheatMeter * 2f) : 1f);
-				shootCooldown += GetShootRateTrinketValue() * num * Time.deltaTime;
+				float overheatFactor = (currentWeaponContentObject.Overheat ? (1f + overheatMeter * 2f) : 1f);
+				shootCooldown += GetShootRateTrinketValue() * overheatFactor * Time.deltaTime;
 			}
 			else
 			{
-				float num2 = (currentWeaponContentObject.Overheat ? (1f + overheatMeter * 2f) : 1f);
-				shootCooldown += num2 * Time.deltaTime;
+				float overheatFactor = (currentWeaponContentObject.Overheat ? (1f + overheatMeter * 2f) : 1f);
+				shootCooldown += overheatFactor * Time.deltaTime;
 			}
 		}
 		bool meterAccessible = Singleton<MainManager>.Instance.GetGameRoomStateIsGame() && Singleton<MainManager>.Instance.CheckIfLocalSinglePlayer();
-		bool flag = false;
-		float num3 = shootCooldown / currentWeaponContentObject.ShootCooldown;
+		bool isOverheated = false;
+		float cooldownFill = shootCooldown / currentWeaponContentObject.ShootCooldown;
 		if (currentWeaponContentObject.Overheat)
 		{
-			num3 = overheatMeter / 1f;
-			flag = overheated;
+			cooldownFill = overheatMeter / 1f;
+			isOverheated = overheated;
 		}
 		if (meterAccessible)
 		{
-			GameManager.Instance.GetGameCanvas().FillShootCooldownBar(currentWeaponContentObject.Overheat, num3, flag);
+			GameManager.Instance.GetGameCanvas().FillShootCooldownBar(currentWeaponContentObject.Overheat, cooldownFill, isOverheated);
 		}
-		Singleton<CursorManager>.Instance.GetCursor(localIndex).FillShootCooldownBar(currentWeaponContentObject.Overheat, num3, flag);
+		Singleton<CursorManager>.Instance.GetCursor(localIndex).FillShootCooldownBar(currentWeaponContentObject.Overheat, cooldownFill, isOverheated);
 	}
 
 	protected override float GetShootRateTrinketValue()
 	{
-		float num = base.GetShootRateTrinketValue();
+		float shootRate = base.GetShootRateTrinketValue();
 		if (lonelyBindleActive)
 		{
-			num *= TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.LoneBindle), 0.2f, true) + 0.25f;
+			shootRate *= TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.LoneBindle), 0.2f, true) + 0.25f;
 		}
-		return num;
+		return shootRate;
 	}
 
 	protected void PlayerWeaponShootAppearance(float _angle)
@@ -1398,26 +1398,26 @@ public class PlayerBase : EntityBase
 
 	protected void GrenadeLineRenderLogic()
 	{
-		Vector2 vector = Singleton<CursorManager>.Instance.GetCursor(localIndex).GetPositionWorld();
-		float num = currentWeaponContentObject.LimitMaxDistance + TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.WatchersSpyGlass), DAMAGE_WHITE_FLASH_TIME, false) * 10f;
-		float num2 = Mathf.Sqrt(CoolFunctions.SmartDistance(weaponShootPoint.position, vector));
-		float distance = Mathf.Clamp(num2, 0f, num);
+		Vector2 cursorPos = Singleton<CursorManager>.Instance.GetCursor(localIndex).GetPositionWorld();
+		float maxDistance = currentWeaponContentObject.LimitMaxDistance + TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.WatchersSpyGlass), DAMAGE_WHITE_FLASH_TIME, false) * 10f;
+		float cursorDistance = Mathf.Sqrt(CoolFunctions.SmartDistance(weaponShootPoint.position, cursorPos));
+		float distance = Mathf.Clamp(cursorDistance, 0f, maxDistance);
 		grenadeEndPoint = weaponShootPoint.position + CoolFunctions.DegreeToVector3(GetFacingAngle()) * distance;
 		weaponLineRenderer.SetPosition(0, weaponShootPoint.position);
 		weaponLineRenderer.SetPosition(1, grenadeEndPoint);
 		weaponLineEndPointTrans.position = grenadeEndPoint;
-		bool num3 = grenadeEndPointRenderTime >= 0.025f;
+		bool endPointReady = grenadeEndPointRenderTime >= 0.025f;
 		if (grenadeEndPointRenderTime < 0.025f)
 		{
 			grenadeEndPointRenderTime += Time.deltaTime;
 		}
-		if (num3)
+		if (endPointReady)
 		{
-			if (CoolFunctions.SmartDistance(weaponShootPoint.position, vector) > Mathf.Pow(num, 2f))
+			if (CoolFunctions.SmartDistance(weaponShootPoint.position, cursorPos) > Mathf.Pow(maxDistance, 2f))
 			{
 				weaponLineRendererOutOfRange.enabled = true;
 				weaponLineRendererOutOfRange.SetPosition(0, weaponShootPoint.position);
-				weaponLineRendererOutOfRange.SetPosition(1, weaponShootPoint.position + CoolFunctions.DegreeToVector3(GetFacingAngle()).normalized * num2);
+				weaponLineRendererOutOfRange.SetPosition(1, weaponShootPoint.position + CoolFunctions.DegreeToVector3(GetFacingAngle()).normalized * cursorDistance);
 			}
 			else
 			{
