@@ -1473,18 +1473,18 @@ public class PlayerBase : EntityBase
 				return;
 			}
 			RaftType _raftState2 = superRaftContentObject.RaftType;
-			float num = superRaftContentObject.RaftCost + (float)GetTrinketCount(TrinketType.QuanityWood);
+			float superRaftCost = superRaftContentObject.RaftCost + (float)GetTrinketCount(TrinketType.QuanityWood);
 			if (livingState == LivingState.Ghost)
 			{
 				_raftState2 = RaftType.Default;
 			}
-			if ((inputActiveAbility || (inputShootingPress && Singleton<OptionsManager>.Instance.GetEasySuperBuild())) && RaftController.GetIfRaftIsUpgradable(highlightedRaftState, livingState == LivingState.Normal) && buildCooldown >= maxBuildCooldown * num)
+			if ((inputActiveAbility || (inputShootingPress && Singleton<OptionsManager>.Instance.GetEasySuperBuild())) && RaftController.GetIfRaftIsUpgradable(highlightedRaftState, livingState == LivingState.Normal) && buildCooldown >= maxBuildCooldown * superRaftCost)
 			{
-				BuildRaft(highlightedRaftIndex, _raftState2, num);
+				BuildRaft(highlightedRaftIndex, _raftState2, superRaftCost);
 			}
-			else if (inputActiveAbility && highlightedRaftState == RaftType.Null && buildCooldown >= maxBuildCooldown * (1f + num))
+			else if (inputActiveAbility && highlightedRaftState == RaftType.Null && buildCooldown >= maxBuildCooldown * (1f + superRaftCost))
 			{
-				BuildRaft(highlightedRaftIndex, _raftState2, 1f + num);
+				BuildRaft(highlightedRaftIndex, _raftState2, 1f + superRaftCost);
 			}
 		}
 	}
@@ -1530,30 +1530,30 @@ public class PlayerBase : EntityBase
 	{
 		if (buildCooldown < maxBuildCooldown * (float)raftsMax)
 		{
-			float num = 1f;
-			float num2 = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.WorkGloves), 0.2f, true);
-			float num3 = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.MagicGlove), MOVE_DECEL, true);
-			float num4 = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.Dendrokinesis), 0.25f, true);
-			float num5 = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.QuanityWood), 0.2f, true);
-			float num6 = ((currentRaftType == RaftType.Construction) ? 1.5f : 1f);
-			float num7 = 1f;
-			float num8 = (GetAwesome() ? 50f : 1f);
+			float baseRate = 1f;
+			float workGlovesBonus = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.WorkGloves), 0.2f, true);
+			float magicGloveBonus = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.MagicGlove), MOVE_DECEL, true);
+			float dendrokinesisBonus = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.Dendrokinesis), 0.25f, true);
+			float quantityWoodBonus = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.QuanityWood), 0.2f, true);
+			float constructionBonus = ((currentRaftType == RaftType.Construction) ? 1.5f : 1f);
+			float toolboxBonus = 1f;
+			float awesomeBonus = (GetAwesome() ? 50f : 1f);
 			if (familyToolboxActive)
 			{
-				num7 = TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.FamilyToolbox), 0.05f, true) + 1.25f;
+				toolboxBonus = TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.FamilyToolbox), 0.05f, true) + 1.25f;
 			}
 			if (livingState == LivingState.Ghost)
 			{
-				num = 0.8f * (float)(TrinketManager.Instance.GetTrinketSquadCount(TrinketType.SpectralHammer) + 1);
+				baseRate = 0.8f * (float)(TrinketManager.Instance.GetTrinketSquadCount(TrinketType.SpectralHammer) + 1);
 			}
 			else if (commandState == CommandState.Build)
 			{
-				num = 0.825f;
+				baseRate = 0.825f;
 			}
 			if (HubManager.Instance != null || (GameManager.Instance != null && !GameManager.Instance.IsSafeBiome()))
 			{
 				float raftBuildSpeedPlayerCountModifier = GetRaftBuildSpeedPlayerCountModifier(Singleton<MainManager>.Instance.GetPlayerCount());
-				buildCooldown += raftBuildSpeedPlayerCountModifier * num * num2 * num3 * num4 * num5 * num7 * num8 * num6 * Time.deltaTime;
+				buildCooldown += raftBuildSpeedPlayerCountModifier * baseRate * workGlovesBonus * magicGloveBonus * dendrokinesisBonus * quantityWoodBonus * toolboxBonus * awesomeBonus * constructionBonus * Time.deltaTime;
 			}
 		}
 		raftsAvailable = Mathf.FloorToInt(buildCooldown / maxBuildCooldown);
@@ -1595,8 +1595,8 @@ public class PlayerBase : EntityBase
 	{
 		if (characterContentObject != null)
 		{
-			int num = (GetAwesome() ? 50 : 0);
-			raftsMax = characterContentObject.RaftStock + GetTrinketCount(TrinketType.BigPockets) + num;
+			int awesomeRafts = (GetAwesome() ? 50 : 0);
+			raftsMax = characterContentObject.RaftStock + GetTrinketCount(TrinketType.BigPockets) + awesomeRafts;
 			maxBuildCooldown = characterContentObject.BuildCooldown;
 			if (GetTrinketCount(TrinketType.QuanityWood) > 0)
 			{
@@ -1677,9 +1677,9 @@ public class PlayerBase : EntityBase
 					hammerSprite.flipY = true;
 				}
 			}
-			float num = 25f;
-			float num2 = (float)(180 - (int)num);
-			if (GetFacingAngle() < num || GetFacingAngle() > num2)
+			float hammerBehindAngleMin = 25f;
+			float hammerBehindAngleMax = (float)(180 - (int)hammerBehindAngleMin);
+			if (GetFacingAngle() < hammerBehindAngleMin || GetFacingAngle() > hammerBehindAngleMax)
 			{
 				hammerSprite.sortingOrder = sr.sortingOrder + 1;
 			}
