@@ -1970,7 +1970,7 @@ public class PlayerBase : EntityBase
 		}
 		if (characterContentObject.Character == CharacterType.Shark)
 		{
-			bool flag = GameManager.Instance != null && GameManager.Instance.IsSafeBiome();
+			bool inSafeBiome = GameManager.Instance != null && GameManager.Instance.IsSafeBiome();
 			bubbleHelmetAni.SetOffset(GetItemOffset());
 			bubbleHelmetAni.SetScale(skinContentObject.CharacterItemScaleSize);
 			if (bubbleHelmetAni.IsShowingBubble())
@@ -1979,12 +1979,12 @@ public class PlayerBase : EntityBase
 				{
 					bubbleHelmetAni.Toggle(_on: false);
 				}
-				else if (GetChauncyWaterReserveOver() && !flag)
+				else if (GetChauncyWaterReserveOver() && !inSafeBiome)
 				{
 					bubbleHelmetAni.PopBubble();
 				}
 			}
-			else if (groundState == GroundState.Land && livingState == LivingState.Normal && GetPlayerAniState() != PlayerAniState.Dead && GetPlayerAniState() != PlayerAniState.InChest && (!GetChauncyWaterReserveOver() || flag))
+			else if (groundState == GroundState.Land && livingState == LivingState.Normal && GetPlayerAniState() != PlayerAniState.Dead && GetPlayerAniState() != PlayerAniState.InChest && (!GetChauncyWaterReserveOver() || inSafeBiome))
 			{
 				bubbleHelmetAni.SpawnBubble();
 			}
@@ -2133,12 +2133,12 @@ public class PlayerBase : EntityBase
 	{
 		if ((GetLivingState() == LivingState.Normal && activeAbilityCooldown < characterContentObject.ActiveAbilityCooldown) || (GetLivingState() == LivingState.Ghost && activeAbilityCooldown < 2f))
 		{
-			float num = 1f;
+			float cooldownRate = 1f;
 			if (GetLivingState() == LivingState.Normal && GetTrinketCount(TrinketType.SoakedStopwatch) > 0)
 			{
-				num = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.SoakedStopwatch), MOVE_DECEL, true) + 0.25f;
+				cooldownRate = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.SoakedStopwatch), MOVE_DECEL, true) + 0.25f;
 			}
-			activeAbilityCooldown += Time.deltaTime * num;
+			activeAbilityCooldown += Time.deltaTime * cooldownRate;
 		}
 		if (livingState == LivingState.Ghost)
 		{
@@ -2442,12 +2442,12 @@ public class PlayerBase : EntityBase
 	{
 		abilityMoveUsedCount = abilityMoveUsedCount + 1;
 		int abilityIndex = CoolFunctions.GetAbilityIndex(playerIndex, abilityMoveUsedCount);
-		PlayerAttackController component = PoolManager.Instance.GetBetaHiFiveHitSpark().Spawn(_pos).GetComponent<PlayerAttackController>();
+		PlayerAttackController hiFiveHitSpark = PoolManager.Instance.GetBetaHiFiveHitSpark().Spawn(_pos).GetComponent<PlayerAttackController>();
 		PlayerAttackActivationValues _activationValues = new PlayerAttackActivationValues(isServer, GetIsOwned(), _playAudio: true, GetPlayerIndex(), abilityIndex);
-		component.SetCircleCollider(_on: true);
-		component.CallDelaySetCircleCollider(_on: false, MOVE_DECEL);
-		component.GetComponent<GeneralAnimatorController>().ResetFrame();
-		component.Activate(_activationValues);
+		hiFiveHitSpark.SetCircleCollider(_on: true);
+		hiFiveHitSpark.CallDelaySetCircleCollider(_on: false, MOVE_DECEL);
+		hiFiveHitSpark.GetComponent<GeneralAnimatorController>().ResetFrame();
+		hiFiveHitSpark.Activate(_activationValues);
 	}
 
 	public bool IsBetaSliding()
@@ -2507,13 +2507,13 @@ public class PlayerBase : EntityBase
 			return;
 		}
 		List<Prompt> list = new List<Prompt>();
-		bool flag = false;
+		bool promptsChanged = false;
 		if (Time.timeScale == 1f)
 		{
 			if (promptTimeFrozen)
 			{
 				promptTimeFrozen = false;
-				flag = true;
+				promptsChanged = true;
 			}
 		}
 		else
@@ -2526,13 +2526,13 @@ public class PlayerBase : EntityBase
 			if (!promptInteract.Showing)
 			{
 				promptInteract.Showing = true;
-				flag = true;
+				promptsChanged = true;
 			}
 		}
 		else if (promptInteract.Showing)
 		{
 			promptInteract.Showing = false;
-			flag = true;
+			promptsChanged = true;
 		}
 		if (!GetOnEventShip())
 		{
@@ -2544,7 +2544,7 @@ public class PlayerBase : EntityBase
 					if (!promptGhostAbility.Showing)
 					{
 						promptGhostAbility.Showing = true;
-						flag = true;
+						promptsChanged = true;
 					}
 					list.Add(promptGhostAbility);
 				}
@@ -2553,7 +2553,7 @@ public class PlayerBase : EntityBase
 					if (promptGhostAbility.Showing)
 					{
 						promptGhostAbility.Showing = false;
-						flag = true;
+						promptsChanged = true;
 					}
 					list.Add(characterContentObject.PromptActiveAbility);
 				}
@@ -2561,7 +2561,7 @@ public class PlayerBase : EntityBase
 				{
 					promptFire.Showing = true;
 					promptBuild.Showing = false;
-					flag = true;
+					promptsChanged = true;
 				}
 			}
 			else
@@ -2572,7 +2572,7 @@ public class PlayerBase : EntityBase
 				{
 					promptBuild.Showing = true;
 					promptFire.Showing = false;
-					flag = true;
+					promptsChanged = true;
 				}
 			}
 			list.Add(promptCommandSwap);
@@ -2580,9 +2580,9 @@ public class PlayerBase : EntityBase
 		else if (promptFire.Showing)
 		{
 			promptFire.Showing = false;
-			flag = true;
+			promptsChanged = true;
 		}
-		if (flag)
+		if (promptsChanged)
 		{
 			Singleton<PromptManager>.Instance.Display(list.ToArray());
 		}
@@ -2999,10 +2999,10 @@ public class PlayerBase : EntityBase
 				EmotePoup(Singleton<EmoteManager>.Instance.GetEmoteWheel(localIndex).GetEmoteChosen());
 			}
 		}
-		int num = Singleton<InputHandlerManager>.Instance.GetInputPressed_EmoteNumber(localIndex);
-		if (num != -1)
+		int emoteNumber = Singleton<InputHandlerManager>.Instance.GetInputPressed_EmoteNumber(localIndex);
+		if (emoteNumber != -1)
 		{
-			EmotePoup(num);
+			EmotePoup(emoteNumber);
 		}
 	}
 
@@ -3096,65 +3096,65 @@ public class PlayerBase : EntityBase
 	{
 		PingPopupType pingType = PingPopupType.Enemy;
 		bool _onWater = false;
-		Vector2 vector = Singleton<CursorManager>.Instance.GetCursor(localIndex).GetPositionWorld();
-		Vector2 vector2 = new Vector2(vector.x - 0.5f, vector.y + 0.5f);
-		Vector2 vector3 = new Vector2(vector.x + 0.5f, vector.y - 0.5f);
-		if (Physics2D.OverlapArea(vector2, vector3, chestLayer))
+		Vector2 cursorPos = Singleton<CursorManager>.Instance.GetCursor(localIndex).GetPositionWorld();
+		Vector2 areaCornerA = new Vector2(cursorPos.x - 0.5f, cursorPos.y + 0.5f);
+		Vector2 areaCornerB = new Vector2(cursorPos.x + 0.5f, cursorPos.y - 0.5f);
+		if (Physics2D.OverlapArea(areaCornerA, areaCornerB, chestLayer))
 		{
-			PickupDropController component = Physics2D.OverlapArea(vector2, vector3, chestLayer).GetComponent<PickupDropController>();
-			ShopItemController component2 = Physics2D.OverlapArea(vector2, vector3, chestLayer).GetComponent<ShopItemController>();
-			if (component != null)
+			PickupDropController pickupDrop = Physics2D.OverlapArea(areaCornerA, areaCornerB, chestLayer).GetComponent<PickupDropController>();
+			ShopItemController shopItem = Physics2D.OverlapArea(areaCornerA, areaCornerB, chestLayer).GetComponent<ShopItemController>();
+			if (pickupDrop != null)
 			{
-				if (component.GetPickupDropType() == PickupDropType.Bottle)
+				if (pickupDrop.GetPickupDropType() == PickupDropType.Bottle)
 				{
 					pingType = PingPopupType.Bottle;
-					if (component.GetGroundState() == GroundState.Water)
+					if (pickupDrop.GetGroundState() == GroundState.Water)
 					{
 						_onWater = true;
 					}
 				}
-				else if (component.GetPickupDropType() == PickupDropType.Chest)
+				else if (pickupDrop.GetPickupDropType() == PickupDropType.Chest)
 				{
 					pingType = PingPopupType.Chest;
-					if (component.GetGroundState() == GroundState.Water)
+					if (pickupDrop.GetGroundState() == GroundState.Water)
 					{
 						_onWater = true;
 					}
 				}
 			}
-			else if (component2 != null)
+			else if (shopItem != null)
 			{
-				if (component2.GetShopItemType() == ShopItemType.Bottle || component2.GetShopItemType() == ShopItemType.RandomBottle)
+				if (shopItem.GetShopItemType() == ShopItemType.Bottle || shopItem.GetShopItemType() == ShopItemType.RandomBottle)
 				{
 					pingType = PingPopupType.Bottle;
 				}
-				else if (component2.GetShopItemType() == ShopItemType.Heart)
+				else if (shopItem.GetShopItemType() == ShopItemType.Heart)
 				{
 					pingType = PingPopupType.Heart;
 				}
-				else if (component2.GetShopItemType() == ShopItemType.Egg)
+				else if (shopItem.GetShopItemType() == ShopItemType.Egg)
 				{
 					pingType = PingPopupType.Egg;
 				}
 			}
 		}
-		else if (Physics2D.OverlapArea(vector2, vector3, pickUpLayer) && Physics2D.OverlapArea(vector2, vector3, pickUpLayer).TryGetComponent<PickupDropController>(out var result) && result.GetPickupDropType() == PickupDropType.Heart)
+		else if (Physics2D.OverlapArea(areaCornerA, areaCornerB, pickUpLayer) && Physics2D.OverlapArea(areaCornerA, areaCornerB, pickUpLayer).TryGetComponent<PickupDropController>(out var result) && result.GetPickupDropType() == PickupDropType.Heart)
 		{
 			pingType = PingPopupType.Heart;
 		}
-		else if (Physics2D.OverlapArea(vector2, vector3, pickUpLayer) && Physics2D.OverlapArea(vector2, vector3, pickUpLayer).TryGetComponent<PickupMoneyController>(out var _))
+		else if (Physics2D.OverlapArea(areaCornerA, areaCornerB, pickUpLayer) && Physics2D.OverlapArea(areaCornerA, areaCornerB, pickUpLayer).TryGetComponent<PickupMoneyController>(out var _))
 		{
 			pingType = PingPopupType.Money;
 		}
-		else if (Physics2D.OverlapArea(vector2, vector3, playerLayer))
+		else if (Physics2D.OverlapArea(areaCornerA, areaCornerB, playerLayer))
 		{
-			EntityBase componentInParent = Physics2D.OverlapArea(vector2, vector3, playerLayer).GetComponentInParent<EntityBase>();
-			if (componentInParent != null)
+			EntityBase entity = Physics2D.OverlapArea(areaCornerA, areaCornerB, playerLayer).GetComponentInParent<EntityBase>();
+			if (entity != null)
 			{
-				if (componentInParent.GetEntityType() == EntityType.EggAnimal && componentInParent.GetComponent<EggAnimalController>().GetEggAnimalState() == EggAnimalState.Idle)
+				if (entity.GetEntityType() == EntityType.EggAnimal && entity.GetComponent<EggAnimalController>().GetEggAnimalState() == EggAnimalState.Idle)
 				{
 					pingType = PingPopupType.Egg;
-					if (componentInParent.GetGroundState() == GroundState.Water)
+					if (entity.GetGroundState() == GroundState.Water)
 					{
 						_onWater = true;
 					}
@@ -3165,17 +3165,17 @@ public class PlayerBase : EntityBase
 				}
 			}
 		}
-		else if (Physics2D.OverlapArea(vector2, vector3, enemyHurtBoxLayer))
+		else if (Physics2D.OverlapArea(areaCornerA, areaCornerB, enemyHurtBoxLayer))
 		{
 			pingType = PingPopupType.Target;
 		}
-		else if (RaftCheckerController.CheckForRaftArea(groundLayer, vector2, vector3))
+		else if (RaftCheckerController.CheckForRaftArea(groundLayer, areaCornerA, areaCornerB))
 		{
 			pingType = PingPopupType.Build;
 		}
 		pingCounter += 1f;
 		pingSpamTime = 0f;
-		CmdPingSpot(pingType, _onWater, vector);
+		CmdPingSpot(pingType, _onWater, cursorPos);
 	}
 
 	[Command(requiresAuthority = false)]
@@ -3325,8 +3325,8 @@ public class PlayerBase : EntityBase
 	{
 		if (GameManager.Instance != null)
 		{
-			PlayerEffectUIIconHandler playerEffectIconHandler = GameManager.Instance.GetGameCanvas().GetPlayerEffectIconHandler();
-			if (playerEffectIconHandler != null && Singleton<MainManager>.Instance.CheckIfLocalSinglePlayer())
+			PlayerEffectUIIconHandler uiIconHandler = GameManager.Instance.GetGameCanvas().GetPlayerEffectIconHandler();
+			if (uiIconHandler != null && Singleton<MainManager>.Instance.CheckIfLocalSinglePlayer())
 			{
 				if (playerDistanceSearcher != null)
 				{
@@ -3335,124 +3335,124 @@ public class PlayerBase : EntityBase
 					if (trinketCount > 0 && playerDistanceSearcher.DistanceChecker(_distance))
 					{
 						bffRingActive = true;
-						playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.BFFRing, -1f);
+						uiIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.BFFRing, -1f);
 					}
 					else
 					{
 						bffRingActive = false;
-						playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.BFFRing);
+						uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.BFFRing);
 					}
 					if (GetTrinketCount(TrinketType.LoneBindle) > 0 && !playerDistanceSearcher.GetHasEntityTarget())
 					{
 						lonelyBindleActive = true;
-						playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.LoneBindle, -1f);
+						uiIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.LoneBindle, -1f);
 					}
 					else
 					{
 						lonelyBindleActive = false;
-						playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.LoneBindle);
+						uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.LoneBindle);
 					}
 					int trinketCount2 = GetTrinketCount(TrinketType.FamilyToolbox);
 					float _distance2 = (float)(trinketCount2 - 1) * 3f + 4f;
 					if (trinketCount2 > 0 && playerDistanceSearcher.DistanceChecker(_distance2))
 					{
 						familyToolboxActive = true;
-						playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.FamilyToolbox, -1f);
+						uiIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.FamilyToolbox, -1f);
 					}
 					else
 					{
 						familyToolboxActive = false;
-						playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.FamilyToolbox);
+						uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.FamilyToolbox);
 					}
 					if (playerDistanceSearcher.GetHauntedLanternInRange())
 					{
 						hauntedLanternActive = true;
-						playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.HauntedLantern, -1f);
+						uiIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.HauntedLantern, -1f);
 					}
 					else
 					{
 						hauntedLanternActive = false;
-						playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.HauntedLantern);
+						uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.HauntedLantern);
 					}
 				}
 				if (GetTrinketCount(TrinketType.WaterShoes) > 0 && timeInCurrentGroundState < TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.WaterShoes), DAMAGE_WHITE_FLASH_TIME, true))
 				{
 					waterShoesActive = true;
-					playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.WaterShoes, -1f);
+					uiIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.WaterShoes, -1f);
 				}
 				else
 				{
 					waterShoesActive = false;
-					playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.WaterShoes);
+					uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.WaterShoes);
 				}
 				if (GetQuickDrawColaActive())
 				{
-					playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.QuickDrawCola, -1f);
+					uiIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.QuickDrawCola, -1f);
 				}
 				else
 				{
-					playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.QuickDrawCola);
+					uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.QuickDrawCola);
 				}
 				if (currentRaftType == RaftType.Buddy)
 				{
-					playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.Speed, -1f);
+					uiIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.Speed, -1f);
 				}
 				else
 				{
-					playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.Speed);
+					uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.Speed);
 				}
 				if (currentRaftType == RaftType.Construction)
 				{
-					playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.BuildRate, -1f);
+					uiIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.BuildRate, -1f);
 				}
 				else
 				{
-					playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.BuildRate);
+					uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.BuildRate);
 				}
 				if (currentRaftType == RaftType.Marksman)
 				{
-					playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.FireRate, -1f);
+					uiIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.FireRate, -1f);
 				}
 				else
 				{
-					playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.FireRate);
+					uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.FireRate);
 				}
 				if (statusEffectController != null)
 				{
 					if (statusEffectController.CheckForStatus(StatusEffectState.Burn))
 					{
-						playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.Burn, -1f);
+						uiIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.Burn, -1f);
 					}
 					else
 					{
-						playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.Burn);
+						uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.Burn);
 					}
 					if (statusEffectController.CheckForStatus(StatusEffectState.Freeze))
 					{
-						playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.Freeze, -1f);
+						uiIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.Freeze, -1f);
 					}
 					else
 					{
-						playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.Freeze);
+						uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.Freeze);
 					}
 					if (statusEffectController.CheckForStatus(StatusEffectState.Shock))
 					{
-						playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.Shock, -1f);
+						uiIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.Shock, -1f);
 					}
 					else
 					{
-						playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.Shock);
+						uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.Shock);
 					}
 				}
 			}
 			if (((healRaftCooldown < 5f && healRaftCooldown > 0f) || currentRaftType == RaftType.Heal) && GetLivingState() == LivingState.Normal)
 			{
 				float initTime = healRaftCooldown / 5f;
-				this.playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.HealOverTime, initTime);
+				playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.HealOverTime, initTime);
 			}
 			else
 			{
-				this.playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.HealOverTime);
+				playerEffectIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.HealOverTime);
 			}
 		}
 	}
