@@ -2336,8 +2336,7 @@ public class PlayerBase : EntityBase
 	{
 		if (_on)
 		{
-			float num = (float)robotoElectricExplosion.GetWeaponContent().BulletDamage * CalculateBaseDamageDealt();
-			robotoElectricExplosion.SetDamage(num);
+			robotoElectricExplosion.SetDamage(robotoElectricExplosion.GetWeaponContent().BulletDamage * CalculateBaseDamageDealt());
 			characterContentObject.AudioSpecial1.PlaySpacialInstance(centerTransform);
 		}
 		robotoElectricExplosion.SetAttackIndex(_attackIndex);
@@ -2399,8 +2398,7 @@ public class PlayerBase : EntityBase
 		{
 			if (activeAbilityState == ActiveAbilityState.Advanced)
 			{
-				float time = 0.33f;
-				GrantIFrames(time);
+				GrantIFrames(0.33f);
 			}
 			raftChecker.SetLockOnRaftStates(_on: false, _ignoreCurrentRaft: false, RaftType.Null);
 			SetLockMoveDirection(_on: false, _stopMovement: false);
