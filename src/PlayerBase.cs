@@ -130,7 +130,7 @@ public class PlayerBase : EntityBase
 	protected float currentSpeed;
 
 	[SerializeField]
-	protected float breathLeft = 6f;
+	protected float breathLeft = BREATH_MAX;
 
 	[Header("Player Content Objects")]
 	[SerializeField]
@@ -296,7 +296,7 @@ public class PlayerBase : EntityBase
 
 	protected float mutateAbilitySpeed = 1f;
 
-	protected float currentMoveFric = 0.2f;
+	protected float currentMoveFric = MOVE_FRIC_DEFAULT;
 
 	protected float buildHardWaitFallbackCooldown;
 
@@ -383,7 +383,7 @@ public class PlayerBase : EntityBase
 	{
 		base.Awake();
 		hammerSpriteTrans = hammerSprite.transform;
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < ContentManager.MAX_EMOTES; i++)
 		{
 			emoteIndexes.Add(0);
 		}
@@ -867,32 +867,32 @@ public class PlayerBase : EntityBase
 				float deadZoneValue = Singleton<InputHandlerManager>.Instance.GetDeadZoneValue();
 				if (Singleton<InputHandlerManager>.Instance.GetAxisMoveVertical(localIndex) > deadZoneValue)
 				{
-					movingDirection.y = Mathf.Lerp(movingDirection.y, 1f, 0.2f);
+					movingDirection.y = Mathf.Lerp(movingDirection.y, 1f, MOVE_LERP_SPEED);
 					trueMovingDirection = new Vector2(trueMovingDirection.x, 1f);
 				}
 				else if (Singleton<InputHandlerManager>.Instance.GetAxisMoveVertical(localIndex) < 0f - deadZoneValue)
 				{
-					movingDirection.y = Mathf.Lerp(movingDirection.y, -1f, 0.2f);
+					movingDirection.y = Mathf.Lerp(movingDirection.y, -1f, MOVE_LERP_SPEED);
 					trueMovingDirection = new Vector2(trueMovingDirection.x, -1f);
 				}
 				else
 				{
-					movingDirection.y = Mathf.Lerp(movingDirection.y, 0f, 0.2f);
+					movingDirection.y = Mathf.Lerp(movingDirection.y, 0f, MOVE_LERP_SPEED);
 					trueMovingDirection = new Vector2(trueMovingDirection.x, 0f);
 				}
 				if (Singleton<InputHandlerManager>.Instance.GetAxisMoveHorizontal(localIndex) < 0f - deadZoneValue)
 				{
-					movingDirection.x = Mathf.Lerp(movingDirection.x, -1f, 0.2f);
+					movingDirection.x = Mathf.Lerp(movingDirection.x, -1f, MOVE_LERP_SPEED);
 					trueMovingDirection = new Vector2(-1f, trueMovingDirection.y);
 				}
 				else if (Singleton<InputHandlerManager>.Instance.GetAxisMoveHorizontal(localIndex) > deadZoneValue)
 				{
-					movingDirection.x = Mathf.Lerp(movingDirection.x, 1f, 0.2f);
+					movingDirection.x = Mathf.Lerp(movingDirection.x, 1f, MOVE_LERP_SPEED);
 					trueMovingDirection = new Vector2(1f, trueMovingDirection.y);
 				}
 				else
 				{
-					movingDirection.x = Mathf.Lerp(movingDirection.x, 0f, 0.2f);
+					movingDirection.x = Mathf.Lerp(movingDirection.x, 0f, MOVE_LERP_SPEED);
 					trueMovingDirection = new Vector2(0f, trueMovingDirection.y);
 				}
 				if (movingDirection.magnitude > 1f)
@@ -909,14 +909,14 @@ public class PlayerBase : EntityBase
 			if (currentRaftType == RaftType.Frozen)
 			{
 				slippery = true;
-				if (currentMoveFric == 0.2f)
+				if (currentMoveFric == MOVE_FRIC_DEFAULT)
 				{
-					currentMoveFric = 0.9f;
+					currentMoveFric = MOVE_FRIC_FROZEN;
 				}
 			}
-			else if (currentRaftType != RaftType.Frozen && currentMoveFric == 0.9f)
+			else if (currentRaftType != RaftType.Frozen && currentMoveFric == MOVE_FRIC_FROZEN)
 			{
-				currentMoveFric = 0.2f;
+				currentMoveFric = MOVE_FRIC_DEFAULT;
 			}
 			if (inputMoving || IsHelvetiRolling() || IsBetaSliding())
 			{
@@ -949,7 +949,7 @@ public class PlayerBase : EntityBase
 				}
 				lastMovingDirection = movingDirection;
 				lastTrueMovingDirection = trueMovingDirection;
-				accel = (slippery ? 0.003125f : 0.125f);
+				accel = (slippery ? MOVE_ACCEL * MOVE_FROZEN_ACEEL_MODIFIER : MOVE_ACCEL);
 				SetMovementSpeed(accel, targetSpeed, movingDirection);
 			}
 			else if (moving)
@@ -958,7 +958,7 @@ public class PlayerBase : EntityBase
 			}
 			else if (!moving)
 			{
-				accel = (slippery ? 0.0075000003f : MOVE_DECEL);
+				accel = (slippery ? MOVE_DECEL * MOVE_FROZEN_ACEEL_MODIFIER : MOVE_DECEL);
 				SetMovementSpeed(accel, 0f, lastMovingDirection);
 			}
 			SetMovingDirectionZ();
@@ -1021,23 +1021,23 @@ public class PlayerBase : EntityBase
 			currentSpeed *= TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.LoneBindle), 0.2f, true) + 0.25f;
 		}
 		currentSpeed *= GetStatusSlowSpeed();
-		currentSpeed = Mathf.Min(currentSpeed, 0.75f);
+		currentSpeed = Mathf.Min(currentSpeed, SPEED_MAX);
 		Vector2 baseVelocity = currentSpeed * velocityDirection;
-		rb.velocity = (baseVelocity + GetKnockbackValue()) * 45f;
+		rb.velocity = (baseVelocity + GetKnockbackValue()) * MOVEMENT_MODIFER;
 	}
 
 	protected IEnumerator MoveFricSlow(bool _slippery)
 	{
 		if (_slippery)
 		{
-			currentMoveFric = 0.5f;
+			currentMoveFric = MOVE_FRIC_FROZEN_TURN_AROUND;
 		}
 		else
 		{
-			currentMoveFric = 0.1f;
+			currentMoveFric = MOVE_FRIC_TURN_AROUND;
 		}
 		yield return CoolFunctions.GetWait(0.125f);
-		currentMoveFric = 0.2f;
+		currentMoveFric = MOVE_FRIC_DEFAULT;
 	}
 
 	protected void SetMovingDirectionZ()
@@ -1048,14 +1048,14 @@ public class PlayerBase : EntityBase
 
 	protected void PlayerWindSpeedInWater()
 	{
-		float maxWindSpeed = 1.5f;
+		float maxWindSpeed = WIND_SPEED_MAX;
 		if (GetTrinketCount(TrinketType.DeadFish) > 0)
 		{
-			maxWindSpeed -= Mathf.Min(1.5f, TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.DeadFish), 0.25f, _includeOne: false));
+			maxWindSpeed -= Mathf.Min(WIND_SPEED_MAX, TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.DeadFish), 0.25f, _includeOne: false));
 		}
 		if (windSpeedInWater < maxWindSpeed)
 		{
-			windSpeedInWater += 1.25f * Time.deltaTime;
+			windSpeedInWater += WIND_SPEED_ACCELERATION * Time.deltaTime;
 		}
 		else if (windSpeedInWater > maxWindSpeed)
 		{
@@ -1406,8 +1406,8 @@ public class PlayerBase : EntityBase
 		weaponLineRenderer.SetPosition(0, weaponShootPoint.position);
 		weaponLineRenderer.SetPosition(1, grenadeEndPoint);
 		weaponLineEndPointTrans.position = grenadeEndPoint;
-		bool endPointReady = grenadeEndPointRenderTime >= 0.025f;
-		if (grenadeEndPointRenderTime < 0.025f)
+		bool endPointReady = grenadeEndPointRenderTime >= GRENADE_END_POINT_RENDER_WAIT_TIME;
+		if (grenadeEndPointRenderTime < GRENADE_END_POINT_RENDER_WAIT_TIME)
 		{
 			grenadeEndPointRenderTime += Time.deltaTime;
 		}
@@ -1537,7 +1537,7 @@ public class PlayerBase : EntityBase
 			float quantityWoodBonus = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.QuanityWood), 0.2f, true);
 			float constructionBonus = ((currentRaftType == RaftType.Construction) ? 1.5f : 1f);
 			float toolboxBonus = 1f;
-			float awesomeBonus = (GetAwesome() ? 50f : 1f);
+			float awesomeBonus = (GetAwesome() ? AWESOME_BUILD_RATE : 1f);
 			if (familyToolboxActive)
 			{
 				toolboxBonus = TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.FamilyToolbox), 0.05f, true) + 1.25f;
@@ -1564,7 +1564,7 @@ public class PlayerBase : EntityBase
 		}
 		if (buildHardWaitTime)
 		{
-			if (buildHardWaitFallbackCooldown < 0.75f)
+			if (buildHardWaitFallbackCooldown < BUILD_HARD_WAIT_FALLBACK_TIME)
 			{
 				buildHardWaitFallbackCooldown += Time.deltaTime;
 			}
@@ -1660,7 +1660,7 @@ public class PlayerBase : EntityBase
 	{
 		if (commandState == CommandState.Build && !AbilityBlocksCommands() && !GetOnEventShip() && !Singleton<MainManager>.Instance.GetCharacterInfoScreenEnabled() && !usingChest)
 		{
-			Vector3 position = new Vector3(0f, 0.5f, 0f) + GetItemOffset();
+			Vector3 position = new Vector3(0f, HAMMER_DEFAULT_OFFSET, 0f) + GetItemOffset();
 			hammerSprite.enabled = true;
 			hammerObject.localPosition = position;
 			hammerObject.DOLocalRotate(new Vector3(0f, 0f, GetFacingAngle()), 0.05f).SetEase(Ease.OutBack);
@@ -2618,12 +2618,12 @@ public class PlayerBase : EntityBase
 
 	protected override float GetHeightMax()
 	{
-		return 16f;
+		return HEIGHT_MAX;
 	}
 
 	public static float GetPingCheckDistance()
 	{
-		return 0.5f;
+		return PING_CHECK_DISTANCE;
 	}
 
 	public RoomPlayerProperties GetRoomPlayerProperties()
@@ -2653,9 +2653,9 @@ public class PlayerBase : EntityBase
 		}
 		if (GetTrinketCount(TrinketType.Dendrokinesis) > 0)
 		{
-			return 4f * TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.Dendrokinesis), 0.2f, true);
+			return BUILD_BASE_RANGE * TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.Dendrokinesis), 0.2f, true);
 		}
-		return 4f;
+		return BUILD_BASE_RANGE;
 	}
 
 	public PlayerAniState GetPlayerAniState()
@@ -2723,7 +2723,7 @@ public class PlayerBase : EntityBase
 
 	public bool GetChauncyWaterReserveOver()
 	{
-		return timeOnRaft >= 2.5f;
+		return timeOnRaft >= CHAUNCY_SUFFOCATE_START_TIME;
 	}
 
 	public override Vector3 GetItemOffset()
@@ -2738,7 +2738,7 @@ public class PlayerBase : EntityBase
 
 	public override float GetHealthMax()
 	{
-		return Mathf.Min(healthMax, 12f);
+		return Mathf.Min(healthMax, HEALTH_MAX);
 	}
 
 	protected Color GetOutlineColor()
@@ -2959,7 +2959,7 @@ public class PlayerBase : EntityBase
 		if (emoteCounter > 0f)
 		{
 			emoteSpamTime += Time.deltaTime;
-			if (emoteSpamTime >= 4f)
+			if (emoteSpamTime >= EMOTE_SPAM_TIME)
 			{
 				emoteSpamTime = 0f;
 				emoteCounter = 0f;
@@ -2981,7 +2981,7 @@ public class PlayerBase : EntityBase
 		{
 			emoteHoldTime += Time.deltaTime;
 		}
-		if (emoteHoldTime >= 0.125f && !emoteWheelActive)
+		if (emoteHoldTime >= EMOTE_WHEEL_SHOW_TIME && !emoteWheelActive)
 		{
 			emoteWheelActive = true;
 			Singleton<EmoteManager>.Instance.GetEmoteWheel(localIndex).Toggle(_on: true);
@@ -3016,7 +3016,7 @@ public class PlayerBase : EntityBase
 			emoteCounter += 1f;
 			if (emoteDuration <= 0f)
 			{
-				emoteDuration = 1.25f;
+				emoteDuration = EMOTE_DURATION;
 				CmdEmote(_index);
 			}
 		}
@@ -3052,7 +3052,7 @@ public class PlayerBase : EntityBase
 
 	protected virtual bool CanEmote()
 	{
-		if (GetPlayerSetup() && NetworkClient.active && !GetInMenu() && emoteCounter < 4f)
+		if (GetPlayerSetup() && NetworkClient.active && !GetInMenu() && emoteCounter < EMOTE_SPAM_MAX)
 		{
 			return true;
 		}
@@ -3070,7 +3070,7 @@ public class PlayerBase : EntityBase
 			if (pingCounter > 0f)
 			{
 				pingSpamTime += Time.deltaTime;
-				if (pingSpamTime >= 5f)
+				if (pingSpamTime >= PING_SPAM_TIME)
 				{
 					pingSpamTime = 0f;
 					pingCounter = 0f;
@@ -3095,8 +3095,8 @@ public class PlayerBase : EntityBase
 		PingPopupType pingType = PingPopupType.Enemy;
 		bool _onWater = false;
 		Vector2 cursorPos = Singleton<CursorManager>.Instance.GetCursor(localIndex).GetPositionWorld();
-		Vector2 areaCornerA = new Vector2(cursorPos.x - 0.5f, cursorPos.y + 0.5f);
-		Vector2 areaCornerB = new Vector2(cursorPos.x + 0.5f, cursorPos.y - 0.5f);
+		Vector2 areaCornerA = new Vector2(cursorPos.x - PING_CHECK_DISTANCE, cursorPos.y + PING_CHECK_DISTANCE);
+		Vector2 areaCornerB = new Vector2(cursorPos.x + PING_CHECK_DISTANCE, cursorPos.y - PING_CHECK_DISTANCE);
 		if (Physics2D.OverlapArea(areaCornerA, areaCornerB, chestLayer))
 		{
 			PickupDropController pickupDrop = Physics2D.OverlapArea(areaCornerA, areaCornerB, chestLayer).GetComponent<PickupDropController>();
@@ -3195,7 +3195,7 @@ public class PlayerBase : EntityBase
 
 	private bool CanPing()
 	{
-		if (pingCounter < 5f || Singleton<MainManager>.Instance.GetPlayerCount() <= 1)
+		if (pingCounter < PING_SPAM_MAX || Singleton<MainManager>.Instance.GetPlayerCount() <= 1)
 		{
 			return true;
 		}
@@ -3329,7 +3329,7 @@ public class PlayerBase : EntityBase
 				if (playerDistanceSearcher != null)
 				{
 					int trinketCount = GetTrinketCount(TrinketType.BFFRing);
-					float _distance = (float)(trinketCount - 1) * 3f + 4f;
+					float _distance = (float)(trinketCount - 1) * TrinketManager.BFF_RING_DISTANCE_INCREASE + TrinketManager.BFF_RING_DISTANCE;
 					if (trinketCount > 0 && playerDistanceSearcher.DistanceChecker(_distance))
 					{
 						bffRingActive = true;
@@ -3351,7 +3351,7 @@ public class PlayerBase : EntityBase
 						uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.LoneBindle);
 					}
 					int trinketCount2 = GetTrinketCount(TrinketType.FamilyToolbox);
-					float _distance2 = (float)(trinketCount2 - 1) * 3f + 4f;
+					float _distance2 = (float)(trinketCount2 - 1) * TrinketManager.FAMILY_TOOLBOX_STACK_INCREASE + TrinketManager.FAMILY_TOOLBOX_DISTANCE;
 					if (trinketCount2 > 0 && playerDistanceSearcher.DistanceChecker(_distance2))
 					{
 						familyToolboxActive = true;
@@ -3443,9 +3443,9 @@ public class PlayerBase : EntityBase
 					}
 				}
 			}
-			if (((healRaftCooldown < 5f && healRaftCooldown > 0f) || currentRaftType == RaftType.Heal) && GetLivingState() == LivingState.Normal)
+			if (((healRaftCooldown < HEAL_RAFT_COOLDOWN && healRaftCooldown > 0f) || currentRaftType == RaftType.Heal) && GetLivingState() == LivingState.Normal)
 			{
-				float initTime = healRaftCooldown / 5f;
+				float initTime = healRaftCooldown / HEAL_RAFT_COOLDOWN;
 				playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.HealOverTime, initTime);
 			}
 			else
