@@ -1010,7 +1010,7 @@ public class PlayerBase : EntityBase
 		}
 		if (waterShoesActive)
 		{
-			currentSpeed *= TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.WaterShoes), DAMAGE_WHITE_FLASH_TIME, _includeOne: true);
+			currentSpeed *= TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.WaterShoes), 0.15f, _includeOne: true);
 		}
 		if (GetTrinketCount(TrinketType.MacroMush) > 0)
 		{
@@ -1244,7 +1244,7 @@ public class PlayerBase : EntityBase
 		int trinketCount2 = GetTrinketCount(TrinketType.RearViewMirror);
 		if (trinketCount > 0)
 		{
-			totalBulletCount = ((bulletAmount <= 1) ? (totalBulletCount + trinketCount) : Mathf.CeilToInt((float)bulletAmount * ((float)trinketCount + MOVE_DECEL)));
+			totalBulletCount = ((bulletAmount <= 1) ? (totalBulletCount + trinketCount) : Mathf.CeilToInt((float)bulletAmount * ((float)trinketCount + 0.3f)));
 		}
 		if (trinketCount2 > 0)
 		{
@@ -1399,7 +1399,7 @@ public class PlayerBase : EntityBase
 	protected void GrenadeLineRenderLogic()
 	{
 		Vector2 cursorPos = Singleton<CursorManager>.Instance.GetCursor(localIndex).GetPositionWorld();
-		float maxDistance = currentWeaponContentObject.LimitMaxDistance + TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.WatchersSpyGlass), DAMAGE_WHITE_FLASH_TIME, false) * 10f;
+		float maxDistance = currentWeaponContentObject.LimitMaxDistance + TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.WatchersSpyGlass), 0.15f, false) * 10f;
 		float cursorDistance = Mathf.Sqrt(CoolFunctions.SmartDistance(weaponShootPoint.position, cursorPos));
 		float distance = Mathf.Clamp(cursorDistance, 0f, maxDistance);
 		grenadeEndPoint = weaponShootPoint.position + CoolFunctions.DegreeToVector3(GetFacingAngle()) * distance;
@@ -1454,7 +1454,7 @@ public class PlayerBase : EntityBase
 			{
 				RaftType _raftState = GetPlayerDefaultRaft();
 				SpecialRaftBuildType _specialRaftBuildType = SpecialRaftBuildType.Blank;
-				if (TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.DeluxeWood), DAMAGE_WHITE_FLASH_TIME, false) > Random.Range(0f, 1f))
+				if (TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.DeluxeWood), 0.15f, false) > Random.Range(0f, 1f))
 				{
 					_raftState = superRaftContentObject.RaftType;
 					_specialRaftBuildType = SpecialRaftBuildType.DeluxeWood;
@@ -1532,7 +1532,7 @@ public class PlayerBase : EntityBase
 		{
 			float baseRate = 1f;
 			float workGlovesBonus = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.WorkGloves), 0.2f, true);
-			float magicGloveBonus = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.MagicGlove), MOVE_DECEL, true);
+			float magicGloveBonus = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.MagicGlove), 0.3f, true);
 			float dendrokinesisBonus = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.Dendrokinesis), 0.25f, true);
 			float quantityWoodBonus = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.QuanityWood), 0.2f, true);
 			float constructionBonus = ((currentRaftType == RaftType.Construction) ? 1.5f : 1f);
@@ -2136,7 +2136,7 @@ public class PlayerBase : EntityBase
 			float cooldownRate = 1f;
 			if (GetLivingState() == LivingState.Normal && GetTrinketCount(TrinketType.SoakedStopwatch) > 0)
 			{
-				cooldownRate = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.SoakedStopwatch), MOVE_DECEL, true) + 0.25f;
+				cooldownRate = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.SoakedStopwatch), 0.3f, true) + 0.25f;
 			}
 			activeAbilityCooldown += Time.deltaTime * cooldownRate;
 		}
@@ -2443,7 +2443,7 @@ public class PlayerBase : EntityBase
 		PlayerAttackController hiFiveHitSpark = PoolManager.Instance.GetBetaHiFiveHitSpark().Spawn(_pos).GetComponent<PlayerAttackController>();
 		PlayerAttackActivationValues _activationValues = new PlayerAttackActivationValues(isServer, GetIsOwned(), _playAudio: true, GetPlayerIndex(), abilityIndex);
 		hiFiveHitSpark.SetCircleCollider(_on: true);
-		hiFiveHitSpark.CallDelaySetCircleCollider(_on: false, MOVE_DECEL);
+		hiFiveHitSpark.CallDelaySetCircleCollider(_on: false, 0.3f);
 		hiFiveHitSpark.GetComponent<GeneralAnimatorController>().ResetFrame();
 		hiFiveHitSpark.Activate(_activationValues);
 	}
@@ -3373,7 +3373,7 @@ public class PlayerBase : EntityBase
 						uiIconHandler.RemovePlayerEffectIcon(PlayerEffectIconType.HauntedLantern);
 					}
 				}
-				if (GetTrinketCount(TrinketType.WaterShoes) > 0 && timeInCurrentGroundState < TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.WaterShoes), DAMAGE_WHITE_FLASH_TIME, true))
+				if (GetTrinketCount(TrinketType.WaterShoes) > 0 && timeInCurrentGroundState < TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.WaterShoes), 0.15f, true))
 				{
 					waterShoesActive = true;
 					uiIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.WaterShoes, -1f);
