@@ -327,22 +327,22 @@ public class StatsManager : Singleton<StatsManager>
 
 	public int GetCharacterExperience(CharacterType _character)
 	{
-		string text = ContentManager.Instance.GetCharacter((int)_character).CharacterName.ToUpper();
-		return SavingManager.Instance.GetDataAsInt(GetGameSaveFile(), "stats_character_experience_" + text);
+		string characterName = ContentManager.Instance.GetCharacter((int)_character).CharacterName.ToUpper();
+		return SavingManager.Instance.GetDataAsInt(GetGameSaveFile(), "stats_character_experience_" + characterName);
 	}
 
 	public int GetCharacterLevel(CharacterType _character)
 	{
-		string text = ContentManager.Instance.GetCharacter((int)_character).CharacterName.ToUpper();
+		string characterName = ContentManager.Instance.GetCharacter((int)_character).CharacterName.ToUpper();
 		// Reads are capped at 30 even if a larger level was stored, so callers never see more than
 		// the maximum.
-		return Mathf.Min(30, SavingManager.Instance.GetDataAsInt(GetGameSaveFile(), "stats_character_level_" + text));
+		return Mathf.Min(30, SavingManager.Instance.GetDataAsInt(GetGameSaveFile(), "stats_character_level_" + characterName));
 	}
 
 	public int GetCharacterLevel(int _characterIndex)
 	{
-		string text = ContentManager.Instance.GetCharacter(_characterIndex).CharacterName.ToUpper();
-		return Mathf.Min(30, SavingManager.Instance.GetDataAsInt(GetGameSaveFile(), "stats_character_level_" + text));
+		string characterName = ContentManager.Instance.GetCharacter(_characterIndex).CharacterName.ToUpper();
+		return Mathf.Min(30, SavingManager.Instance.GetDataAsInt(GetGameSaveFile(), "stats_character_level_" + characterName));
 	}
 
 	/// <summary>
@@ -351,12 +351,12 @@ public class StatsManager : Singleton<StatsManager>
 	/// </summary>
 	public float GetAccountLevel()
 	{
-		float num = 0f;
+		float accountLevel = 0f;
 		for (int i = 0; i < ContentManager.Instance.GetAllCharactersCount(); i++)
 		{
-			num += (float)GetCharacterLevel(i) * 0.25f;
+			accountLevel += (float)GetCharacterLevel(i) * 0.25f;
 		}
-		return num;
+		return accountLevel;
 	}
 
 	/// <summary>
@@ -633,14 +633,14 @@ public class StatsManager : Singleton<StatsManager>
 
 	public void SetCharacterExperience(CharacterType _character, int _exp)
 	{
-		string text = ContentManager.Instance.GetCharacter((int)_character).CharacterName.ToUpper();
-		SavingManager.Instance.SetData(GetGameSaveFile(), "stats_character_experience_" + text, _exp);
+		string characterName = ContentManager.Instance.GetCharacter((int)_character).CharacterName.ToUpper();
+		SavingManager.Instance.SetData(GetGameSaveFile(), "stats_character_experience_" + characterName, _exp);
 	}
 
 	public void SetCharacterLevel(CharacterType _character, int _level)
 	{
-		string text = ContentManager.Instance.GetCharacter((int)_character).CharacterName.ToUpper();
-		SavingManager.Instance.SetData(GetGameSaveFile(), "stats_character_level_" + text, _level);
+		string characterName = ContentManager.Instance.GetCharacter((int)_character).CharacterName.ToUpper();
+		SavingManager.Instance.SetData(GetGameSaveFile(), "stats_character_level_" + characterName, _level);
 	}
 
 	public void SetGameTutorialCompleted(bool _on)
@@ -735,8 +735,8 @@ public class StatsManager : Singleton<StatsManager>
 	public void SavePlayerRunStats(PlayerRunStatEntry _entry)
 	{
 		SaveCharacterRunStats(_entry);
-		string text = _entry.Weapon.ToUpper();
-		SetWeaponRuns(text, GetWeaponRuns(text) + 1);
+		string weaponName = _entry.Weapon.ToUpper();
+		SetWeaponRuns(weaponName, GetWeaponRuns(weaponName) + 1);
 		SetKills(GetKills() + _entry.Kills);
 		SetDeaths(GetDeaths() + _entry.Deaths);
 		SetDamageDealt(GetDamageDealt() + _entry.DamageDealt);
@@ -878,26 +878,26 @@ public class StatsManager : Singleton<StatsManager>
 	/// </summary>
 	public void GainExperience(CharacterType _character, int _wavesCompleted, int _loops)
 	{
-		int num = GetCharacterLevel(_character);
-		float num2 = GetCharacterExperience(_character);
+		int level = GetCharacterLevel(_character);
+		float exp = GetCharacterExperience(_character);
 		// Loop multiplier: 0 loops gives 1.0, 4 loops gives 1.2. A negative loop count would
 		// shrink the gain.
-		float num3 = 0.05f * (float)_loops + 1f;
-		float num4 = (float)_wavesCompleted / 18f * 1000f * num3;
-		num4 = Mathf.Min(num4, 7500f);
-		float num5 = GetLevelToExp(num);
-		float num6 = num2 + num4;
-		Debug.Log("Waves Completed: " + _wavesCompleted + ". New EXP Gained: " + num4);
+		float loopMultiplier = 0.05f * (float)_loops + 1f;
+		float expGained = (float)_wavesCompleted / 18f * 1000f * loopMultiplier;
+		expGained = Mathf.Min(expGained, 7500f);
+		float expToNext = GetLevelToExp(level);
+		float totalExp = exp + expGained;
+		Debug.Log("Waves Completed: " + _wavesCompleted + ". New EXP Gained: " + expGained);
 		// The cost is recomputed after each level, so each level costs 25 more than the last.
-		while (num6 >= num5 && num < 30)
+		while (totalExp >= expToNext && level < 30)
 		{
-			num6 -= num5;
-			num++;
-			num5 = GetLevelToExp(num);
+			totalExp -= expToNext;
+			level++;
+			expToNext = GetLevelToExp(level);
 		}
-		num2 = num6;
+		exp = totalExp;
 		// Stored exp is truncated to an int, so the fraction of exp from each run is lost.
-		SetCharacterExperience(_character, (int)num2);
-		SetCharacterLevel(_character, num);
+		SetCharacterExperience(_character, (int)exp);
+		SetCharacterLevel(_character, level);
 	}
 }
