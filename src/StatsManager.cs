@@ -336,13 +336,13 @@ public class StatsManager : Singleton<StatsManager>
 		string characterName = ContentManager.Instance.GetCharacter((int)_character).CharacterName.ToUpper();
 		// Reads are capped at 30 even if a larger level was stored, so callers never see more than
 		// the maximum.
-		return Mathf.Min(30, SavingManager.Instance.GetDataAsInt(GetGameSaveFile(), "stats_character_level_" + characterName));
+		return Mathf.Min(MAX_CHARACTER_LEVEL, SavingManager.Instance.GetDataAsInt(GetGameSaveFile(), "stats_character_level_" + characterName));
 	}
 
 	public int GetCharacterLevel(int _characterIndex)
 	{
 		string characterName = ContentManager.Instance.GetCharacter(_characterIndex).CharacterName.ToUpper();
-		return Mathf.Min(30, SavingManager.Instance.GetDataAsInt(GetGameSaveFile(), "stats_character_level_" + characterName));
+		return Mathf.Min(MAX_CHARACTER_LEVEL, SavingManager.Instance.GetDataAsInt(GetGameSaveFile(), "stats_character_level_" + characterName));
 	}
 
 	/// <summary>
@@ -354,7 +354,7 @@ public class StatsManager : Singleton<StatsManager>
 		float accountLevel = 0f;
 		for (int i = 0; i < ContentManager.Instance.GetAllCharactersCount(); i++)
 		{
-			accountLevel += (float)GetCharacterLevel(i) * 0.25f;
+			accountLevel += (float)GetCharacterLevel(i) * CHARACTER_TO_ACCOUNT_LEVEL_VALUE;
 		}
 		return accountLevel;
 	}
@@ -365,7 +365,7 @@ public class StatsManager : Singleton<StatsManager>
 	/// </summary>
 	public static float GetLevelToExp(int _currentLevel)
 	{
-		return 1000f * (1f + ((float)_currentLevel * 0.025f));
+		return BASE_EXP_TO_LEVEL * (1f + ((float)_currentLevel * EXP_LEVEL_MAX_INCREASE));
 	}
 
 	public bool GetGameTutorialCompleted()
@@ -395,7 +395,7 @@ public class StatsManager : Singleton<StatsManager>
 
 	public int GetPathToKrakenWinsNeeded()
 	{
-		return 4;
+		return PATH_TO_KRAKEN_WINS_TO_SUPER;
 	}
 
 	/// <summary>
@@ -403,7 +403,7 @@ public class StatsManager : Singleton<StatsManager>
 	/// </summary>
 	public bool UnlockedSuperKraken()
 	{
-		return GetKrakenSwarmWins() >= 4;
+		return GetKrakenSwarmWins() >= PATH_TO_KRAKEN_WINS_TO_SUPER;
 	}
 
 	public int GetKrakenSwarmWins()
@@ -803,48 +803,48 @@ public class StatsManager : Singleton<StatsManager>
 
 	public int GetPointsKills(int _kills)
 	{
-		return _kills * 10;
+		return _kills * POINTS_KILLS;
 	}
 
 	public int GetPointsDeaths(int _deaths)
 	{
-		return 0 * _deaths;
+		return POINTS_DEATHS * _deaths;
 	}
 
 	public int GetPointsRaftsBuilt(int _rafts)
 	{
-		return _rafts * 2;
+		return _rafts * POINTS_RAFTS_BUILT;
 	}
 
 	public int GetPointsSuperRaftsBuilt(int _rafts)
 	{
-		return _rafts * 2;
+		return _rafts * POINTS_SUPER_RAFTS_BUILT;
 	}
 
 	public int GetPointsDamageDealt(float _damageDealt)
 	{
 		// Truncates toward zero, so under 100 damage scores nothing.
-		return (int)(_damageDealt * 0.01f);
+		return (int)(_damageDealt * POINTS_DAMAGE_DEALT);
 	}
 
 	public int GetPointsMoneyCollected(int _money)
 	{
-		return 1 * _money;
+		return POINTS_MONEY_COLLECTED * _money;
 	}
 
 	public int GetPointsMoneySpent(int _money)
 	{
-		return 1 * _money;
+		return POINTS_MONEY_SPENT * _money;
 	}
 
 	public int GetPointsBossKills(int _bossKills)
 	{
-		return _bossKills * 1000;
+		return _bossKills * POINTS_BOSS_KILLS;
 	}
 
 	public int GetPointsTrinketsCollected(int _trinketsCollected)
 	{
-		return _trinketsCollected * 100;
+		return _trinketsCollected * POINTS_TRINKETS_COLLECTED;
 	}
 
 	/// <summary>
@@ -882,14 +882,14 @@ public class StatsManager : Singleton<StatsManager>
 		float exp = GetCharacterExperience(_character);
 		// Loop multiplier: 0 loops gives 1.0, 4 loops gives 1.2. A negative loop count would
 		// shrink the gain.
-		float loopMultiplier = 0.05f * (float)_loops + 1f;
-		float expGained = (float)_wavesCompleted / 18f * 1000f * loopMultiplier;
-		expGained = Mathf.Min(expGained, 7500f);
+		float loopMultiplier = EXP_MODIFIER_PER_LOOP * (float)_loops + 1f;
+		float expGained = (float)_wavesCompleted / WAVES_PER_LOOP * BASE_EXP_TO_LEVEL * loopMultiplier;
+		expGained = Mathf.Min(expGained, MAX_EXP_PER_RUN);
 		float expToNext = GetLevelToExp(level);
 		float totalExp = exp + expGained;
 		Debug.Log("Waves Completed: " + _wavesCompleted + ". New EXP Gained: " + expGained);
 		// The cost is recomputed after each level, so each level costs 25 more than the last.
-		while (totalExp >= expToNext && level < 30)
+		while (totalExp >= expToNext && level < MAX_CHARACTER_LEVEL)
 		{
 			totalExp -= expToNext;
 			level++;
