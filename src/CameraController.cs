@@ -175,14 +175,14 @@ public class CameraController : MonoBehaviour
             if (cameraMode == CameraMode.Perfect && playerOneTrans != null && !playerOneInMenu)
             {
                 // Lerp Value
-                bool item_check = Singleton<InputHandlerManager>.Instance.GetInput_LookBeyond(0);
+                bool lookBeyond = Singleton<InputHandlerManager>.Instance.GetInput_LookBeyond(0);
                 // Holding look-beyond moves the view further toward the cursor; on a gamepad the
                 // range is wider (1 instead of 0.5) and the resting pull smaller (0.15 instead of
                 // 0.3).
-                float lookLerp = item_check ? 0.5f : 0.3f;
+                float lookLerp = lookBeyond ? 0.5f : 0.3f;
                 if (!Singleton<InputHandlerManager>.Instance.GetKeyboardOrMouseActive(0))
                 {
-                    lookLerp = item_check ? 1f : 0.15f;
+                    lookLerp = lookBeyond ? 1f : 0.15f;
                 }
 
                 // Get Lerp Position

@@ -254,23 +254,23 @@ public class CharacterInfoScreenController : MonoBehaviour
 
     private void Refresh(bool _override = false)
     {
-        int checkNum = InputHandlerManager.Instance.GetMenuPlayerInControl();
+        int menuPlayerIndex = InputHandlerManager.Instance.GetMenuPlayerInControl();
 
         // Each panel is rebuilt only when its selection changes, unless a rebuild is forced on
         // opening.
-        if(_override || characterContent != ContentManager.Instance.GetCurrentCharacter(checkNum))
+        if(_override || characterContent != ContentManager.Instance.GetCurrentCharacter(menuPlayerIndex))
         {
-            SetCharacter(ContentManager.Instance.GetCurrentCharacter(checkNum));
+            SetCharacter(ContentManager.Instance.GetCurrentCharacter(menuPlayerIndex));
         }
 
-        if (_override || weaponContent != ContentManager.Instance.GetCurrentWeapon(checkNum))
+        if (_override || weaponContent != ContentManager.Instance.GetCurrentWeapon(menuPlayerIndex))
         {
-            SetWeapon(ContentManager.Instance.GetCurrentWeapon(checkNum));
+            SetWeapon(ContentManager.Instance.GetCurrentWeapon(menuPlayerIndex));
         }
 
-        if (_override ||raftContent != ContentManager.Instance.GetCurrentRaft(checkNum))
+        if (_override ||raftContent != ContentManager.Instance.GetCurrentRaft(menuPlayerIndex))
         {
-            SetRaft(ContentManager.Instance.GetCurrentRaft(checkNum));
+            SetRaft(ContentManager.Instance.GetCurrentRaft(menuPlayerIndex));
         }
     }
     #endregion

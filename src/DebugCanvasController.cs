@@ -178,9 +178,9 @@ public class DebugCanvasController : NetworkBehaviour
             // Player-specific stats are left at their last text while no local player exists.
             if (GameManager.Instance.GetLocalGamePlayer() != null)
             {
-                int localIndex = GameManager.Instance.GetLocalGamePlayer().GetStatIndex();
-                damageDealtText.text = "Damage Dealt: " + (CoolFunctions.ConvertToDecimalPlace2(GameStatsManager.Instance.GetDamageDealt(localIndex)) * 10);
-                deathCountText.text = "Deaths: " + CoolFunctions.ConvertToDecimalPlace2(GameStatsManager.Instance.GetDeaths(localIndex));
+                int statIndex = GameManager.Instance.GetLocalGamePlayer().GetStatIndex();
+                damageDealtText.text = "Damage Dealt: " + (CoolFunctions.ConvertToDecimalPlace2(GameStatsManager.Instance.GetDamageDealt(statIndex)) * 10);
+                deathCountText.text = "Deaths: " + CoolFunctions.ConvertToDecimalPlace2(GameStatsManager.Instance.GetDeaths(statIndex));
             }
         }
     }

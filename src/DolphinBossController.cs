@@ -338,7 +338,7 @@ public class DolphinBossController : EnemyController
 
             yield return CoolFunctions.GetWait(shootTime);
 
-            float _b = Random.Range(1f, 4f);
+            float _speed = Random.Range(1f, 4f);
             float _size = 1f;
 
             if (TrinketManager.CheckToShrinkRay())
@@ -362,7 +362,7 @@ public class DolphinBossController : EnemyController
 
             // Every client spawns its own pooled rock. Only the server's copy gets isServer as
             // true, so the other copies are for display.
-            RpcShoot(shootPoint.position, _angle, _b, _size);
+            RpcShoot(shootPoint.position, _angle, _speed, _size);
 
             RpcPlayDolphinSound(DolphinState.Shoot);
         }
@@ -612,13 +612,13 @@ public class DolphinBossController : EnemyController
     /// </summary>
     public void DolphinWarningFlashColor(int _num)
     {
-        WarningColorFillType _c = WarningColorFillType.Full;
+        WarningColorFillType _fillType = WarningColorFillType.Full;
         if (_num == 1)
         {
-            _c = WarningColorFillType.Thirty;
+            _fillType = WarningColorFillType.Thirty;
         }
-        WarningFlashColor(warningSprite, _c, true);
-        WarningFlashColor(warningSpriteOutline, _c, false);
+        WarningFlashColor(warningSprite, _fillType, true);
+        WarningFlashColor(warningSpriteOutline, _fillType, false);
     }
 
     protected override void SpriteFlipUpdate()

@@ -237,11 +237,11 @@ public class EggAnimalController : HelperAllyController
 				currentSpeed = Mathf.Lerp(currentSpeed, 0f, MOVE_DECEL);
 			}
 			moveDirection = CoolFunctions.ClampAngle360(moveDirection);
-			float num = currentSpeed * GetStatusSlowSpeed();
+			float step = currentSpeed * GetStatusSlowSpeed();
 			float x = trans.position.x + CoolFunctions.LengthDirX(0.5f, moveDirection);
 			float y = trans.position.y + CoolFunctions.LengthDirY(0.5f, moveDirection);
-			float x2 = trans.position.x + CoolFunctions.LengthDirX(num, moveDirection);
-			float y2 = trans.position.y + CoolFunctions.LengthDirY(num, moveDirection);
+			float x2 = trans.position.x + CoolFunctions.LengthDirX(step, moveDirection);
+			float y2 = trans.position.y + CoolFunctions.LengthDirY(step, moveDirection);
 			movePosCheck = new Vector2(x, y);
 			movePosGo = new Vector2(x2, y2);
 			movePosToSprite.position = movePosCheck;
@@ -251,8 +251,8 @@ public class EggAnimalController : HelperAllyController
 			}
 			else
 			{
-				int num2 = Random.Range(50, 100);
-				moveDirection = moveDirection + Random.Range(-num2, num2);
+				int turnRange = Random.Range(50, 100);
+				moveDirection = moveDirection + Random.Range(-turnRange, turnRange);
 			}
 		}
 		moveArrow.localEulerAngles = new Vector3(0f, 0f, moveDirection);

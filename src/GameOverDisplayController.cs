@@ -256,8 +256,8 @@ public class GameOverDisplayController : MonoBehaviour
 
     private GameOverPlayerDisplayController CreatePlayerGameOverDisplay(GamePlayer _gamePlayer, Transform _parentTrans, bool _singleDisplay)
     {
-        GameObject player = Instantiate(_singleDisplay ? singlePlayerDisplayPrefab : playerDisplayPrefab, _parentTrans);
-        GameOverPlayerDisplayController gamePlayerDisplayController = player.GetComponent<GameOverPlayerDisplayController>();
+        GameObject displayObject = Instantiate(_singleDisplay ? singlePlayerDisplayPrefab : playerDisplayPrefab, _parentTrans);
+        GameOverPlayerDisplayController gamePlayerDisplayController = displayObject.GetComponent<GameOverPlayerDisplayController>();
         gamePlayerDisplayController.Setup(_gamePlayer, _singleDisplay);
 
         return gamePlayerDisplayController;

@@ -645,12 +645,12 @@ public class GamePlayer : PlayerBase
         }
 
         // replace one if heavier
-        int lowestDamage = topEnemyDamageData.FindIndex(e => e.TotalDamage == topEnemyDamageData.Min(d => d.TotalDamage));
+        int lowestDamageIndex = topEnemyDamageData.FindIndex(e => e.TotalDamage == topEnemyDamageData.Min(d => d.TotalDamage));
 
-        if (_damage >= topEnemyDamageData[lowestDamage].TotalDamage)
+        if (_damage >= topEnemyDamageData[lowestDamageIndex].TotalDamage)
         {   
-            topEnemyDamageData[lowestDamage] = new EnemyDamageData(_enemy);
-            topEnemyDamageData[lowestDamage].TotalDamage = _damage;
+            topEnemyDamageData[lowestDamageIndex] = new EnemyDamageData(_enemy);
+            topEnemyDamageData[lowestDamageIndex].TotalDamage = _damage;
         }
     }
 
@@ -2059,9 +2059,9 @@ public class GamePlayer : PlayerBase
 
     // private visuals
     [Command]
-    void CmdDestroyObject(GameObject _gc)
+    void CmdDestroyObject(GameObject _object)
     {
-        NetworkServer.Destroy(_gc);
+        NetworkServer.Destroy(_object);
     }
 
     public void ToggleSweat(bool _on)

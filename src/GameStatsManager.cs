@@ -603,11 +603,11 @@ public class GameStatsManager : NetworkBehaviour
 
 			SquadRunStatEntry squadEntry = GenerateSquadRunEntry();
 			// Update player runs
-			int loopCount = GameManager.Instance.WaveNumber - 1;
+			int wavesCompleted = GameManager.Instance.WaveNumber - 1;
 			if (debugMaxExperience)
 			{
-				// Debug override that passes a very large loop count to GainExperience.
-				loopCount = 500000;
+				// Debug override that passes a very large wavesCompleted to GainExperience.
+				wavesCompleted = 500000;
 			}
 			for (int i = 0; i < MainManager.MAX_PLAYER_COUNT; i++)
 			{
@@ -627,7 +627,7 @@ public class GameStatsManager : NetworkBehaviour
 						// The loop overwrites totalScore for each owned player, so the value
 						// returned is the score of the last owned player found.
 						totalScore = Singleton<StatsManager>.Instance.CalculateTotalScore(playerRunEntry, squadEntry);
-						Singleton<StatsManager>.Instance.GainExperience(playerRunEntry.Character, loopCount, playerRunEntry.Loops);
+						Singleton<StatsManager>.Instance.GainExperience(playerRunEntry.Character, wavesCompleted, playerRunEntry.Loops);
 						Singleton<StatsManager>.Instance.GainCoins(gamePlayer.GetCurrentCoins());
 						UploadPlayerChallengeScores(totalScore, true);
 					}

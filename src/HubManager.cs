@@ -490,15 +490,15 @@ public class HubManager : NetworkBehaviour
     }
     private bool CheckIfHostIsReady()
     {
-        bool _bool = false;
+        bool hostReady = false;
         if (SRBTNetworkRoomManager.Instance.GetHostRoomPlayer() != null)
         {
             if (SRBTNetworkRoomManager.Instance.GetHostRoomPlayer().readyToBegin)
             {
-                _bool = true;
+                hostReady = true;
             }
         }
-        return _bool;
+        return hostReady;
     }
     private float GetStartingHubReadyTimer()
     {

@@ -187,11 +187,11 @@ public class LockerInventoryButtonController : MonoBehaviour, IPointerEnterHandl
 		// only drive it while keyboard or mouse is active.
 		if (!Singleton<InputHandlerManager>.Instance.GetKeyboardOrMouseActiveMenu())
 		{
-			bool flag = highlighted;
+			bool wasHighlighted = highlighted;
 			highlighted = Singleton<MainManager>.Instance.GetEventSystem().currentSelectedGameObject == base.gameObject;
 			// Highlight is called only when the state flips, so the tweens are not restarted every
 			// frame.
-			if (flag != highlighted)
+			if (wasHighlighted != highlighted)
 			{
 				Highlight(highlighted);
 			}

@@ -25,13 +25,13 @@ public class MenuPlayerControlDisplayController : MonoBehaviour
 		localIndex = Singleton<InputHandlerManager>.Instance.GetMenuPlayerInControl();
 		// Shown only in local multiplayer, while in a menu or paused, and in the game or room
 		// state, so players can see who controls the menu.
-		bool flag = Singleton<MainManager>.Instance.CheckIfLocalMultiplayer() && (Singleton<MainManager>.Instance.GetInMenu() || Singleton<PauseManager>.Instance.Paused) && (Singleton<MainManager>.Instance.GetGameRoomStateIsGame() || Singleton<MainManager>.Instance.GetGameRoomStateIsRoom());
+		bool showDisplay = Singleton<MainManager>.Instance.CheckIfLocalMultiplayer() && (Singleton<MainManager>.Instance.GetInMenu() || Singleton<PauseManager>.Instance.Paused) && (Singleton<MainManager>.Instance.GetGameRoomStateIsGame() || Singleton<MainManager>.Instance.GetGameRoomStateIsRoom());
 		// Once the game is over the display is always hidden.
 		if (GameManager.Instance != null && GameManager.Instance.GetGameOver())
 		{
-			flag = false;
+			showDisplay = false;
 		}
-		if (flag)
+		if (showDisplay)
 		{
 			icon.sprite = Singleton<ContentManager>.Instance.GetCurrentCharacter(localIndex).Skins[Singleton<MainManager>.Instance.GetSkinIndex(localIndex)].Icon;
 			nameText.text = Singleton<MainManager>.Instance.GetLocalRoomPlayer().GetPlayerName(localIndex);

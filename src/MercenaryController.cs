@@ -72,16 +72,16 @@ public class MercenaryController : HelperAllyController
 
         offscreenIndicator.Activate(OffscreenIndicatorType.Egg);
 
-        MerchantShipController mrbShip = GameManager.Instance.GetEventShipController().GetComponent<MerchantShipController>();
-        if (mrbShip != null)
+        MerchantShipController merchantShip = GameManager.Instance.GetEventShipController().GetComponent<MerchantShipController>();
+        if (merchantShip != null)
         {
-            if(mrbShip.GetShopEventType1() == ShopEventType.Mercenary)
+            if(merchantShip.GetShopEventType1() == ShopEventType.Mercenary)
             {
-                trans.parent = mrbShip.GetPassengerSpot1();
+                trans.parent = merchantShip.GetPassengerSpot1();
             }
             else
             {
-                trans.parent = mrbShip.GetPassengerSpot2();
+                trans.parent = merchantShip.GetPassengerSpot2();
             }
         }
         trans.localPosition = Vector3.zero;

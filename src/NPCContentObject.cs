@@ -91,14 +91,14 @@ public class NPCContentObject : ContentObject
     {
         // Only slot 0 uses the daily seed. Other slots pass -1 as the seed, so they are not tied
         // to the day.
-        int getSeedWeapon = -1;
+        int seed = -1;
         //* Only if we are looking at Item 1 of the shop
         if(_itemCount == 0)
         {
-            getSeedWeapon = HubManager.Instance.GetLocalDailySeed() + ShopSeedOffset;
+            seed = HubManager.Instance.GetLocalDailySeed() + ShopSeedOffset;
         }
         // AvailableCosmeticContent must not be empty, or the indexing below fails.
-        int pickItemIndex = RandomSeedManager.GetRandomIntRaw(getSeedWeapon, 0, AvailableCosmeticContent.Count);
+        int pickItemIndex = RandomSeedManager.GetRandomIntRaw(seed, 0, AvailableCosmeticContent.Count);
         return AvailableCosmeticContent[pickItemIndex];
     }
 

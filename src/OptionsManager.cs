@@ -59,13 +59,13 @@ public class OptionsManager : Singleton<OptionsManager>
     {
 		// Language, resolution and volume loading below depend on this handler and on
 		// LocalizationManager being ready, so this must run after both exist.
-		var SRBTAPIHandlerModuleBase = Singleton<Torrolin.Works.APIManager>.Instance.GetAPIHandlerModule().GetComponent<SRBTAPIHandlerModuleBase>();
+		var apiHandler = Singleton<Torrolin.Works.APIManager>.Instance.GetAPIHandlerModule().GetComponent<SRBTAPIHandlerModuleBase>();
 
 		// Get Available Languages
 		availableLanguages = LocalizationManager.GetAllLanguages();
 		// systemLanguage must be set before GetLanguage is called further down, because it is the
 		// default when no language has been saved.
-		systemLanguage = SRBTAPIHandlerModuleBase.GetSystemLanguage();
+		systemLanguage = apiHandler.GetSystemLanguage();
 
 		// Get Available Resolutions
 		resolutions = Screen.resolutions.Select(resolution => new Resolution { width = resolution.width, height = resolution.height }).Distinct().ToList();
@@ -520,8 +520,8 @@ public class OptionsManager : Singleton<OptionsManager>
 		// need to refresh the available lobbies to rebuild the cached messages
 		if(Singleton<MainManager>.Instance.GetGameRoomStateIsRoom())
 		{
-			var SRBTAPIHandlerModuleBase = Singleton<Torrolin.Works.APIManager>.Instance.GetAPIHandlerModule().GetComponent<SRBTAPIHandlerModuleBase>();
-			SRBTAPIHandlerModuleBase.CallDisplayPublicLobbies();
+			var apiHandler = Singleton<Torrolin.Works.APIManager>.Instance.GetAPIHandlerModule().GetComponent<SRBTAPIHandlerModuleBase>();
+			apiHandler.CallDisplayPublicLobbies();
 		}
 	}
 

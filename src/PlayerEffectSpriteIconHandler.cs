@@ -83,8 +83,8 @@ public class PlayerEffectSpriteIconHandler : MonoBehaviour
         {
             fullIconCount++;
 
-            var gameObject = Instantiate(playerEffectIconPrefab, trans);
-            var effectIcon = gameObject.GetComponent<PlayerEffectSpriteIconController>();
+            var newIcon = Instantiate(playerEffectIconPrefab, trans);
+            var effectIcon = newIcon.GetComponent<PlayerEffectSpriteIconController>();
             effectIcon.SetPlayerEffectIconType(_iconType);
             playerEffectIcons.Add(effectIcon);
         }

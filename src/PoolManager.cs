@@ -1107,10 +1107,10 @@ public class PoolManager : NetworkBehaviour
             Transform randomSpawn = GameManager.Instance.GetEnemySpawnController().GetWindApexSpawnTransform(0.5f);
             Vector3 randomPos = new Vector3(randomSpawn.position.x + RandomSeedManager.GetRandomFloat(RandomSeedOffsetType.Buddies, -3f, 3f), randomSpawn.position.y + RandomSeedManager.GetRandomFloat(RandomSeedOffsetType.Buddies, -3f, 3f), 0);
             
-            var tempAnimal = sailor_Pool.Spawn(randomPos);
-            NetworkServer.Spawn(tempAnimal.gameObject);
+            var tempSailor = sailor_Pool.Spawn(randomPos);
+            NetworkServer.Spawn(tempSailor.gameObject);
 
-            var animal = tempAnimal.GetComponent<SailorController>();
+            var sailor = tempSailor.GetComponent<SailorController>();
 
             if (isServer)
             {
@@ -1119,7 +1119,7 @@ public class PoolManager : NetworkBehaviour
                     GameManager.Instance.RpcTextLogMessage(TextLogMessageType.SpawnSailor);
                 }
                 
-                animal.RpcSetSailorContentWithIndex(GenerateSailorsValues(ContentManager.Instance.GetRandomSailorIndex(), sailorCount + 10));
+                sailor.RpcSetSailorContentWithIndex(GenerateSailorsValues(ContentManager.Instance.GetRandomSailorIndex(), sailorCount + 10));
                 AddSailorCount(1);    
             }
         }
@@ -1787,8 +1787,8 @@ public class PoolManager : NetworkBehaviour
     {
         if (GameManager.Instance.DoesLocalGhostPlayerExist())
         {
-            LocalPickupDropController coinObj = soul_Pool.Spawn(_pos).GetComponent<LocalPickupDropController>();
-            coinObj.Activate();   
+            LocalPickupDropController soul = soul_Pool.Spawn(_pos).GetComponent<LocalPickupDropController>();
+            soul.Activate();   
         }
     }
     #endregion

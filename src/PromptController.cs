@@ -52,18 +52,18 @@ public class PromptController : MonoBehaviour
             {
                 string finalText = InputHandlerManager.Instance.GetInputActionBind(prompt.Input, 0).ToUpper();
 
-                Sprite m_iconSprite = null;
+                Sprite iconSprite = null;
                 // Every override is checked with no break, so when several share a binding the
                 // last matching entry wins. Matching is exact against the upper-cased bind text,
                 // so override Binding values must be written upper-case.
                 foreach (var ov in bindingOverrides)
                 {
                     if (ov.Binding == finalText)
-                        m_iconSprite = ov.Icon;
+                        iconSprite = ov.Icon;
                 }
 
-                if (m_iconSprite != null)
-                    DisplayBindingIcon(m_iconSprite);
+                if (iconSprite != null)
+                    DisplayBindingIcon(iconSprite);
                 else
                     DisplayBindingText(finalText);
             }

@@ -311,16 +311,16 @@ public class PunchCardMenuController : MenuBase
     {
         for (int i = 0; i < ContentManager.Instance.GetPunchCardCount(); i++)
         {
-            PunchCardContentObject punchCard = ContentManager.Instance.GetPunchCardContent(i);
+            PunchCardContentObject punchCardContent = ContentManager.Instance.GetPunchCardContent(i);
 
             //go through all rewards
             CharacterType characterType = ContentManager.Instance.GetCharacter(i).Character;
             // Rewards are checked up to and including the current level, capped at the track
             // length.
             for (int t = 0, l = Mathf.Min(StatsManager.Instance.GetCharacterLevel(characterType) + 1,
-                punchCard.PunchCardItems.Count); t < l; t++)
+                punchCardContent.PunchCardItems.Count); t < l; t++)
             {
-                ContentObject content = punchCard.PunchCardItems[t];
+                ContentObject content = punchCardContent.PunchCardItems[t];
                 if (content != null && !ContentManager.Instance.GetCategoryUnlocked(content))
                 {
                     MainManager.Instance.CallUnlockPopup(content, cg, true);

@@ -1007,10 +1007,10 @@ public class RaftController : MonoBehaviour
                 float _randomOffshoot = _weapon.BulletOffshoot;
                 // Each bullet gets a random spread of ±BulletOffshoot degrees and a random speed
                 // of ±BulletOffspeed. Every bullet has base damage 1 and is never critical.
-                float _newBulletOffshoot = _newAngle + Random.Range(-_randomOffshoot, _randomOffshoot);
+                float _newBulletAngle = _newAngle + Random.Range(-_randomOffshoot, _randomOffshoot);
                 float _newBulletSpeed = _weapon.BulletSpeed + Random.Range(-_weapon.BulletOffspeed, _weapon.BulletOffspeed);
 
-                BulletValues _bv = CreateBulletValues(extraSRTrans.position, 1, _newBulletSpeed, _newBulletOffshoot, 0, _isCritical);
+                BulletValues _bv = CreateBulletValues(extraSRTrans.position, 1, _newBulletSpeed, _newBulletAngle, 0, _isCritical);
 
                 _bp.BulletValues[i] = _bv;
             }

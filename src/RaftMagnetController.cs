@@ -46,7 +46,7 @@ public class RaftMagnetController : MonoBehaviour
     {
         // Both checks run on every call, so pickups and helpers are updated even when the other
         // one catches something.
-        bool obtainedPhys = PickupTriggerLogic(_other);
+        bool pickupObtained = PickupTriggerLogic(_other);
         bool helperObtained = HelperTriggerLogic(_other);
 
         if (raft != null)
@@ -54,7 +54,7 @@ public class RaftMagnetController : MonoBehaviour
             // Only an Idle raft is switched to Action. While the cooldown is running, the else
             // branch counts it down, and only while something stays in the trigger. Unity calls
             // this once per overlapping collider, so several overlaps drain it faster.
-            if ((obtainedPhys || helperObtained) && magnetRaftProcCooldown <= 0 && raft.GetRaftPhase() == RaftPhase.Idle)
+            if ((pickupObtained || helperObtained) && magnetRaftProcCooldown <= 0 && raft.GetRaftPhase() == RaftPhase.Idle)
             {
                 magnetRaftProcCooldown = MAGNET_RAFT_PROC_COOLDOWN;
                 RaftManager.Instance.SetRaftPhase(raft.GetGridIndex(), RaftPhase.Action);

@@ -1043,12 +1043,12 @@ public class RaftManager : NetworkBehaviour
     [ClientRpc]
     private void RpcRustyNailProc(int _gridIndex)
     {
-        Transform trans = rafts[_gridIndex].GetTransform();
+        Transform raftTrans = rafts[_gridIndex].GetTransform();
 
-        audioRustyNail.PlaySpacialInstance(trans);
+        audioRustyNail.PlaySpacialInstance(raftTrans);
         for (int i = 0; i < 8; i++)
         {
-            RustyNailController rustyNail = PoolManager.Instance.GetRustyNailPool().Spawn(trans.position).GetComponent<RustyNailController>();
+            RustyNailController rustyNail = PoolManager.Instance.GetRustyNailPool().Spawn(raftTrans.position).GetComponent<RustyNailController>();
             rustyNail.Activate(isServer, i * 45 + Random.Range(-10f, 10f));
             rustyNail.SetAttackIndex(_gridIndex + 12);
         }
@@ -1382,12 +1382,12 @@ public class RaftManager : NetworkBehaviour
                     availableRafts.Add(rafts[i]);
             }
 
-            int surrondingRafts = availableRafts.Count;
-            if (surrondingRafts > 0)
+            int fishingRaftCount = availableRafts.Count;
+            if (fishingRaftCount > 0)
             {
                 int targetIndex = availableRafts[Random.Range(0, availableRafts.Count)].GetGridIndex();
                 SetRaftPhase(targetIndex, RaftPhase.Action);
-                PoolManager.Instance.FishingRaftSpawn(surrondingRafts, rafts[targetIndex].GetTransform().position);
+                PoolManager.Instance.FishingRaftSpawn(fishingRaftCount, rafts[targetIndex].GetTransform().position);
                 RpcPlayRaftAudio(RaftType.Fishing, targetIndex);
             }
         }

@@ -90,23 +90,23 @@ public class SRBTNetworkRoomManager : NetworkRoomManager
         // Local slot 0 is always spawned here and returned as the connection's main player. Other
         // slots spawn through CmdSpawnLocalGamePlayer, and only when playing. With no properties
         // the result is null, which leaves Mirror to spawn its default player prefab.
-        SRBTNetworkRoomPlayer roomPlayerProperties = roomPlayer.GetComponent<SRBTNetworkRoomPlayer>();
+        SRBTNetworkRoomPlayer srbtRoomPlayer = roomPlayer.GetComponent<SRBTNetworkRoomPlayer>();
         GameObject firstObject = null;
 
-        for (int i = 0; i < roomPlayerProperties.GetRoomPlayerPropertiesCount(); i++)
+        for (int i = 0; i < srbtRoomPlayer.GetRoomPlayerPropertiesCount(); i++)
         {
             if (i == 0)
             {
                 // Spawn the first one
-                Vector3 startPosition = roomPlayerProperties.GetStartPosition(i);
+                Vector3 startPosition = srbtRoomPlayer.GetStartPosition(i);
                 firstObject = Instantiate(playerPrefab, startPosition, Quaternion.identity);
             }
             else
             {
-                if (roomPlayerProperties.GetRoomPlayerProperties(i).IsPlaying)
+                if (srbtRoomPlayer.GetRoomPlayerProperties(i).IsPlaying)
                 {
                     Debug.Log("Spawning player number: " + i);
-                    roomPlayerProperties.CmdSpawnLocalGamePlayer(i);
+                    srbtRoomPlayer.CmdSpawnLocalGamePlayer(i);
                 }
             }
         }

@@ -217,19 +217,19 @@ public class SailorController : HelperAllyController
                 }
                 moveDirection = CoolFunctions.ClampAngle360(moveDirection);
 
-                float d = currentSpeed * GetStatusSlowSpeed();
+                float moveSpeed = currentSpeed * GetStatusSlowSpeed();
 
                 // The raft is probed a fixed 0.5 ahead, whatever the step size, so slow steps
                 // still stop short of the edge.
                 float posCheckLength = 0.5f;
-                float x1 = trans.position.x + CoolFunctions.LengthDirX(posCheckLength, moveDirection);
-                float y1 = trans.position.y + CoolFunctions.LengthDirY(posCheckLength, moveDirection);
+                float movePosCheckX = trans.position.x + CoolFunctions.LengthDirX(posCheckLength, moveDirection);
+                float movePosCheckY = trans.position.y + CoolFunctions.LengthDirY(posCheckLength, moveDirection);
 
-                float x2 = trans.position.x + CoolFunctions.LengthDirX(d, moveDirection);
-                float y2 = trans.position.y + CoolFunctions.LengthDirY(d, moveDirection);
+                float movePosGoX = trans.position.x + CoolFunctions.LengthDirX(moveSpeed, moveDirection);
+                float movePosGoY = trans.position.y + CoolFunctions.LengthDirY(moveSpeed, moveDirection);
 
-                movePosCheck = new Vector2(x1, y1);
-                movePosGo = new Vector2(x2, y2);
+                movePosCheck = new Vector2(movePosCheckX, movePosCheckY);
+                movePosGo = new Vector2(movePosGoX, movePosGoY);
 
                 if (RaftCheckerController.CheckForRaftLand(groundLayer, movePosCheck))
                 {

@@ -81,10 +81,10 @@ public class ShipShopkeepController : MonoBehaviour
         {
             changeTalkAni = false;
 
-            int i = talkIndex;
+            int previousTalkIndex = talkIndex;
             // Rerolls until the index differs, so each new highlight switches to a different talk
             // clip; this needs Random.Range to be able to give a value other than the current one.
-            while(i == talkIndex)
+            while(previousTalkIndex == talkIndex)
             {
                 // Upper bound is exclusive, giving 0 to 3 to match the four Ani_Talk entries.
                 talkIndex = Random.Range(0, 4);
@@ -152,10 +152,10 @@ public class ShipShopkeepController : MonoBehaviour
     {
         if (ani != null)
         {
-			int state = GetAniState();
+			int aniStateHash = GetAniState();
             // CrossFade with zero duration runs every frame, snapping instantly to the state's
             // clip.
-            ani.CrossFade(state, 0, 0);
+            ani.CrossFade(aniStateHash, 0, 0);
         }
     }
 

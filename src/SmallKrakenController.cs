@@ -155,13 +155,13 @@ public class SmallKrakenController : EnemyController
 
     public void CallShootBall()
     {
-        float _speedMultiplier = 1f;
+        float _scale = 1f;
         if(TrinketManager.CheckToShrinkRay())
-            _speedMultiplier = 0.5f;
+            _scale = 0.5f;
 
         // Bullets inherit the kraken's scale and minion flag so they match its size and ownership.
         EnemyBulletController _bullet = PoolManager.Instance.GetKrakenSpitPool().Spawn(shootPoint.position).GetComponent<EnemyBulletController>();
-        _bullet.Activate(isServer, shootAngle, _speedMultiplier);
+        _bullet.Activate(isServer, shootAngle, _scale);
         _bullet.GetTransform().localScale = trans.localScale;
         _bullet.SetIsMinion(isMinion);
     }

@@ -54,10 +54,10 @@ public class ToucanEnemyController : EnemyController
             if (!CheckIfStunned())
             {
                 // Get speed
-                float speed2 = GetFullSpeed(FullSpeedType.NoMod, speed);
+                float fullSpeed = GetFullSpeed(FullSpeedType.NoMod, speed);
 
                 // Set Velocity to the direction * Speed + knockback
-                rb.velocity = (Vector3.right * speed2 * (facingRight ? 1 : -1)) + GetKnockbackValueVector3();
+                rb.velocity = (Vector3.right * fullSpeed * (facingRight ? 1 : -1)) + GetKnockbackValueVector3();
             }
             else
             {
@@ -68,7 +68,7 @@ public class ToucanEnemyController : EnemyController
     protected override void FindTargetPlayer()
     {
         // Index into the player list; stays 0 when there is only one player or none is targetable.
-        int minDistanceY = 0;
+        int closestPlayerIndex = 0;
         float minDistance = Mathf.Infinity;
 
         if(GameManager.Instance.GetFullGamePlayersCount() > 1)
@@ -85,13 +85,13 @@ public class ToucanEnemyController : EnemyController
                     if (minDistance > distance)
                     {
                         minDistance = distance;
-                        minDistanceY = i;
+                        closestPlayerIndex = i;
                     }
                 }
             }
         }
 
-        SetEnemyTarget(GameManager.Instance.GetGamePlayers()[minDistanceY].GetCenterTransform());
+        SetEnemyTarget(GameManager.Instance.GetGamePlayers()[closestPlayerIndex].GetCenterTransform());
     }
     protected override void ShadowUpdate()
     {

@@ -77,31 +77,31 @@ public class TrainingDummyController : MonoBehaviour
 		float damage = 0;
 		if (_other.CompareTag("Bullet") || _other.CompareTag("PlayerAttack"))
 		{
-			PlayerAttackController player = _other.GetComponent<PlayerAttackController>();
-			if (player == null)
+			PlayerAttackController playerAttack = _other.GetComponent<PlayerAttackController>();
+			if (playerAttack == null)
 			{
-				player = _other.GetComponentInParent<PlayerAttackController>();
+				playerAttack = _other.GetComponentInParent<PlayerAttackController>();
 			}
 
 			BulletController bullet = _other.GetComponent<BulletController>();
-			WeaponContentObject weaponContent = player.GetWeaponContent();
-			BulletSpriteContentObject bulletContent = player.GetBulletSpriteContent();
-			player.GetEntity();
+			WeaponContentObject weaponContent = playerAttack.GetWeaponContent();
+			BulletSpriteContentObject bulletContent = playerAttack.GetBulletSpriteContent();
+			playerAttack.GetEntity();
 
 			//If attack index is already hurt by, return.
-			if (attackIndexesHurtBy.Contains(player.GetAttackIndex()))
+			if (attackIndexesHurtBy.Contains(playerAttack.GetAttackIndex()))
 			{
 				// An attack already counted is still removed if it is destroyed on hit and does
 				// not explode.
 				if (weaponContent.DestroyOnHit && !weaponContent.Explode)
 				{
-					player.CallDestroy(true);
+					playerAttack.CallDestroy(true);
 				}
 
 				return 0;
 			}
 			//Damage.
-			damage = player.GetDamage();
+			damage = playerAttack.GetDamage();
 
 			//DPS.
 			dpsDamageDealt += (int)(damage * 10);
@@ -116,10 +116,10 @@ public class TrainingDummyController : MonoBehaviour
 			sr.flipX = _other.transform.position.x > centerTransform.position.x;
 
 			//Spawn a hurt number.
-			if (damage > 0 && player != null && player.GetLocalPlayer())
+			if (damage > 0 && playerAttack != null && playerAttack.GetLocalPlayer())
 			{
 				Vector3 pos = centerTransform.position;
-				DamageNumberType damageNumberType = (player != null && player.GetCritical()) ? DamageNumberType.Critical : DamageNumberType.Default;
+				DamageNumberType damageNumberType = (playerAttack != null && playerAttack.GetCritical()) ? DamageNumberType.Critical : DamageNumberType.Default;
 				ShowDamageNumber(damage, pos, damageNumberType);
 				PlayHurtSound(damageNumberType);
 			}
@@ -130,7 +130,7 @@ public class TrainingDummyController : MonoBehaviour
 				float max = 0.15f;
 				Vector3 offset = new Vector3(Random.Range(-max, max), Random.Range(-max, max), 0);
 
-				Vector3 pos = player.GetCenterPosition();
+				Vector3 pos = playerAttack.GetCenterPosition();
 				if (weaponContent.Weapon == WeaponType.Sniper)
 				{
 					pos = _other.ClosestPoint(trans.position);
@@ -152,18 +152,18 @@ public class TrainingDummyController : MonoBehaviour
 			{
 				// Lasting hitboxes record their index so later overlaps within the invulnerability
 				// window deal no damage.
-				StartCoroutine(CollectAttackHurtBy(player.GetAttackIndex(), weaponContent.EnemyIFrames));
+				StartCoroutine(CollectAttackHurtBy(playerAttack.GetAttackIndex(), weaponContent.EnemyIFrames));
 			}
 
 			//Cool Effects.
 			if (weaponContent.DestroyOnHit && !weaponContent.Explode)
 			{
-				player.CallDestroy(true);
+				playerAttack.CallDestroy(true);
 			}
 			// Exploding attacks skip the plain destroy above and explode instead.
 			if (weaponContent.Explode)
 			{
-				player.Explode();
+				playerAttack.Explode();
 			}
 		}
 
