@@ -82,7 +82,7 @@ public class PingPopupController : MonoBehaviour
     protected LayerMask playerLayer;
 
     //consts
-    private float PING_CHECK_DISTANCE = 2f;
+    private float pingCheckDistance = 2f;
     private const float PING_CIRCLE_RATE = 0.25f;
     private const int PING_CIRCLE_AMOUNT = 3;
 
@@ -102,7 +102,7 @@ public class PingPopupController : MonoBehaviour
 
         // Slightly larger than the player's ping check so the search box covers whatever the
         // player's ping check reached.
-        PING_CHECK_DISTANCE = PlayerBase.GetPingCheckDistance() + 0.5f;
+        pingCheckDistance = PlayerBase.GetPingCheckDistance() + 0.5f;
     }
 
     private void Update()
@@ -221,12 +221,12 @@ public class PingPopupController : MonoBehaviour
     //Determines if and which target
     private void FindTarget()
     {
-        // Corners of a square of half-width PING_CHECK_DISTANCE centred on the ping, top-left then
+        // Corners of a square of half-width pingCheckDistance centred on the ping, top-left then
         // bottom-right.
-        Vector2 pos1 = new Vector2(trans.position.x - PING_CHECK_DISTANCE,
-            trans.position.y + PING_CHECK_DISTANCE);
-        Vector2 pos2 = new Vector2(trans.position.x + PING_CHECK_DISTANCE,
-            trans.position.y - PING_CHECK_DISTANCE);
+        Vector2 pos1 = new Vector2(trans.position.x - pingCheckDistance,
+            trans.position.y + pingCheckDistance);
+        Vector2 pos2 = new Vector2(trans.position.x + pingCheckDistance,
+            trans.position.y - pingCheckDistance);
 
         //chest or bottle
         if (PingType == PingPopupType.Chest || PingType == PingPopupType.Bottle)

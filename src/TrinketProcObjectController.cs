@@ -23,7 +23,7 @@ public class TrinketProcObjectController : MonoBehaviour
 	#endregion
 
 	#region VARIABLES
-	private Vector3 angle = Vector3.zero;
+	private Vector3 direction = Vector3.zero;
 
 	private SpriteRenderer sr;
 	#endregion
@@ -37,7 +37,7 @@ public class TrinketProcObjectController : MonoBehaviour
 
 	private void Update()
 	{
-		transform.position += angle * speed * Time.deltaTime;
+		transform.position += direction * speed * Time.deltaTime;
 		// Speed decays by a per-frame factor, so the drift distance depends on frame rate, and
 		// speed is never restored on reuse.
 		speed *= decel;
@@ -46,7 +46,7 @@ public class TrinketProcObjectController : MonoBehaviour
 	public void Activate(Sprite _sprite, float _angle)
 	{
 		sr.sprite = _sprite;
-		angle = CoolFunctions.DegreeToVector2(_angle);
+		direction = CoolFunctions.DegreeToVector2(_angle);
 		// Kills running tweens so a reused object does not keep shrinking from its last
 		// activation.
 		transform.DOKill();
