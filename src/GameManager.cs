@@ -1725,9 +1725,7 @@ public class GameManager : NetworkBehaviour
 	public WaveContentObject GetWaveFromInBiomeIndex(int _waveNumber, int _offset = 0)
     {
 		int waveIndex = Mathf.Min(_waveNumber - 1 + _offset, GetCurrentBiome().GetWaves().Count - 1);
-		WaveContentObject currentWave = GetCurrentBiome().GetWaves()[Mathf.Max(0, waveIndex)];
-
-		return currentWave;
+		return GetCurrentBiome().GetWaves()[Mathf.Max(0, waveIndex)];
 	}
 
 	public bool GetGameOver()
@@ -2220,12 +2218,11 @@ public class GameManager : NetworkBehaviour
 
 	public static string FormatTime(float _time)
 	{
-		float ms = _time;
 		int sec = (int)_time;
 
 		int minutes = sec / 60;
 		int seconds = sec % 60;
-		float milliseconds = ms * 1000;
+		float milliseconds = _time * 1000;
 
 		milliseconds = milliseconds % 1000;
 		milliseconds = (int)System.Math.Round(milliseconds / 10);

@@ -106,7 +106,7 @@ public class GameOverPlayerDisplayController : MonoBehaviour
             Deaths = GameStatsManager.Instance.GetDeaths(localStatIndex),
             Rafts = GameStatsManager.Instance.GetRaftsBuilt(localStatIndex),
             SuperRafts = GameStatsManager.Instance.GetSuperRaftsBuilt(localStatIndex),
-            DamageDealt = (int)(((float)GameStatsManager.Instance.GetDamageDealt(localStatIndex)).ConvertToDecimalPlace2() * 10.0f),
+            DamageDealt = (int)(GameStatsManager.Instance.GetDamageDealt(localStatIndex).ConvertToDecimalPlace2() * 10.0f),
             MoneyCollected = GameStatsManager.Instance.GetMoneyTotal(),
             MoneySpent = GameStatsManager.Instance.GetMoneySpent(localStatIndex),
             BossKills = GameStatsManager.Instance.GetBossKills(),

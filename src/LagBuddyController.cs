@@ -279,8 +279,7 @@ public class LagBuddyController : MonoBehaviour
     /// </summary>
     private float GetRegularValue(float _amount)
     {
-        float _newAmount = CoolFunctions.ConvertToDecimalPlace1(_amount);
-        return _newAmount;
+        return CoolFunctions.ConvertToDecimalPlace1(_amount);
     }
     #endregion
 }

@@ -40,8 +40,8 @@ public class OfflineSceneController : MonoBehaviour
         // For a direct join, the address must be set before StartClient, because the client
         // connects to networkAddress.
         if (Singleton<QueueManager>.Instance.GetDirectJoining()) {
-            ((NetworkManager)SRBTNetworkRoomManager.Instance).networkAddress = Singleton<QueueManager>.Instance.GetDirectJoinAddress();
-            ((NetworkManager)SRBTNetworkRoomManager.Instance).StartClient();
+            SRBTNetworkRoomManager.Instance.networkAddress = Singleton<QueueManager>.Instance.GetDirectJoinAddress();
+            SRBTNetworkRoomManager.Instance.StartClient();
         }
     }
 

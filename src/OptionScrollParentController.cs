@@ -63,8 +63,7 @@ public class OptionScrollParentController : MonoBehaviour
 		{
 			scrollRectTransform.anchoredPosition += new Vector2(0f, 350f * Time.deltaTime);
 		}
-		float y = scrollRectTransform.anchoredPosition.y;
-		scrollRectTransform.anchoredPosition = new Vector2(scrollRectTransform.anchoredPosition.x, y);
+		scrollRectTransform.anchoredPosition = new Vector2(scrollRectTransform.anchoredPosition.x, scrollRectTransform.anchoredPosition.y);
 	}
 
 	public void Setup(int _localPlayerIndex)

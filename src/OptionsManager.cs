@@ -694,16 +694,12 @@ public class OptionsManager : Singleton<OptionsManager>
 	public bool GetFullScreen()
 	{
 		// Video options live in a separate save file from the other options.
-		var res = Singleton<Torrolin.Works.SavingManager>.Instance.GetDataAsBool(Singleton<StatsManager>.Instance.GetOptionsVideoSaveFile(), SAVE_VIDEO_FULLSCREEN, true);
-
-		return res;
+		return Singleton<Torrolin.Works.SavingManager>.Instance.GetDataAsBool(Singleton<StatsManager>.Instance.GetOptionsVideoSaveFile(), SAVE_VIDEO_FULLSCREEN, true);
 	}
 
 	public bool GetVsync()
 	{
-		var res = Singleton<Torrolin.Works.SavingManager>.Instance.GetDataAsBool(Singleton<StatsManager>.Instance.GetOptionsVideoSaveFile(), SAVE_VIDEO_VSYNC, true);
-
-		return res;
+		return Singleton<Torrolin.Works.SavingManager>.Instance.GetDataAsBool(Singleton<StatsManager>.Instance.GetOptionsVideoSaveFile(), SAVE_VIDEO_VSYNC, true);
 	}
 
 	public int GetResolutionIndex()
@@ -763,16 +759,12 @@ public class OptionsManager : Singleton<OptionsManager>
 
 	public bool GetMenuBlur()
 	{
-		var res = Singleton<Torrolin.Works.SavingManager>.Instance.GetDataAsBool(Singleton<StatsManager>.Instance.GetOptionsVideoSaveFile(), SAVE_VIDEO_MENU_BLUR, false);
-
-		return res;
+		return Singleton<Torrolin.Works.SavingManager>.Instance.GetDataAsBool(Singleton<StatsManager>.Instance.GetOptionsVideoSaveFile(), SAVE_VIDEO_MENU_BLUR, false);
 	}
 
 	public bool GetStatusParticles()
 	{
-		var res = Singleton<Torrolin.Works.SavingManager>.Instance.GetDataAsBool(Singleton<StatsManager>.Instance.GetOptionsVideoSaveFile(), SAVE_VIDEO_STATUS_PARTICLES, true);
-
-		return res;
+		return Singleton<Torrolin.Works.SavingManager>.Instance.GetDataAsBool(Singleton<StatsManager>.Instance.GetOptionsVideoSaveFile(), SAVE_VIDEO_STATUS_PARTICLES, true);
 	}
 
 	public void SetFullScreen(bool _value, bool _apply = true)

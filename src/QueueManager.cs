@@ -854,8 +854,7 @@ public class QueueManager : Singleton<QueueManager>
     public void SetLobbyGameState(bool _inGame)
     {
         // Always sends the lobby ID "0", not the stored lobbyID field.
-        string lobbyID = "0";
-        srbtAPIHandler.SetLobbyDataInGame(lobbyID, _inGame);
+        srbtAPIHandler.SetLobbyDataInGame("0", _inGame);
     }
 
     public void SetLobbyID(ulong _lobbyID)

@@ -262,11 +262,9 @@ public class SRBTNetworkRoomManager : NetworkRoomManager
     {
         foreach (var player in roomSlots)
         {
-            NetworkRoomPlayer roomPlayer = player as NetworkRoomPlayer;
-
             // Each connection's main object goes back to its room player, with authority kept,
             // before the gameplay scene loads again.
-            NetworkServer.ReplacePlayerForConnection(roomPlayer.connectionToClient, roomPlayer.gameObject, true);
+            NetworkServer.ReplacePlayerForConnection(player.connectionToClient, player.gameObject, true);
         }
 
         ServerChangeScene(GameplayScene);
@@ -295,9 +293,7 @@ public class SRBTNetworkRoomManager : NetworkRoomManager
         // null.
         if (_index >= 0 && _index < roomSlots.Count)
         {
-            NetworkRoomPlayer networkRoomPlayer = roomSlots[_index];
-            SRBTNetworkRoomPlayer srbtNetworExo = networkRoomPlayer.GetComponent<SRBTNetworkRoomPlayer>();
-            return srbtNetworExo;
+            return roomSlots[_index].GetComponent<SRBTNetworkRoomPlayer>();
         }
         else
         {

@@ -595,7 +595,7 @@ public class SteamSRBTAPIHandlerModule : SRBTAPIHandlerModuleBase {
             // These keys are what joiners and browsers read: HostAddress for the connection,
             // Version_Number for compatibility, and game_state/local_state for filtering.
             SteamMatchmaking.SetLobbyData(lobbyID, "HostAddress", SteamUser.GetSteamID().ToString());
-            SteamMatchmaking.SetLobbyData(lobbyID, "name", SteamFriends.GetPersonaName().ToString());
+            SteamMatchmaking.SetLobbyData(lobbyID, "name", SteamFriends.GetPersonaName());
             SteamMatchmaking.SetLobbyData(lobbyID, "Version_Number", Torrolin.Works.Telrifen.GetCompiledVersion());
             UpdateGameState(Singleton<QueueManager>.Instance.GetLobbyID());
             UpdateLocalState(Singleton<QueueManager>.Instance.GetLobbyID());
@@ -606,7 +606,7 @@ public class SteamSRBTAPIHandlerModule : SRBTAPIHandlerModuleBase {
             UpdatePartySize(SRBTNetworkRoomManager.Instance.roomSlots.Count);
 
             SteamMatchmaking.SetLobbyMemberData(lobbyID, "HostAddress", SteamUser.GetSteamID().ToString());
-            SteamMatchmaking.SetLobbyMemberData(lobbyID, "name", SteamFriends.GetPersonaName().ToString());
+            SteamMatchmaking.SetLobbyMemberData(lobbyID, "name", SteamFriends.GetPersonaName());
             SteamMatchmaking.SetLobbyMemberData(lobbyID, "Version_Number", Torrolin.Works.Telrifen.GetCompiledVersion());
             
             Singleton<QueueManager>.Instance.SetCurrentBehavior(QueueBehaviorType.Idle);

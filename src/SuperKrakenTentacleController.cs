@@ -227,13 +227,13 @@ public class SuperKrakenTentacleController : NetworkBehaviour
 		{
 			if (_damage > 0f)
 			{
-				RaftContentObject raftContentObject = ContentManager.Instance.GetRaftOfType((RaftType)_raftValues.Type);
+				RaftContentObject raftContentObject = ContentManager.Instance.GetRaftOfType(_raftValues.Type);
 				_damage *= raftContentObject.DamageMultiplier;
 
 				// Metal rafts hurt the kraken more the healthier they are: for example a base of
 				// 10 with a multiplier of 1 gives 30 at health 3 or more, 20 at health 2, and 10
 				// at health 1.
-				if ((RaftType)_raftValues.Type == RaftType.Metal)
+				if (_raftValues.Type == RaftType.Metal)
 				{
 					if (_raftValues.Health > 2)
 					{

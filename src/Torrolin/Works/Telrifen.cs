@@ -70,7 +70,7 @@ namespace Torrolin.Works
 
             if(_gameObject != null)
             {
-                Destroy(_gameObject.gameObject);
+                Destroy(_gameObject);
             }
         }
 
@@ -88,7 +88,7 @@ namespace Torrolin.Works
         /// </summary>
         public static string GetCompiledVersion()
         {
-            string _result = Application.version.ToString() + GetPlatformCode() + GetPlatformVersion().ToString();
+            string _result = Application.version + GetPlatformCode() + GetPlatformVersion().ToString();
 
             switch(Singleton<ConfigManager>.Instance.GetMode())
             {
