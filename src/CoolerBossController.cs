@@ -176,7 +176,7 @@ public class CoolerBossController : EnemyController {
 			for(int j = 0; j < phase; j++) {
 				float scale = 1f;
 				if(TrinketManager.CheckToShrinkRay())
-					scale = 0.5f; //The TRINKET! it makes the bottles smaller
+					scale = TrinketManager.SHRINK_RAY_SCALE; //The TRINKET! it makes the bottles smaller
 
 				// The y component is negated after the subtraction, so facingDirection is not
 				// simply the line from target to boss. It is recomputed per bottle but never

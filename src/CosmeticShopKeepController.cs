@@ -40,7 +40,7 @@ public class CosmeticShopKeepController : HubShopKeepController {
     /// </summary>
     private void ExclamationPointLogic() {
         bool showPoint = false;
-        for (int i = 0; i < 4; i++) {
+        for (int i = 0; i < HubManager.COSMETIC_SHOP_ITEM_COUNT; i++) {
             dailyItemChecking = HubManager.Instance.GetDailyShopItem(npcContentObject.NpcType, i);
             if (dailyItemChecking != null) {
                 if (!dailyItemChecking.GetUnlocked() && StatsManager.Instance.GetCoins() >= dailyItemChecking.ShopCost) {

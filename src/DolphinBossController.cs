@@ -343,7 +343,7 @@ public class DolphinBossController : EnemyController
 
             if (TrinketManager.CheckToShrinkRay())
             {
-                _size = 0.5f;
+                _size = TrinketManager.SHRINK_RAY_SCALE;
             }
 
             float _angle;

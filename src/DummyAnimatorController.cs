@@ -39,7 +39,7 @@ public class DummyAnimatorController : GeneralAnimatorController
     protected override float GetAniSpeed()
     {
         // Every state other than Spawn runs at 10 frames per second.
-        return aniState == DummyEnemyState.Spawn ? SPAWN_SPEED : 10f;
+        return aniState == DummyEnemyState.Spawn ? SPAWN_SPEED : ANI_DEFAULT_SPEED;
     }
 
     protected override void EndOfAnimationActions()

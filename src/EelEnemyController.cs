@@ -188,7 +188,7 @@ public class EelEnemyController : EnemyController
 
             if (TrinketManager.CheckToShrinkRay() == true)
             {
-                size = 0.5f;
+                size = TrinketManager.SHRINK_RAY_SCALE;
             }
 
             PrefabPoolBehaviour poolableObject = PoolManager.Instance.GetElectricBulletPool().Spawn(centerTransform.position);

@@ -339,7 +339,7 @@ public class EggAnimalController : HelperAllyController
 
 	protected override float GetTargetCooldownMax()
 	{
-		return 0.25f;
+		return EGG_TARGET_COOLDOWN_MAX;
 	}
 
 	public override Vector3 GetItemOffset()

@@ -264,13 +264,13 @@ public class EnemyController : NetworkBehaviour
     {
         int loopCount = GameManager.Instance.LoopCount;
 
-        if (isBossMaster) healthMax = enemyContentObject.Health * (loopCount * 2.25f + 1f);
-        else healthMax = enemyContentObject.Health * (loopCount * 1.33f + 1f);
+        if (isBossMaster) healthMax = enemyContentObject.Health * (loopCount * GameManager.BOSS_LOOP_HEALTH_INCREASE + 1f);
+        else healthMax = enemyContentObject.Health * (loopCount * GameManager.ENEMY_LOOP_HEALTH_INCREASE + 1f);
 
         health = healthMax;
         
         damage = enemyContentObject.Damage;
-        speed = enemyContentObject.Speed * (loopCount * 0.2f + 1f);
+        speed = enemyContentObject.Speed * (loopCount * GameManager.ENEMY_LOOP_SPEED_INCREASE + 1f);
 
         statusEffectDamage = enemyContentObject.StatusEffect;
 
@@ -1340,7 +1340,7 @@ public class EnemyController : NetworkBehaviour
         }
         else if (statusEffectController != null && statusEffectController.CheckForStatus(StatusEffectState.Slow))
         {
-            return 0.5f;
+            return StatusEffectController.STATUS_EFFECT_SLOW_SLOW;
         }
 
         return 1f;
@@ -1720,7 +1720,7 @@ public class EnemyController : NetworkBehaviour
 
     protected virtual bool CheckForFocusCleaver(Transform _otherEntityCenterTrans)
     {
-        return CoolFunctions.SmartDistance(centerTransform.position, _otherEntityCenterTrans.position) <= 12f;
+        return CoolFunctions.SmartDistance(centerTransform.position, _otherEntityCenterTrans.position) <= TrinketManager.FOCUS_CLEAVER_DISTANCE;
     }
 
     [ClientRpc]

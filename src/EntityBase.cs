@@ -401,8 +401,8 @@ public class EntityBase : NetworkBehaviour
         float pickle = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.SeaPickle), 0.35f, true);
         float marksmanRaft = currentRaftType == RaftType.Marksman ? HEART_FLASH_TIME : 1f;
         float cola = GetQuickDrawColaActive() ? 2f : 1f;
-        float lanternStack = GetTrinketCount(TrinketType.HauntedLantern) > 0 ? 1.1f + TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.HauntedLantern), 0.04f, true) : 1f;
-        float lanternActive = hauntedLanternActive ? 1.3f : 1f;
+        float lanternStack = GetTrinketCount(TrinketType.HauntedLantern) > 0 ? TrinketManager.HAUNTED_LANTERN_OWNED_FIRE_RATE_BUFF + TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.HauntedLantern), 0.04f, true) : 1f;
+        float lanternActive = hauntedLanternActive ? TrinketManager.HAUNTED_LANTERN_RANGE_FIRE_RATE_BUFF : 1f;
 
         float awesomeCoefficient = GetAwesome() ? AWESOME_FIRE_RATE : 1f;
 
@@ -761,7 +761,7 @@ public class EntityBase : NetworkBehaviour
     {
         WeaponContentObject newWeapon = ContentManager.Instance.GetFriendlyFireWeapon();
 
-        int playerBulletsAmount = Mathf.Min(4 + GetTrinketCount(TrinketType.MisfireMantle) * 2, 30);
+        int playerBulletsAmount = Mathf.Min(4 + GetTrinketCount(TrinketType.MisfireMantle) * 2, TrinketManager.MAX_MISFIRE_MANTLE_BULLETS);
 
         BulletPackage bulletPackage = new BulletPackage();
 
@@ -1816,7 +1816,7 @@ public class EntityBase : NetworkBehaviour
     {
         if (statusEffectController.CheckForStatus(StatusEffectState.Slow))
         {
-            return 0.5f;
+            return StatusEffectController.STATUS_EFFECT_SLOW_SLOW;
         }
 
         return 1f;

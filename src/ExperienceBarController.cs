@@ -63,7 +63,7 @@ public class ExperienceBarController : MonoBehaviour
         levelNumberText.text = _level.ToString() ?? "";
 
         // Level 30 is treated as the maximum: the bar is shown full in the maxed colour.
-        if (_level >= 30)
+        if (_level >= StatsManager.MAX_CHARACTER_LEVEL)
         {
             startFillBar.fillAmount = 1f;
             newFillBar.fillAmount = 0f;
@@ -139,7 +139,7 @@ public class ExperienceBarController : MonoBehaviour
         levelNumberText.text = level.ToString() ?? "";
         newFillBar.fillAmount = 0f;
 
-        if (level >= 30)
+        if (level >= StatsManager.MAX_CHARACTER_LEVEL)
         {
             startFillBar.color = maxedColor;
             startFillBar.fillAmount = 1f;

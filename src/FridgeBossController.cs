@@ -105,7 +105,7 @@ public class FridgeBossController : EnemyController
             float scale = 1f;
             if (TrinketManager.CheckToShrinkRay())
             {
-                scale = .5f;
+                scale = TrinketManager.SHRINK_RAY_SCALE;
             }
             RpcSpitShoot(shootPoint.position, UnityEngine.Random.Range(0f, 360f), scale);
 

@@ -1236,9 +1236,9 @@ public class GameManager : NetworkBehaviour
 		}
 		else
 		{
-			if (gamePlayers.Count < 4)
+			if (gamePlayers.Count < MainManager.MAX_PLAYER_COUNT)
 			{
-				int total = 4 - gamePlayers.Count;
+				int total = MainManager.MAX_PLAYER_COUNT - gamePlayers.Count;
 
 				for (int i = 0; i < total; i++)
 				{
@@ -1533,7 +1533,7 @@ public class GameManager : NetworkBehaviour
 
 	public float GetSpawnLoopChance()
 	{
-		return Mathf.Min((WaveNumber - 18f) / 18f * MAX_LOOP_ENEMY_SPAWN_CHANCE, MAX_LOOP_ENEMY_SPAWN_CHANCE);
+		return Mathf.Min((WaveNumber - StatsManager.WAVES_PER_LOOP) / StatsManager.WAVES_PER_LOOP * MAX_LOOP_ENEMY_SPAWN_CHANCE, MAX_LOOP_ENEMY_SPAWN_CHANCE);
 	}
 
 	[Server]

@@ -229,7 +229,7 @@ public class GamePlayer : PlayerBase
     {
         base.CharacterActiveAbility();
 
-        if (livingState == LivingState.Ghost && activeAbilityCooldown >= 2f && !GameManager.Instance.IsSafeBiome() && !GameManager.Instance.GetGameOver())
+        if (livingState == LivingState.Ghost && activeAbilityCooldown >= GHOST_PORTAL_COOLDOWN && !GameManager.Instance.IsSafeBiome() && !GameManager.Instance.GetGameOver())
         {
             ActiveAbilityGhost();
         }
@@ -303,7 +303,7 @@ public class GamePlayer : PlayerBase
         CoolFunctions.DisplayCanvasGroup(playerBottomArrow.GetCanvasGroup(), (ghostSoulPower >= 1f && livingState == LivingState.Ghost && !GameManager.Instance.GetGameOver()), false);
         if (livingState == LivingState.Ghost)
         {
-            ghostSoulPower += Time.deltaTime * 0.025f;
+            ghostSoulPower += Time.deltaTime * GHOST_SOUL_CHARGE_VALUE;
             soulMeterImageFill.fillAmount = ghostSoulPower;
         }
     }
@@ -329,10 +329,10 @@ public class GamePlayer : PlayerBase
     #region Breath
     void DisplayBreath()
     {
-        if (breathLeft < 6f && characterContentObject.Character != CharacterType.Penguin && livingState == LivingState.Normal)
+        if (breathLeft < BREATH_MAX && characterContentObject.Character != CharacterType.Penguin && livingState == LivingState.Normal)
         {
             playerEffectIconHandler.AddPlayerEffectIcon(PlayerEffectIconType.Breath, -1);
-            playerEffectIconHandler.GetBreathIcon().SetFill(breathLeft / 6f);
+            playerEffectIconHandler.GetBreathIcon().SetFill(breathLeft / BREATH_MAX);
         }
         else
         {
@@ -342,7 +342,7 @@ public class GamePlayer : PlayerBase
     
     void RegainBreath(float _rate)
     {
-        if (breathLeft < 6f)
+        if (breathLeft < BREATH_MAX)
             breathLeft += Time.deltaTime * _rate;
     }
 
@@ -372,9 +372,9 @@ public class GamePlayer : PlayerBase
     {
         breathLeft += _amount;
         
-        if(breathLeft > 6f)
+        if(breathLeft > BREATH_MAX)
         {
-            breathLeft = 6f;
+            breathLeft = BREATH_MAX;
         }
         else if(breathLeft <= 0)
         {
@@ -513,7 +513,7 @@ public class GamePlayer : PlayerBase
         }
         else if (_trinket == TrinketType.MacroMush)
         {
-            AddHealth(1.5f);
+            AddHealth(TrinketManager.MACROMUSH_HEALH_INCREASE);
         }
     }
 
@@ -541,7 +541,7 @@ public class GamePlayer : PlayerBase
             heartParticleEffect.SetParticleSystemMaterial(heartMaterial);
             heartFlashColor = heartMaterial.color;
         }
-        heartFlashTime = 1.5f;
+        heartFlashTime = HEART_FLASH_TIME;
 
         heartParticleEffect.PlayParticle();
     }
@@ -773,7 +773,7 @@ public class GamePlayer : PlayerBase
 
     public float GetTrinketHealthMax()
     {
-        return Mathf.Clamp(characterContentObject.Health + GetTrinketCount(TrinketType.RomanceNovel) + (GetTrinketCount(TrinketType.MacroMush) * 1.5f) - GetTrinketCount(TrinketType.SeaPickle) * 0.5f, 0.5f, 12f);
+        return Mathf.Clamp(characterContentObject.Health + GetTrinketCount(TrinketType.RomanceNovel) + (GetTrinketCount(TrinketType.MacroMush) * TrinketManager.MACROMUSH_HEALH_INCREASE) - GetTrinketCount(TrinketType.SeaPickle) * TrinketManager.SEAPICKLE_HEALH_DECREASE, 0.5f, HEALTH_MAX);
     }
 
     public float GetGhostSoulPower()
@@ -1010,7 +1010,7 @@ public class GamePlayer : PlayerBase
                     }
                 }
             }
-            else if (_other.CompareTag("Pickup") && CoolFunctions.SmartDistance(centerTransform.position, _other.transform.position) < Mathf.Pow(0.5f, 2))
+            else if (_other.CompareTag("Pickup") && CoolFunctions.SmartDistance(centerTransform.position, _other.transform.position) < Mathf.Pow(PICKUP_CHECK_DISTANCE, 2))
             {
                 if (_other.TryGetComponent<IPickup>(out IPickup newPickup))
                 {
@@ -1104,7 +1104,7 @@ public class GamePlayer : PlayerBase
         }
         else if(livingState == LivingState.Ghost)
         {
-            if (GetIsOwned() && _other.CompareTag("Pickup") && CoolFunctions.SmartDistance(centerTransform.position, _other.transform.position) < Mathf.Pow(0.5f, 2))
+            if (GetIsOwned() && _other.CompareTag("Pickup") && CoolFunctions.SmartDistance(centerTransform.position, _other.transform.position) < Mathf.Pow(PICKUP_CHECK_DISTANCE, 2))
             {
                 if (_other.TryGetComponent<IPickup>(out IPickup newPickup))
                 {
@@ -1638,7 +1638,7 @@ public class GamePlayer : PlayerBase
 
     public void ObtainSoul()
     {
-        ghostSoulPower = ghostSoulPower + 0.2f;
+        ghostSoulPower = ghostSoulPower + GHOST_SOUL_PICKUP_VALUE;
     }
 
     public void ObtainRafts(int _raftAmount)
@@ -2008,7 +2008,7 @@ public class GamePlayer : PlayerBase
         if (livingState == LivingState.Ghost && !GameManager.Instance.GetGameOver())
         {
             ghostSoulPower = 0;
-            breathLeft = 6f;
+            breathLeft = BREATH_MAX;
             SetLivingState(LivingState.Normal);
 
             if (ghostSlowPortal != null)
@@ -2040,7 +2040,7 @@ public class GamePlayer : PlayerBase
         yield return CoolFunctions.GetWait(0.25f);
         if (GetLivingState() == LivingState.Normal && GetTrinketCount(TrinketType.OrangeSoda) > 0 && Random.Range(0f, 1f) < TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.OrangeSoda), DAMAGE_WHITE_FLASH_TIME, false))
         {
-            Heal(4, PlayerHealType.OrangeSoda);
+            Heal(TrinketManager.ORANGE_SODA_HEAL, PlayerHealType.OrangeSoda);
 
             Singleton<ContentManager>.Instance.PlayAudioOrangeSoda();
         }

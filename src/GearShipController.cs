@@ -21,7 +21,7 @@ public class GearShipController : MerchantShipController
             // appending eight more entries.
             if (raftStock.Count <= 0)
             {
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < SHOP_ITEM_COUNT; i++)
                 {
                     trinketStock.Add(TrinketType.RomanceNovel);
 

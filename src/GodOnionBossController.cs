@@ -229,7 +229,7 @@ public class GodOnionBossController : EnemyController
    }
 
    [Server]
-   private IEnumerator BackToIdle(float _timeBeforeIdle = 0.25f)
+   private IEnumerator BackToIdle(float _timeBeforeIdle = TRANSITION_TIME)
    {
       yield return CoolFunctions.GetWait(_timeBeforeIdle);
 
@@ -285,7 +285,7 @@ public class GodOnionBossController : EnemyController
             float scale = 1;
             if (TrinketManager.CheckToShrinkRay())
             {
-               scale = 0.5f;
+               scale = TrinketManager.SHRINK_RAY_SCALE;
             }
 
             Transform whichPlayerBase;
@@ -379,7 +379,7 @@ public class GodOnionBossController : EnemyController
                float scale = 1;
                if (TrinketManager.CheckToShrinkRay())
                {
-                  scale = 0.5f;
+                  scale = TrinketManager.SHRINK_RAY_SCALE;
                }
 
                Vector3 spawnPos = GenerateForkSpawnPosition();
@@ -577,17 +577,17 @@ public class GodOnionBossController : EnemyController
       // Wait for outtro to start, this works for all God bosses, action is started in BossOuttroStart
       GameManager.Instance.BossOuttroStart(this, _scoreCount, _playerIndex, DEFAULT_BOSS_OUTTRO_TIME, CameraTargetType.Boss);
 
-      yield return CoolFunctions.GetWait(1f);
+      yield return CoolFunctions.GetWait(DEFAULT_BOSS_OUTTRO_EXPLOSION_START_TIME);
 
       // Start the explosion effect
-      StartCoroutine(CreateBossDeathExplosionEffect(DEFAULT_BOSS_OUTTRO_TIME, 0.75f));
+      StartCoroutine(CreateBossDeathExplosionEffect(DEFAULT_BOSS_OUTTRO_TIME, DEFAULT_BOSS_OUTTRO_LIGHT_START_TIME));
 
       // Charge up effect
-      yield return CoolFunctions.GetWait(0.25f);
+      yield return CoolFunctions.GetWait(DEFAULT_BOSS_OUTTRO_FLASH_START_TIME);
       // The white override starts at 0 and is tweened up to 1 over 0.75 s to give the charge-up
       // flash.
       SetEnemyMatColorOverride(Color.white, 0);
-      StartCoroutine(CoolFunctions.TweenMaterialFloat(enemyMat, "_Overide", 0, 1, 0.75f));
+      StartCoroutine(CoolFunctions.TweenMaterialFloat(enemyMat, "_Overide", 0, 1, DEFAULT_BOSS_OUTTRO_FLASH_DURATION));
 
       // Time before fade out
       yield return CoolFunctions.GetWait(2.75f);

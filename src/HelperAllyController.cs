@@ -469,7 +469,7 @@ public class HelperAllyController : EntityBase
         if (GetGroundState() == GroundState.Water && magnetValues.GetHasMagnetTarget()) {
             // Stops pushing within 0.05 of the target, which keeps the helper from jittering
             // around it.
-            if (CoolFunctions.SmartDistance(trans.position, magnetValues.GetMagnetTargetPosition()) > 0.05f) {
+            if (CoolFunctions.SmartDistance(trans.position, magnetValues.GetMagnetTargetPosition()) > IPickup.MAGNET_MIN_DISTANCE) {
                 Vector2 dir = (magnetValues.GetMagnetTargetPosition() - trans.position).normalized;
                 rb.velocity = new Vector2(dir.x, dir.y) * magnetValues.GetMagnetStrength();
                 magnetValues.MagnetStrengthLogic();

@@ -266,9 +266,9 @@ public class HubManager : NetworkBehaviour
         {
             // The list is kept at no fewer than four entries, with nulls as empty slots, because
             // AddHubPlayer can only place a player into a null slot.
-            if (hubPlayers.Count < 4)
+            if (hubPlayers.Count < MainManager.MAX_PLAYER_COUNT)
             {
-                int difference = 4 - hubPlayers.Count;
+                int difference = MainManager.MAX_PLAYER_COUNT - hubPlayers.Count;
                 for (int i = 0; i < difference; i++)
                 {
                     hubPlayers.Add(null);
@@ -767,7 +767,7 @@ public class HubManager : NetworkBehaviour
     private void ClearHubPlayers()
     {
         hubPlayers.Clear();
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MainManager.MAX_PLAYER_COUNT; i++)
         {
             hubPlayers.Add(null);
         }

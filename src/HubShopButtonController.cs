@@ -216,16 +216,16 @@ public class HubShopButtonController : MonoBehaviour, IPointerEnterHandler, IPoi
             switch (_contentObject.UnlockRarity)
             {
                 case RarityType.Common:
-                    cost = 20;
+                    cost = HubShopMenuController.TRINKET_COMMON_BASE_COST;
                     break;
                 case RarityType.Rare:
-                    cost = 30;
+                    cost = HubShopMenuController.TRINKET_RARE_BASE_COST;
                     break;
                 case RarityType.Epic:
-                    cost = 40;
+                    cost = HubShopMenuController.TRINKET_EPIC_BASE_COST;
                     break;
                 case RarityType.Cursed:
-                    cost = 30;
+                    cost = HubShopMenuController.TRINKET_CURSED_BASE_COST;
                     break;
             }
             moneyIcon.sprite = Singleton<ContentManager>.Instance.GetMoneyIcon(CurrencyType.Bottles);

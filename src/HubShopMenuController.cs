@@ -236,7 +236,7 @@ public class HubShopMenuController : MenuBase
         // Only the item list is cleared here; spawned buttons are left to listeners of
         // OnChangeShop.
         contentShopItems.Clear();
-        for(int i = 0; i < 4; i++)
+        for(int i = 0; i < HubManager.COSMETIC_SHOP_ITEM_COUNT; i++)
         {
             ContentObject shopItem = HubManager.Instance.GetDailyShopItem(_npc.NpcType, i);
             contentShopItems.Add(shopItem);

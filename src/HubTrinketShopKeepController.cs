@@ -51,16 +51,16 @@ public class HubTrinketShopKeepController : HubShopKeepController
         // If the shop menu has been found.
         if (hubShopMenu != null)
         {
-            if (hubShopMenu.GetCommonTrinketsLeftToUnlock() == true && bottleCount >= 20)
+            if (hubShopMenu.GetCommonTrinketsLeftToUnlock() == true && bottleCount >= HubShopMenuController.TRINKET_COMMON_BASE_COST)
             {
                 display = true;
-            } else if (hubShopMenu.GetRareTrinketsLeftToUnlock() == true && bottleCount >= 30)
+            } else if (hubShopMenu.GetRareTrinketsLeftToUnlock() == true && bottleCount >= HubShopMenuController.TRINKET_RARE_BASE_COST)
             {
                 display = true;
-            } else if (hubShopMenu.GetEpicTrinketsLeftToUnlock() == true && bottleCount >= 40)
+            } else if (hubShopMenu.GetEpicTrinketsLeftToUnlock() == true && bottleCount >= HubShopMenuController.TRINKET_EPIC_BASE_COST)
             {
                 display = true;
-            } else if (hubShopMenu.GetCursedTrinketsLeftToUnlock() == true && bottleCount >= 30)
+            } else if (hubShopMenu.GetCursedTrinketsLeftToUnlock() == true && bottleCount >= HubShopMenuController.TRINKET_CURSED_BASE_COST)
             {
                 display = true;
             }

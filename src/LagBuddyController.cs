@@ -84,9 +84,9 @@ public class LagBuddyController : MonoBehaviour
             }
 
             // Clamps small negative drift from repeated float subtraction back to exactly zero.
-            if (latencySimulation.jitter <= 0f)
+            if (latencySimulation.jitter <= LOWEST_VALUE)
             {
-                latencySimulation.jitter = 0f;
+                latencySimulation.jitter = LOWEST_VALUE;
             }
 
             jitterText.text = GetMultipliedPercentValue(latencySimulation.jitter) ?? "";
@@ -109,9 +109,9 @@ public class LagBuddyController : MonoBehaviour
                 latencySimulation.jitterSpeed -= 0.1f;
             }
 
-            if (latencySimulation.jitterSpeed <= 0f)
+            if (latencySimulation.jitterSpeed <= LOWEST_VALUE)
             {
-                latencySimulation.jitterSpeed = 0f;
+                latencySimulation.jitterSpeed = LOWEST_VALUE;
             }
 
             jitterSpeedText.text = GetRegularValue(latencySimulation.jitterSpeed).ToString() ?? "";
@@ -135,9 +135,9 @@ public class LagBuddyController : MonoBehaviour
                 latencySimulation.reliableLatency -= HIGHEST_VALUE;
             }
 
-            if (latencySimulation.reliableLatency <= 0f)
+            if (latencySimulation.reliableLatency <= LOWEST_VALUE)
             {
-                latencySimulation.reliableLatency = 0f;
+                latencySimulation.reliableLatency = LOWEST_VALUE;
             }
 
             if (latencySimulation.reliableLatency >= LATENCY_HIGHEST_VALUE)
@@ -166,9 +166,9 @@ public class LagBuddyController : MonoBehaviour
                 latencySimulation.unreliableLoss -= 10f;
             }
 
-            if (latencySimulation.unreliableLoss <= 0f)
+            if (latencySimulation.unreliableLoss <= LOWEST_VALUE)
             {
-                latencySimulation.unreliableLoss = 0f;
+                latencySimulation.unreliableLoss = LOWEST_VALUE;
             }
 
             if (latencySimulation.unreliableLoss >= HIGHEST_VALUE)
@@ -197,9 +197,9 @@ public class LagBuddyController : MonoBehaviour
                 latencySimulation.unreliableLatency -= HIGHEST_VALUE;
             }
 
-            if (latencySimulation.unreliableLatency <= 0f)
+            if (latencySimulation.unreliableLatency <= LOWEST_VALUE)
             {
-                latencySimulation.unreliableLatency = 0f;
+                latencySimulation.unreliableLatency = LOWEST_VALUE;
             }
 
             if (latencySimulation.unreliableLatency >= LATENCY_HIGHEST_VALUE)
@@ -227,9 +227,9 @@ public class LagBuddyController : MonoBehaviour
                 latencySimulation.unreliableScramble -= 10f;
             }
 
-            if (latencySimulation.unreliableScramble <= 0f)
+            if (latencySimulation.unreliableScramble <= LOWEST_VALUE)
             {
-                latencySimulation.unreliableScramble = 0f;
+                latencySimulation.unreliableScramble = LOWEST_VALUE;
             }
 
             if (latencySimulation.unreliableScramble >= HIGHEST_VALUE)

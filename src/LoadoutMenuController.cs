@@ -244,7 +244,7 @@ public class LoadoutMenuController : MenuBase
                 damage += wco.ExplosionContent.BulletDamage;
 
             // Weapon Damage bar must convert dumb numbers ranging (0 to 65) to be (0.0 to 1.0).. so ya.. thank you dumb
-            damageBar.fillAmount = (int)(damage * 10f) / 65f;
+            damageBar.fillAmount = (int)(damage * 10f) / CharacterInfoScreenController.MAX_DAMAGE;
 
             // Rate and range come in innocent, so all is well
             rateBar.fillAmount = wco.InfoRate;

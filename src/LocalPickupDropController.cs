@@ -289,7 +289,7 @@ public class LocalPickupDropController : MonoBehaviour, IPickup
 
     protected void MagnetLogic()
     {
-        if (magnetValues.GetHasMagnetTarget() && CoolFunctions.SmartDistance(trans.position, magnetValues.GetMagnetTargetPosition()) > 0.05f)
+        if (magnetValues.GetHasMagnetTarget() && CoolFunctions.SmartDistance(trans.position, magnetValues.GetMagnetTargetPosition()) > IPickup.MAGNET_MIN_DISTANCE)
         {
             magnetDirection = (magnetValues.GetMagnetTargetPosition() - trans.position).normalized;
             rb.velocity = magnetDirection * magnetValues.GetMagnetStrength();

@@ -27,7 +27,7 @@ public class LoopEnemyHolderController : MonoBehaviour
 
         foreach (LoopEnemyContentHolder holder in loopEnemyHolders)
         {
-            bool inWaveToSpawn = holder.GetWaveToStartSpawning() <= GameManager.Instance.WaveNumber - 18f;
+            bool inWaveToSpawn = holder.GetWaveToStartSpawning() <= GameManager.Instance.WaveNumber - StatsManager.WAVES_PER_LOOP;
             spawnChancePassed += holder.GetCategorySpawnChance();
             if (inWaveToSpawn && randomNum <= spawnChancePassed)
             {

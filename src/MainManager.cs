@@ -280,7 +280,7 @@ public class MainManager : Singleton<MainManager>
         localLoadoutValues = new List<LocalLoadoutValues>();
         for (int i = 0; i < MAX_PLAYER_COUNT; i++)
         {
-            localLoadoutValues.Add(new LocalLoadoutValues(5));
+            localLoadoutValues.Add(new LocalLoadoutValues(ContentManager.MAX_EMOTES));
         }
         for (int i = 0; i < localLoadoutValues.Count; i++)
         {
@@ -1432,7 +1432,7 @@ public class MainManager : Singleton<MainManager>
     /// Only one timeout runs at a time. A new call restarts the countdown instead of stacking a
     /// second one.
     /// </summary>
-    public void CallTimedOutConnection(float _time = 15)
+    public void CallTimedOutConnection(float _time = OFFLINE_TIME_OUT)
     {
         if (timeOutConnectionCoroutine != null)
         {

@@ -98,7 +98,7 @@ public class MissionMenuController : MenuBase
 
             // Exactly three daily slots are read here, while TryAvailableUnlocks walks
             // GetActiveDailyMissionCount; changing the daily count means changing both.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < MissionManager.DAILY_MISSION_COUNT; i++)
             {
                 MissionContentObject mission = Singleton<MissionManager>.Instance.GetActiveDailyMission(i);
                 if (mission.CanShowMission())

@@ -497,7 +497,7 @@ public class ModifierMenuController : MonoBehaviour
         if (_right)
         {
             leaderboardCountView++;
-            if(leaderboardCountView > 4)
+            if(leaderboardCountView > MainManager.MAX_PLAYER_COUNT)
             {
                 leaderboardCountView = 0;
             }
@@ -506,7 +506,7 @@ public class ModifierMenuController : MonoBehaviour
             leaderboardCountView--;
             if (leaderboardCountView < 0)
             {
-                leaderboardCountView = 4;
+                leaderboardCountView = MainManager.MAX_PLAYER_COUNT;
             }
         }
 

@@ -57,11 +57,11 @@ public class OptionScrollParentController : MonoBehaviour
 		// second, for example about 5.8 units in one frame at 60 fps.
 		if (Singleton<InputHandlerManager>.Instance.GetAxisAimVertical(localPlayerIndex) > deadZoneValue)
 		{
-			scrollRectTransform.anchoredPosition -= new Vector2(0f, 350f * Time.deltaTime);
+			scrollRectTransform.anchoredPosition -= new Vector2(0f, SCROLL_SPEED * Time.deltaTime);
 		}
 		else if (Singleton<InputHandlerManager>.Instance.GetAxisAimVertical(localPlayerIndex) < 0f - deadZoneValue)
 		{
-			scrollRectTransform.anchoredPosition += new Vector2(0f, 350f * Time.deltaTime);
+			scrollRectTransform.anchoredPosition += new Vector2(0f, SCROLL_SPEED * Time.deltaTime);
 		}
 		scrollRectTransform.anchoredPosition = new Vector2(scrollRectTransform.anchoredPosition.x, scrollRectTransform.anchoredPosition.y);
 	}

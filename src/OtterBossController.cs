@@ -150,7 +150,7 @@ public class OtterBossController : EnemyController
         float scale = 1f;
         if (TrinketManager.CheckToShrinkRay())
         {
-            scale = .5f;
+            scale = TrinketManager.SHRINK_RAY_SCALE;
         }
         RpcShoot(otterShotType, shotSpeed, scale);
 

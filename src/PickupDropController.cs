@@ -509,7 +509,7 @@ public class PickupDropController : NetworkBehaviour, IPickup
                 airHeight = airHeight + airDropValues.DropHeightRate();
             }
             
-            srTrans.localPosition = new Vector3(0f, bobCurve.Evaluate(airHeight) * airDropValues.DropHeightMultiplier() * 4f, 0f);
+            srTrans.localPosition = new Vector3(0f, bobCurve.Evaluate(airHeight) * airDropValues.DropHeightMultiplier() * HEIGHT_MAX, 0f);
 
             if (airDropValues.AirDropRotate && !TimeManager.Instance.GetPaused())
             {

@@ -225,7 +225,7 @@ public class PirateCaptainEnemyController : EnemyController
 
                             if (TrinketManager.CheckToShrinkRay())
                             {
-                                _shootScale = 0.5f;
+                                _shootScale = TrinketManager.SHRINK_RAY_SCALE;
                             }
 
                             //SHOOT!!

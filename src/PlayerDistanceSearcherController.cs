@@ -124,7 +124,7 @@ public class PlayerDistanceSearcherController : MonoBehaviour {
                     int hauntedLanternCount = entitiesFound[i].GetTrinketCount(TrinketType.HauntedLantern);
                     // The range is 2 for one lantern and grows by 1.5 for each extra one, so three
                     // lanterns give 5.
-                    float hauntedLanternRange = ((hauntedLanternCount - 1) * 1.5f) + 2f;
+                    float hauntedLanternRange = ((hauntedLanternCount - 1) * TrinketManager.HAUNTED_LANTERN_STACK_INCREASE) + TrinketManager.HAUNTED_LANTERN_DISTANCE;
                     if (hauntedLanternCount > 0 && distance <= hauntedLanternRange) {
                         return true;
                     }

@@ -53,7 +53,7 @@ public class PlayerHurtsparkController : ParticleMaterialEditController
         // times.
         for(int i = 0; i < SPEED_UP_COUNT; i++)
         {
-            yield return CoolFunctions.GetWait(HURT_SPARK_TIME / 6.0f);
+            yield return CoolFunctions.GetWait(HURT_SPARK_TIME / SPEED_UP_COUNT);
 
             SpeedUpParticles(HURT_SPEED_BUFF);
 

@@ -1808,20 +1808,20 @@ public class PoolManager : NetworkBehaviour
 
         chance += _fishingRaftCount * 0.5f;
         
-        if (chance > 145f && fishingRaftDrop_Chests < 1)
+        if (chance > 145f && fishingRaftDrop_Chests < FISHING_RAFT_DROP_CHESTS_MAX)
         {
             RpcSpawnChestTrinketAirDrop(Singleton<ContentManager>.Instance.RarityChance(RandomSeedOffsetType.Ignore), _raftPos, 1f);
             fishingRaftDrop_Chests++;
         }
         
-        else if (chance > 140f && eggAnimalCount < MAX_EGG_ANIMALS && fishingRaftDrop_Eggs < 1)
+        else if (chance > 140f && eggAnimalCount < MAX_EGG_ANIMALS && fishingRaftDrop_Eggs < FISHING_RAFT_DROP_EGGS_MAX)
         {
             EggAnimalType animalType = ContentManager.Instance.GetRandomEggAnimalType();
             RpcSpawnEggAirDropPoint(animalType, _raftPos);
             fishingRaftDrop_Eggs++;
         }
         
-        else if (chance > 135f && fishingRaftDrop_Bottles < 1)
+        else if (chance > 135f && fishingRaftDrop_Bottles < FISHING_RAFT_DROP_BOTTLES_MAX)
         {
             TrinketType trinketType = TrinketManager.Instance.GetRandomTrinketByRarity(Singleton<ContentManager>.Instance.RarityChance(RandomSeedOffsetType.Ignore), RandomSeedOffsetType.Ignore);
             RpcSpawnBottleTrinketAirDrop(trinketType, spawnValues);
@@ -1833,7 +1833,7 @@ public class PoolManager : NetworkBehaviour
             RpcSpawnCoin(spawnValues, 1);
         }
 
-        else if (chance > 115f && fishingRaftDrop_Hearts < 3)
+        else if (chance > 115f && fishingRaftDrop_Hearts < FISHING_RAFT_DROP_HEARTS_MAX)
         {
             SpawnHeart(spawnValues);
             fishingRaftDrop_Hearts++;
@@ -2009,7 +2009,7 @@ public class PoolManager : NetworkBehaviour
                 if (GameManager.Instance.GetLocalGamePlayer() != null)
                 {
                     float distance = CoolFunctions.SmartDistance(_pos, GameManager.Instance.GetLocalGamePlayer().GetTransform().position);
-                    _shake *= 1f - ((Mathf.Pow(distance, 2))/9f);
+                    _shake *= 1f - ((Mathf.Pow(distance, 2))/PlayerAttackController.MAX_EXPLOSION_SHAKE_DISTANCE);
                     GameManager.Instance.GetMainCamera().CameraShake(_shake);
                 }
             }

@@ -16,7 +16,7 @@ public class PufferfishEnemyController : FishEnemyController {
 		if(isServer) {
 			float sizeMultiplier = 1.0f;
 			if(TrinketManager.CheckToShrinkRay()) {
-				sizeMultiplier = 0.5f;
+				sizeMultiplier = TrinketManager.SHRINK_RAY_SCALE;
 			}
 			// Larger splits fire a bigger spike burst; the shrink ray trinket halves its size.
 			PoolManager.Instance.RpcPufferfishSpikeShoot(centerTransform.position, splitOnDeath > 1, sizeMultiplier);

@@ -212,7 +212,7 @@ public class RaftController : MonoBehaviour
         if (GetRaftType() == RaftType.Null)
         {
             bool _showBlend = false;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MainManager.MAX_PLAYER_COUNT; i++)
             {
                 if (!CheckIfAbleToBuildOnBlank(i))
                 {

@@ -40,7 +40,7 @@ public class RaftManager : NetworkBehaviour
     [SerializeField] private int[] highlightIndexes = new int[4];
 
     // For Interaction Highlighting
-    private RaftPlayerValues[] raftPlayerRefs = new RaftPlayerValues[4];
+    private RaftPlayerValues[] raftPlayerRefs = new RaftPlayerValues[MainManager.MAX_PLAYER_COUNT];
     private LineRenderer raftBorderLine;
     private List<RaftController> safetyNetRafts = new List<RaftController>();
     private List<RaftController> availableRafts = new List<RaftController>();
@@ -88,7 +88,7 @@ public class RaftManager : NetworkBehaviour
         for (int i = 0; i < highlightIndexes.Length; i++)
             highlightIndexes[i] = -1;
 
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MainManager.MAX_PLAYER_COUNT; i++)
             raftPlayerRefs[i] = new RaftPlayerValues();
 
         CreateAllRafts();
@@ -1245,7 +1245,7 @@ public class RaftManager : NetworkBehaviour
 
         // Setting Reference Values
         Color uiColor = MainManager.Instance.GetUIColor();
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MainManager.MAX_PLAYER_COUNT; i++)
         {
             raftPlayerRefs[i].Clear();
 
@@ -1285,7 +1285,7 @@ public class RaftManager : NetworkBehaviour
         RaftType raftType = rc.GetRaftType();
 
         // Checks
-        for (int i = 3; i >= 0; i--)
+        for (int i = MainManager.MAX_PLAYER_COUNT - 1; i >= 0; i--)
         {
             PlayerBase player = raftPlayerRefs[i].PlayerRef;
             // Only Run If Player Owned

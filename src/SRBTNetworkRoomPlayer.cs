@@ -66,7 +66,7 @@ public class SRBTNetworkRoomPlayer : NetworkRoomPlayer
         {
             if (roomPlayerProperties.Count < 1)
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < MainManager.MAX_PLAYER_COUNT; i++)
                 {
                     bool isPlaying = InputHandlerManager.Instance.GetInputPlayerSetup(i);
 
@@ -109,7 +109,7 @@ public class SRBTNetworkRoomPlayer : NetworkRoomPlayer
     #region SyncVar Hooks
     public override void IndexChanged(int oldIndex, int newIndex)
     {
-        for (int j = 0; j < 4; j++)
+        for (int j = 0; j < MainManager.MAX_PLAYER_COUNT; j++)
         {
             if (hubPlayerRefs[j] != null && GetRoomPlayerPropertiesCount() > 0 && roomPlayerProperties[j].IsPlaying)
             {
@@ -642,7 +642,7 @@ public class SRBTNetworkRoomPlayer : NetworkRoomPlayer
     [Command(requiresAuthority = false)]
     public void CmdResetReady()
     {
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MainManager.MAX_PLAYER_COUNT; i++)
         {
             SetIsReady(i, false);
         }
@@ -787,7 +787,7 @@ public class SRBTNetworkRoomPlayer : NetworkRoomPlayer
 
             int _localPlayersPlaying = 0;
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MainManager.MAX_PLAYER_COUNT; i++)
             {
                 if(GetRoomPlayerPropertiesCount() > i && roomPlayerProperties[i].IsPlaying)
                 {

@@ -157,7 +157,7 @@ public class SmallKrakenController : EnemyController
     {
         float _scale = 1f;
         if(TrinketManager.CheckToShrinkRay())
-            _scale = 0.5f;
+            _scale = TrinketManager.SHRINK_RAY_SCALE;
 
         // Bullets inherit the kraken's scale and minion flag so they match its size and ownership.
         EnemyBulletController _bullet = PoolManager.Instance.GetKrakenSpitPool().Spawn(shootPoint.position).GetComponent<EnemyBulletController>();

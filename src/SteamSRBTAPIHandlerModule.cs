@@ -745,7 +745,7 @@ public class SteamSRBTAPIHandlerModule : SRBTAPIHandlerModuleBase {
         Debug.Log(string.Format("Steam Leaderboard Upload: Success? {0}, Score: {1}, HasChanged: {2}", !_failure, _pCallback.m_nScore, _pCallback.m_bScoreChanged));
     }
 
-    public void GetLeaderBoardData(ELeaderboardDataRequest _type = ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal, int _entries = 100) {
+    public void GetLeaderBoardData(ELeaderboardDataRequest _type = ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal, int _entries = STEAM_CHALLENGE_ENTRY_DISPLAY_AMOUNT) {
         switch(_type) {
             case ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal: {
                     // Global and friends requests use absolute ranks starting at 1. For friends,

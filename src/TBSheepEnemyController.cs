@@ -147,7 +147,7 @@ public class TBSheepEnemyController : EnemyController
 
 						if (TrinketManager.CheckToShrinkRay())
 						{
-							_bulletScale = 0.5f;
+							_bulletScale = TrinketManager.SHRINK_RAY_SCALE;
 						}
 
 						RpcSheepShoot(plusPattern, _bulletScale);

@@ -65,12 +65,12 @@ public class TableShopItemController : ShopItemController
         else if (shopItemType == ShopItemType.Heart)
         {
             sr.sprite = sprHeart;
-            moneyWorth = 50;
+            moneyWorth = HEART_COST;
         }
         else if (shopItemType == ShopItemType.Wood)
         {
             sr.sprite = sprRaftWood;
-            moneyWorth = 20;
+            moneyWorth = WOOD_COST_PER_RAFT;
         }
         else if (shopItemType == ShopItemType.Egg)
         {

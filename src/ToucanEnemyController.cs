@@ -125,7 +125,7 @@ public class ToucanEnemyController : EnemyController
             // Shrink ray trinket halves the coconut to scale 0.5.
             if(TrinketManager.CheckToShrinkRay())
             {
-                calcScale = 0.5f;
+                calcScale = TrinketManager.SHRINK_RAY_SCALE;
             }
 
             // Drop
