@@ -82,7 +82,7 @@ public class BarrelRescueController : HelperAllyController
     {
         if (groundState == GroundState.Water)
         {
-            base.MoveWithWind(barrelContent.SwimSpeed * SHOOT_CHARGE_MIN);
+            base.MoveWithWind(barrelContent.SwimSpeed * 0.1f);
         }
         else
         {

@@ -23,7 +23,7 @@ public class BigSharkEnemyController : EnemyController
 	{
 		base.Activate();
 		CmdSetSharkState(SharkState.Idle);
-		SetupRepeatingWaterEffect(DEFAULT_BOSS_OUTTRO_FLASH_START_TIME);
+		SetupRepeatingWaterEffect(0.25f);
 		ResetChompLimitTimer();
 
 		canDamagePlayers = false;

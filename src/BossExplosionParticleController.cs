@@ -110,7 +110,7 @@ public class BossExplosionParticleController : MonoBehaviour
 
         lightParticle.StopParticle(ParticleSystemStopBehavior.StopEmitting);
 
-        yield return CoolFunctions.GetWait(_destroyTime * EXPLOSION_AUDIO_TIME);
+        yield return CoolFunctions.GetWait(_destroyTime * 0.25f);
 
         explosionParticle.StopParticle(ParticleSystemStopBehavior.StopEmitting);
         

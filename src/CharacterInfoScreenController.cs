@@ -377,9 +377,9 @@ public class CharacterInfoScreenController : MonoBehaviour
                 dmg += weaponContent.ExplosionContent.BulletDamage;
             }
 
-            // BLUR_NORMAL is used here as a ×10 factor, and the product is truncated. Damage 3.25
+            // The damage is scaled by 10 and truncated. Damage 3.25
             // gives 32, so the fill is 32/65 ≈ 0.49. Values over 6.5 go past a full bar.
-            damageBar.fillAmount = ((int)(dmg * BLUR_NORMAL)) / MAX_DAMAGE;
+            damageBar.fillAmount = ((int)(dmg * 10)) / MAX_DAMAGE;
             rateBar.fillAmount = weaponContent.InfoRate;
             rangeBar.fillAmount = weaponContent.InfoRange; 
         }

@@ -377,7 +377,7 @@ public class ChestTrinketController : TrinketDropController
 
         if (rarity == RarityType.Common) { poofScale = 1f; }
         else if (rarity == RarityType.Epic) { currentSpeed = wind * 0.8f; poofScale = 1.5f; }
-        else if (rarity == RarityType.Cursed) { currentSpeed = wind * CHEST_OPEN_TIME; poofScale = 1.5f; }
+        else if (rarity == RarityType.Cursed) { currentSpeed = wind * 0.75f; poofScale = 1.5f; }
         else if (rarity == RarityType.Rare) { currentSpeed = wind * 0.9f; poofScale = 1.25f; }
     }
 

@@ -185,14 +185,14 @@ public class DolphinBossController : EnemyController
         if (dolphinState == DolphinState.Dash)
         {
             // Lets Move
-            s = GetFullSpeed(FullSpeedType.NoMod, speed * DOLPHIN_DASH_TO_WATER_TIME);
+            s = GetFullSpeed(FullSpeedType.NoMod, speed * 1.25f);
             // Dash drives the body with velocity, so it keeps going in a straight line and is only
             // stopped by the clamp at the end of MovementLogic.
             rb.velocity = movingDirection * s + GetKnockbackValue();
         }
         else if (dolphinState == DolphinState.DashCharge)
         {
-            s = GetFullSpeed(FullSpeedType.Slow, speed * DOLPHIN_DASH_CHARGE_TIME);
+            s = GetFullSpeed(FullSpeedType.Slow, speed * 1f);
 
             // Here movingDirection holds a world position set in Dash, not a direction, so
             // MoveTowards lines the dolphin up on the chosen player's height while it charges.
@@ -239,8 +239,8 @@ public class DolphinBossController : EnemyController
 
             amountToShoot = 15;
             idleTime = 0.75f;
-            shootTime = DEFAULT_FLASH_TIME;
-            transitionTime = DEFAULT_BOSS_OUTTRO_FLASH_START_TIME;
+            shootTime = 0.125f;
+            transitionTime = 0.25f;
             return;
         }
 
@@ -248,7 +248,7 @@ public class DolphinBossController : EnemyController
         {
             phase = 2;
             amountToShoot = 9;
-            idleTime = DOLPHIN_DASH_TO_WATER_TIME;
+            idleTime = 1.25f;
             shootTime = 0.2f;
             transitionTime = 0.35f;
             return;

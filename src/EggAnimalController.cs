@@ -130,11 +130,11 @@ public class EggAnimalController : HelperAllyController
 		{
 			if (state == EggAnimalState.Egg || state == EggAnimalState.Hatching)
 			{
-				base.MoveWithWind(eggAnimalContent.EggWaterSpeed * SHOOT_CHARGE_MIN);
+				base.MoveWithWind(eggAnimalContent.EggWaterSpeed * 0.1f);
 			}
 			else
 			{
-				base.MoveWithWind(eggAnimalContent.SwimSpeed * SHOOT_CHARGE_MIN);
+				base.MoveWithWind(eggAnimalContent.SwimSpeed * 0.1f);
 			}
 		}
 		else if (!moving)
@@ -220,7 +220,7 @@ public class EggAnimalController : HelperAllyController
 	protected override void HelperWeaponSetup(WeaponContentObject _weapon)
 	{
 		base.HelperWeaponSetup(_weapon);
-		shootCooldownMax = currentWeaponContentObject.ShootCooldown * HEART_FLASH_TIME;
+		shootCooldownMax = currentWeaponContentObject.ShootCooldown * 1.5f;
 	}
 
 	[Server]

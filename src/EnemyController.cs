@@ -1153,7 +1153,7 @@ public class EnemyController : NetworkBehaviour
         GameManager.Instance.BossOuttroStart(this, _scoreCount, _playerIndex, DEFAULT_BOSS_OUTTRO_TIME, CameraTargetType.BossSpawnPoint);
 
         yield return CoolFunctions.GetWait(DEFAULT_BOSS_OUTTRO_EXPLOSION_START_TIME);
-        StartCoroutine(CreateBossDeathExplosionEffect(DEFAULT_BOSS_OUTTRO_TIME, DEFAULT_BOSS_OUTTRO_EXPLOSION_CLOSE_IN));
+        StartCoroutine(CreateBossDeathExplosionEffect(DEFAULT_BOSS_OUTTRO_TIME, 0.75f));
 
         yield return CoolFunctions.GetWait(DEFAULT_BOSS_OUTTRO_FLASH_START_TIME);
 
@@ -1526,7 +1526,7 @@ public class EnemyController : NetworkBehaviour
                 _sr.color = useColor;
                 break;
             case WarningColorFillType.Thirty:
-                _sr.color = CoolFunctions.ChangeColorAlpha(useColor, DEFAULT_FLASH_COOLDOWN);
+                _sr.color = CoolFunctions.ChangeColorAlpha(useColor, 0.3f);
                 break;
             case WarningColorFillType.Fifty:
                 _sr.color = CoolFunctions.ChangeColorAlpha(useColor, 0.5f);

@@ -395,11 +395,11 @@ public class EntityBase : NetworkBehaviour
 
     protected virtual float GetShootRateTrinketValue()
     {
-        float yinYang = TrinketManager.EquationHyperbolicDown(GetTrinketCount(TrinketType.YVBlessing), MOVE_DECEL, false);
-        float rattleGun = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.RattlingGun), SHOOT_CHARGE_MIN, true);
-        float hammer = TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.WaterloggedHammer) * GetRaftsAvailable(), SHOOT_CHARGE_MIN, false) * 0.5f + 1f;
+        float yinYang = TrinketManager.EquationHyperbolicDown(GetTrinketCount(TrinketType.YVBlessing), 0.3f, false);
+        float rattleGun = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.RattlingGun), 0.1f, true);
+        float hammer = TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.WaterloggedHammer) * GetRaftsAvailable(), 0.1f, false) * 0.5f + 1f;
         float pickle = TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.SeaPickle), 0.35f, true);
-        float marksmanRaft = currentRaftType == RaftType.Marksman ? HEART_FLASH_TIME : 1f;
+        float marksmanRaft = currentRaftType == RaftType.Marksman ? 1.5f : 1f;
         float cola = GetQuickDrawColaActive() ? 2f : 1f;
         float lanternStack = GetTrinketCount(TrinketType.HauntedLantern) > 0 ? TrinketManager.HAUNTED_LANTERN_OWNED_FIRE_RATE_BUFF + TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.HauntedLantern), 0.04f, true) : 1f;
         float lanternActive = hauntedLanternActive ? TrinketManager.HAUNTED_LANTERN_RANGE_FIRE_RATE_BUFF : 1f;
@@ -539,7 +539,7 @@ public class EntityBase : NetworkBehaviour
 
             muzzleFlashBackPoint.position = muzzleFlashFrontPoint.position;
 
-            if (GetFacingAngle() < AIR_DROP_BASE_SPEED || GetFacingAngle() > 155f)
+            if (GetFacingAngle() < 25f || GetFacingAngle() > 155f)
             {
                 weaponSprite.sortingOrder = sr.sortingOrder + 2;
             }
@@ -1419,7 +1419,7 @@ public class EntityBase : NetworkBehaviour
 
         if (GetTrinketCount(TrinketType.QuickdrawCola) > 0)
         {
-            quickDrawColaTime = HEART_FLASH_TIME + TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.QuickdrawCola), SHOOT_CHARGE_MIN, false);
+            quickDrawColaTime = 1.5f + TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.QuickdrawCola), 0.1f, false);
         }
 
         if (isServer && GetTrinketCount(TrinketType.MisfireMantle) > 0)
@@ -1493,7 +1493,7 @@ public class EntityBase : NetworkBehaviour
 
             if (_otherEnemy.GetEnemyContentObject().BulletImpactColorEffect != BulletImpactColor.None && CanBeDamaged(EnemyType.Blank))
             {
-                float offset = DAMAGE_WHITE_FLASH_TIME;
+                float offset = 0.15f;
                 Vector3 randomOffsetPos = new Vector3(Random.Range(-offset, offset), Random.Range(-offset, offset), 0f);
                 Vector3 pos = _otherEnemy.GetCenterPosition();
                 PoolManager.Instance.SpawnBulletImpactFlash(_otherEnemy.GetEnemyContentObject().BulletImpactColorEffect, pos + randomOffsetPos);
@@ -1541,7 +1541,7 @@ public class EntityBase : NetworkBehaviour
 
         if (GetTrinketCount(TrinketType.MacroMush) > 0)
         {
-            maxScaleSize = Vector2.one * TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.MacroMush), MOVE_ACCEL, true);
+            maxScaleSize = Vector2.one * TrinketManager.EquationLinearUp(GetTrinketCount(TrinketType.MacroMush), 0.125f, true);
         }
     }
 

@@ -74,7 +74,7 @@ public class FishEnemyController : EnemyController {
 		// jump.
 		SetUnderwater(true);
 		ToggleSprite(!underWater);
-		SetupRepeatingWaterEffect(DEFAULT_BOSS_OUTTRO_FLASH_START_TIME);
+		SetupRepeatingWaterEffect(0.25f);
 
 		// Boss masters keep the split values they were given; every other fish goes back to a
 		// single unsplit fish.

@@ -171,7 +171,7 @@ public class GamePlayer : PlayerBase
     // OVERRIDE
     protected override void BuildRaft(int _raftIndex, RaftType _raftState, float _raftCost, SpecialRaftBuildType _specialRaftBuildType = SpecialRaftBuildType.Blank)
     {
-        if (GetTrinketCount(TrinketType.LuckyNails) > 0 && Random.Range(0f, 1f) < TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.LuckyNails), DAMAGE_WHITE_FLASH_TIME, false))
+        if (GetTrinketCount(TrinketType.LuckyNails) > 0 && Random.Range(0f, 1f) < TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.LuckyNails), 0.15f, false))
         {
             CmdLuckyNail(RaftManager.Instance.rafts[_raftIndex].GetTransform().position, CoolFunctions.GetAngleBetweenTwoPoints(centerTransform.position, RaftManager.Instance.rafts[_raftIndex].GetTransform().position));
         }
@@ -410,7 +410,7 @@ public class GamePlayer : PlayerBase
 
                     if (characterContentObject.Character == CharacterType.Human || (characterContentObject.Character == CharacterType.Robot && !GetActiveAbilityActive()))
                     {
-                        RegainBreath((onRaft) ? 3.5f : CHAUNCY_SUFFOCATE_START_TIME);
+                        RegainBreath((onRaft) ? 3.5f : 2.5f);
                     }
                     else if (characterContentObject.Character == CharacterType.Shark)
                     {
@@ -1487,7 +1487,7 @@ public class GamePlayer : PlayerBase
     [Server]
     bool TryTorrolinCreditCard(Vector3 _pos)
     {
-        if (GetTrinketCount(TrinketType.TorrolinCreditCard) > 0 && Random.Range(0f, 1f) < TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.TorrolinCreditCard), DAMAGE_WHITE_FLASH_TIME, false))
+        if (GetTrinketCount(TrinketType.TorrolinCreditCard) > 0 && Random.Range(0f, 1f) < TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.TorrolinCreditCard), 0.15f, false))
         {
             PoolManager.Instance.RpcSpawnTorrolinCreditCardProc(_pos);
             return true;
@@ -2038,7 +2038,7 @@ public class GamePlayer : PlayerBase
     IEnumerator TryOrangeSoda()
     {
         yield return CoolFunctions.GetWait(0.25f);
-        if (GetLivingState() == LivingState.Normal && GetTrinketCount(TrinketType.OrangeSoda) > 0 && Random.Range(0f, 1f) < TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.OrangeSoda), DAMAGE_WHITE_FLASH_TIME, false))
+        if (GetLivingState() == LivingState.Normal && GetTrinketCount(TrinketType.OrangeSoda) > 0 && Random.Range(0f, 1f) < TrinketManager.EquationHyperbolicUp(GetTrinketCount(TrinketType.OrangeSoda), 0.15f, false))
         {
             Heal(TrinketManager.ORANGE_SODA_HEAL, PlayerHealType.OrangeSoda);
 

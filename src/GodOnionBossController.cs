@@ -136,7 +136,7 @@ public class GodOnionBossController : EnemyController
 
          // Laser
          laserShootValues.AmountToShoot = 5;
-         laserShootValues.ShootTime = DEFAULT_FLASH_COOLDOWN;
+         laserShootValues.ShootTime = 0.3f;
       }
       else if (health <= healthMax * 0.67)
       {
@@ -152,7 +152,7 @@ public class GodOnionBossController : EnemyController
          // Ball
          ballShootValues.AmountToShoot = 6;
          ballShootValues.ShootTime = 1.33f;
-         ballShootValues.BulletSpeed = ENTRANCE_SPEED;
+         ballShootValues.BulletSpeed = 10f;
 
          // Laser
          laserShootValues.AmountToShoot = 3;
@@ -167,7 +167,7 @@ public class GodOnionBossController : EnemyController
          // Fork
          forkShootValues.AmountToShoot = 6;
          forkShootValues.ShootTime = 1.1f;
-         forkShootValues.BulletSpeed = ENTRANCE_SPEED;
+         forkShootValues.BulletSpeed = 10f;
 
          // Ball
          ballShootValues.AmountToShoot = 4;

@@ -257,7 +257,7 @@ public class HelperAllyController : EntityBase
         if(GetTrinketCount(TrinketType.YVBlessing) > 0) {
             // Trinket scaling is applied to the weapon's base amount and rounded up, so the bullet
             // count is never less than a whole bullet.
-            bulletAmount = Mathf.CeilToInt(currentWeaponContentObject.BulletAmount * (GetTrinketCount(TrinketType.YVBlessing) + MOVE_DECEL));
+            bulletAmount = Mathf.CeilToInt(currentWeaponContentObject.BulletAmount * (GetTrinketCount(TrinketType.YVBlessing) + 0.3f));
         }
         // Shoot
         BulletPackage _bp = new BulletPackage();
@@ -273,7 +273,7 @@ public class HelperAllyController : EntityBase
             // Get values
             float bulletSpread = currentWeaponContentObject.BulletOffshoot;
             if (GetTrinketCount(TrinketType.YVBlessing) > 0) {
-                bulletSpread += GetTrinketCount(TrinketType.YVBlessing) * HEART_FLASH_TIME + 1f;
+                bulletSpread += GetTrinketCount(TrinketType.YVBlessing) * 1.5f + 1f;
             }
             float newBulletAngle = bulletAngle + Random.Range(-bulletSpread, bulletSpread);
             float _bulletSpeed = currentWeaponContentObject.BulletSpeed + Random.Range(-currentWeaponContentObject.BulletOffspeed, currentWeaponContentObject.BulletOffspeed);
@@ -351,7 +351,7 @@ public class HelperAllyController : EntityBase
             // Or are we shooting?
             if (GetIsShooting() && commandState == CommandState.Shoot && !GetOnEventShip()) {
                 // Is there a reason why overheat meter didn't use CoolFunctions.ClampValueF? We have that method for a reason.
-                overheatMeter = overheatMeter + (currentWeaponContentObject.OverheatRate * HEART_FLASH_TIME) * Time.deltaTime;
+                overheatMeter = overheatMeter + (currentWeaponContentObject.OverheatRate * 1.5f) * Time.deltaTime;
                 // Are we overheated?
                 if (overheatMeter > 1f) {
                     SetOverheat(true);
@@ -368,7 +368,7 @@ public class HelperAllyController : EntityBase
         float damage = base.CalculateBaseDamageDealt();
         int squadCount = TrinketManager.Instance.GetTrinketSquadCount(TrinketType.BuddyBanner);
         if(squadCount > 0) {
-            damage *= TrinketManager.EquationLinearUp(squadCount, MOVE_DECEL, true);
+            damage *= TrinketManager.EquationLinearUp(squadCount, 0.3f, true);
         }
         return damage;
     }

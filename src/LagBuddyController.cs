@@ -119,7 +119,7 @@ public class LagBuddyController : MonoBehaviour
     }
 
     /// <summary>
-    /// Each press moves reliable latency by 100 (HIGHEST_VALUE is reused as the step), clamped to
+    /// Each press moves reliable latency by 100, clamped to
     /// the range 0 to 10000.
     /// </summary>
     public void AdjustReliableLatency(bool _right)
@@ -128,11 +128,11 @@ public class LagBuddyController : MonoBehaviour
         {
             if (_right == true)
             {
-                latencySimulation.reliableLatency += HIGHEST_VALUE;
+                latencySimulation.reliableLatency += 100f;
             }
             else if (_right == false && latencySimulation.reliableLatency > 0f)
             {
-                latencySimulation.reliableLatency -= HIGHEST_VALUE;
+                latencySimulation.reliableLatency -= 100f;
             }
 
             if (latencySimulation.reliableLatency <= LOWEST_VALUE)
@@ -190,11 +190,11 @@ public class LagBuddyController : MonoBehaviour
         {
             if (_right == true)
             {
-                latencySimulation.unreliableLatency += HIGHEST_VALUE;
+                latencySimulation.unreliableLatency += 100f;
             }
             else if (_right == false && latencySimulation.unreliableLatency > 0f)
             {
-                latencySimulation.unreliableLatency -= HIGHEST_VALUE;
+                latencySimulation.unreliableLatency -= 100f;
             }
 
             if (latencySimulation.unreliableLatency <= LOWEST_VALUE)

@@ -95,7 +95,7 @@ public class OtterBossController : EnemyController
             otterShotType = OtterShotType.Eight;
             shootTime = .4f;
             idleTime = .5f;
-            transitionTime = DEFAULT_BOSS_OUTTRO_FLASH_START_TIME;
+            transitionTime = 0.25f;
             warningFlashTime = .4f;
         }
         //Phase 2

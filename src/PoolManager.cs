@@ -333,36 +333,36 @@ public class PoolManager : NetworkBehaviour
         playerGhostPortal_Pool = new PrefabPool(playerGhostPortalPrefab, 12, 6);
         raftRobotoShock_Pool = new PrefabPool(raftRobotoShockPrefab, 100, 10);
         robotoDeathExplosion_Pool = new PrefabPool(robotoDeathExplosionPrefab, 8, 2);
-        betaHiFiveHitspark_Pool = new PrefabPool(betaHiFiveHitsparkPrefab, MAX_THIRD_EYE_PORTAL, 5);
+        betaHiFiveHitspark_Pool = new PrefabPool(betaHiFiveHitsparkPrefab, 20, 5);
         
         ping_Pool = new PrefabPool(pingPrefab, 200, 30);
         oceanProp_Pool = new PrefabPool(oceanPropPrefab, 500, 100);
-        shootWarningLine_Pool = new PrefabPool(shootWarningLinePrefab, 300, MAX_THIRD_EYE_PORTAL);
+        shootWarningLine_Pool = new PrefabPool(shootWarningLinePrefab, 300, 20);
         
         bulletImpactEffect_Pool = new PrefabPool(bulletImpactEffect, 500, 100);
         criticalImpactEffect_Pool = new PrefabPool(criticalImpactEffect, 500, 80);
         damageNumberEffect_Pool = new PrefabPool(damageNumberEffect, 400, 50);
         raftBuildEffect_Pool = new PrefabPool(raftBuildEffect, 300, 30);
-        buildPoofEffect_Pool = new PrefabPool(buildPoofEffect, 300, MAX_THIRD_EYE_PORTAL);
-        bigBuildPoofEffect_Pool = new PrefabPool(bigBuildPoofEffect, 300, MAX_THIRD_EYE_PORTAL);
+        buildPoofEffect_Pool = new PrefabPool(buildPoofEffect, 300, 20);
+        bigBuildPoofEffect_Pool = new PrefabPool(bigBuildPoofEffect, 300, 20);
         deathPoof_Pool = new PrefabPool(deathPoof, 150, 80);
         raftDestroyEffect_Pool = new PrefabPool(raftDestroyEffect, 150, 80);
         
         lockerInventoryButton_Pool = new PrefabPool(lockerInventoryButtonPrefab, 200, 32);
         hubShopButton_Pool = new PrefabPool(hubShopButtonPrefab, 200, 32);
         textLogMessage_Pool = new PrefabPool(textLogMessagePrefab, 200, 32);
-        trinketsObtainedDisplay_Pool = new PrefabPool(trinketsObtainedDisplayPrefab, 100, MAX_THIRD_EYE_PORTAL);
+        trinketsObtainedDisplay_Pool = new PrefabPool(trinketsObtainedDisplayPrefab, 100, 20);
         
-        statusParticleBurn_Pool = new PrefabPool(statusParticleBurn, 300, MAX_THIRD_EYE_PORTAL);
-        statusParticleFreeze_Pool = new PrefabPool(statusParticleFreeze, 300, MAX_THIRD_EYE_PORTAL);
-        statusParticleShock_Pool = new PrefabPool(statusParticleShock, 300, MAX_THIRD_EYE_PORTAL);
-        statusParticleSlow_Pool = new PrefabPool(statusParticleSlow, 300, MAX_THIRD_EYE_PORTAL);
+        statusParticleBurn_Pool = new PrefabPool(statusParticleBurn, 300, 20);
+        statusParticleFreeze_Pool = new PrefabPool(statusParticleFreeze, 300, 20);
+        statusParticleShock_Pool = new PrefabPool(statusParticleShock, 300, 20);
+        statusParticleSlow_Pool = new PrefabPool(statusParticleSlow, 300, 20);
         
         //Debug Prefab Pools
         if (ConfigManager.Instance.GetDebug())
         {
             debugTrinketButton_Pool = new PrefabPool(debugTrinketButtonPrefab, 200, 50);
-            debugSuperRaftButton_Pool = new PrefabPool(debugSuperRaftButtonPrefab, 50, MAX_THIRD_EYE_PORTAL);
+            debugSuperRaftButton_Pool = new PrefabPool(debugSuperRaftButtonPrefab, 50, 20);
             debugEnemySpawnButton_Pool = new PrefabPool(debugEnemySpawnButtonPrefab, 150, 50);
         }
         
@@ -381,16 +381,16 @@ public class PoolManager : NetworkBehaviour
             krakenSmallLaser_Pool = new PrefabPool(krakenSmallLaserContent.EnemyPrefab, krakenSmallLaserContent.PoolMax, krakenSmallLaserContent.PoolWarmup);
             krakenBigLaser_Pool = new PrefabPool(krakenBigLaserContent.EnemyPrefab, krakenBigLaserContent.PoolMax, krakenBigLaserContent.PoolWarmup);
             
-            rockShardParticle_Pool = new PrefabPool(rockShardParticle, 50, MAX_THIRD_EYE_PORTAL);
-            palmTreeDestroyParticle_Pool = new PrefabPool(palmTreeDestroyParticle, 50, MAX_THIRD_EYE_PORTAL);
-            sharkRaftDestroyEffect_Pool = new PrefabPool(sharkRaftDestroyEffect, 75, MAX_THIRD_EYE_PORTAL);
-            pirateRaftDestroyEffect_Pool = new PrefabPool(pirateRaftDestroyEffect, 50, MAX_THIRD_EYE_PORTAL);
-            bossExplosionParticle_Pool = new PrefabPool(bossExplosionParticlePrefab, MAX_THIRD_EYE_PORTAL, 3);
+            rockShardParticle_Pool = new PrefabPool(rockShardParticle, 50, 20);
+            palmTreeDestroyParticle_Pool = new PrefabPool(palmTreeDestroyParticle, 50, 20);
+            sharkRaftDestroyEffect_Pool = new PrefabPool(sharkRaftDestroyEffect, 75, 20);
+            pirateRaftDestroyEffect_Pool = new PrefabPool(pirateRaftDestroyEffect, 50, 20);
+            bossExplosionParticle_Pool = new PrefabPool(bossExplosionParticlePrefab, 20, 3);
             sodaExplosion_Pool = new PrefabPool(sodaExplosionPrefab, 25, 3);
             miniSodaExplosion_Pool = new PrefabPool(miniSodaExplosionPrefab, 25, 3);
             barrelBreakEffect_Pool = new PrefabPool(barrelBreakEffect, 25, 2);
             
-            trinketObtained_Pool = new PrefabPool(trinketObtainedPrefab, 300, MAX_THIRD_EYE_PORTAL);
+            trinketObtained_Pool = new PrefabPool(trinketObtainedPrefab, 300, 20);
             trinketPlasticFangProc_Pool = new PrefabPool(trinketPlasticFangProc, 30, 10);
             trinketSniperScope_Pool = new PrefabPool(trinketSniperScope, 30, 10);
             rustyNail_Pool = new PrefabPool(rustyNailPrefab, 500, 48);

@@ -28,7 +28,7 @@ public class RockEnemyController : EnemyController
     {
         // Sprites step down through four states as health drops under the first threshold, then a
         // half, then three quarters of max.
-        if (health < healthMax * DEFAULT_BOSS_OUTTRO_FLASH_START_TIME)
+        if (health < healthMax * 0.25f)
         {
             sr.sprite = rockDamaged3;
         }

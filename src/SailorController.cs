@@ -119,11 +119,11 @@ public class SailorController : HelperAllyController
     }
     protected override void MoveWithWind(float _speed)
     {
-        // Adrift unhooked, the sailor moves by its own swim speed scaled by SHOOT_CHARGE_MIN, and
-        // the _speed argument is ignored.
+        // Adrift unhooked, the sailor moves by a tenth of its own swim speed, and the _speed
+        // argument is ignored.
         if (groundState == GroundState.Water && !IsSailorHarpooned())
         {
-            base.MoveWithWind(sailorContent.SwimSpeed * SHOOT_CHARGE_MIN);
+            base.MoveWithWind(sailorContent.SwimSpeed * 0.1f);
         }
         else if (!moving)
         {

@@ -35,11 +35,11 @@ public class SharkEnemyController : EnemyController
 		CmdSetSharkState(SharkState.Idle);
 		// Stored so leaving the chomp state can restore normal speed.
 		originalSpeed = speed;
-		chompSpeed = speed * DEFAULT_FLASH_TIME;
+		chompSpeed = speed * 0.125f;
 
 		canDamagePlayers = false;
 
-		SetupRepeatingWaterEffect(DEFAULT_BOSS_OUTTRO_FLASH_START_TIME);
+		SetupRepeatingWaterEffect(0.25f);
 	}
 
 	protected override void ResetValues(bool _unspawn)

@@ -51,7 +51,7 @@ public class SodaSharkEnemyController : EnemyController
 		SetSodaSharkState(SodaSharkState.Idle);
 
 		originalSpeed = speed; //dash speed is not 1:1
-		dashSpeed = speed * DEFAULT_FLASH_TIME;
+		dashSpeed = speed * 0.125f;
 
 		canDamagePlayers = false;
 
@@ -63,7 +63,7 @@ public class SodaSharkEnemyController : EnemyController
 
 		dashArrowSprite.color = MainManager.Instance.GetUIColor();
 
-		SetupRepeatingWaterEffect(DEFAULT_BOSS_OUTTRO_FLASH_START_TIME);
+		SetupRepeatingWaterEffect(0.25f);
 	}
 
 	protected override void ResetValues(bool _unspawn)

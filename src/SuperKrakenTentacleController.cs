@@ -712,7 +712,7 @@ public class SuperKrakenTentacleController : NetworkBehaviour
 
 			shootAngle = CoolFunctions.Angle(facingDirection) - 270f;
 
-			EnemyController.CreateShootWarningLine(GetLaserShootPoint(), shootAngle, 1.25f, BACK_TO_IDLE_TIME);
+			EnemyController.CreateShootWarningLine(GetLaserShootPoint(), shootAngle, 1.25f, 0.4f);
 		}
 	}
 	#endregion Generate Shooting Angle

@@ -51,9 +51,9 @@ public class TBPigEnemyController : EnemyController
 		SetPigState(TBPigState.Idle);
 
 		originalSpeed = speed;
-		// Dash speed is derived from a flash-time constant rather than PIG_DASH_SPEED_BOOST; the
-		// dash velocity below uses the boost constant instead.
-		dashSpeed = speed * DEFAULT_FLASH_TIME;
+		// Dash speed is an eighth of the speed rather than PIG_DASH_SPEED_BOOST; the dash velocity
+		// below uses the boost constant instead.
+		dashSpeed = speed * 0.125f;
 
 		canDamagePlayers = false;
 
@@ -63,7 +63,7 @@ public class TBPigEnemyController : EnemyController
 
 		dashArrowSprite.color = MainManager.Instance.GetUIColor();
 
-		SetupRepeatingWaterEffect(DEFAULT_BOSS_OUTTRO_FLASH_START_TIME);
+		SetupRepeatingWaterEffect(0.25f);
 	}
 
 	protected override void ResetValues(bool _unspawn)
