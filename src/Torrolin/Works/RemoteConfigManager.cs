@@ -120,7 +120,6 @@ namespace Torrolin.Works {
 							offline = true;
 						} catch (System.Exception e) {
 							Telrifen.Core.LogWarning("Unable to parse the cached remote config: " + e.Message, gameObject);
-							jsonDictionary = new Dictionary<string, object>();
 							if (!_versioned) {
 								status = RemoteConfigStatus.Failed;
 								offline = true;
