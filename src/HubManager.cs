@@ -657,9 +657,9 @@ public class HubManager : NetworkBehaviour
         localNextDailyTime = new DateTime(localDailyTime.Year, localDailyTime.Month, localDailyTime.Day, 0, 0, 0, 0).AddDays(1); // Example Reset Time: 7/16/2023 12:00:00 AM
 
         // Set up our seed values
-        string combined = localDailyTime.Year.ToString() + localDailyTime.Month.ToString() + localDailyTime.Day.ToString();
-        // The seed is the year, month and day joined as text and parsed, with no zero padding. For
-        // example, 15 July 2023 gives "2023" + "7" + "15" = "2023715", so the seed is 2023715.
+        string combined = localDailyTime.Year.ToString() + localDailyTime.Month.ToString("00") + localDailyTime.Day.ToString("00");
+        // The seed is the year, month and day joined as text and parsed, month and day padded to two
+        // digits. For example, 15 July 2023 gives "2023" + "07" + "15" = "20230715", so the seed is 20230715.
         localDailySeed = int.Parse(combined);
 
         // Tell the stats manager to keep track of what time logged us into the hub, that way we know if we need to refresh the daily seed on the next logout

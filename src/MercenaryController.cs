@@ -248,7 +248,7 @@ public class MercenaryController : HelperAllyController
         {
             if(moving || groundState != GroundState.Land)
             {
-                currentSpeed = Mathf.Lerp(currentSpeed, mercenaryContent.GroundSpeed / 100f, MOVE_ACCEL);
+                currentSpeed = Mathf.Lerp(currentSpeed, (groundState == GroundState.Water ? mercenaryContent.SwimSpeed : mercenaryContent.GroundSpeed) / 100f, MOVE_ACCEL);
             }
             else
             {

@@ -109,9 +109,9 @@ public abstract class SRBTAPIHandlerModuleBase : APIHandlerModuleBase
     }
     public virtual string GetDateAsString()
     {
-        // The parts are joined without padding or separators. 5 March 2024 gives "202435", and 25
-        // December 2024 gives "20241225".
-        return dailyTime.Year.ToString() + dailyTime.Month.ToString() + dailyTime.Day.ToString();
+        // Month and day are padded to two digits, so each date has its own string: 5 March 2024
+        // gives "20240305", and 25 December 2024 gives "20241225".
+        return dailyTime.Year.ToString() + dailyTime.Month.ToString("00") + dailyTime.Day.ToString("00");
     }
     public virtual int GetWeekAsInt()
     {
@@ -119,7 +119,7 @@ public abstract class SRBTAPIHandlerModuleBase : APIHandlerModuleBase
     }
     public virtual string GetWeekAsString()
     {
-        return weeklyTime.Year.ToString() + weeklyTime.Month.ToString() + weeklyTime.Day.ToString();
+        return weeklyTime.Year.ToString() + weeklyTime.Month.ToString("00") + weeklyTime.Day.ToString("00");
     }
     public virtual System.DateTime GetDailyTime()
     {
@@ -162,7 +162,7 @@ public abstract class SRBTAPIHandlerModuleBase : APIHandlerModuleBase
     }
     public string GetDailyLeaderboardName(int _leadboardSquadCountViewing)
     {
-        // 5 March 2024 with a squad of 2 gives "SRBT_DAILY_202435_2". Each date and squad size
+        // 5 March 2024 with a squad of 2 gives "SRBT_DAILY_20240305_2". Each date and squad size
         // gets its own board name.
         return DAILY_LEADERBOARD_HEADER + GetDateAsString() + "_" + _leadboardSquadCountViewing.ToString();
     }

@@ -464,6 +464,22 @@ public class CombatTests : GameTest
         Assert.True(RunScene.Stats.GetEggAnimalDamageDealt() > 0f);
     }
 
+    // J42: a mercenary set up as the merchant ship does and then bought swims in the water at its swim speed.
+    [Fact]
+    public void ABoughtMercenarySwimsAtItsSwimSpeed()
+    {
+        Run(() => { RunScene.Mercenary.GroundSpeed = 6f; RunScene.Mercenary.SwimSpeed = 2f; });
+        RunScene.Spawner.SetActive(false);
+        MercenaryController merc = RunScene.Pool.GetMercenaryPool().Spawn(Vector3.zero).GetComponent<MercenaryController>();
+        Mirror.NetworkServer.Spawn(merc.gameObject);
+        merc.RpcSetMercenaryContentWithIndex(20, 0);
+        merc.CmdBought(0);
+        merc.transform.position = new Vector3(6f, 0.5f);
+        Frames(30);
+        Assert.Equal(GroundState.Water, merc.GetGroundState());
+        Assert.Equal(0.02f, (float)RunScene.Field(merc, "currentSpeed"), 0.002f);
+    }
+
     // J37: a chest in reach opens with the interact button; the player takes one of its trinkets, and only one.
     [Fact]
     public void APlayerTakesOneTrinketFromAChest()

@@ -268,8 +268,8 @@ public class EconomyTests : GameTest
         Assert.True(RealTimeUntil(() => clock.HasDownloadedInternetDateTime()));
         SRBTAPIHandlerModuleBase module = Singleton<APIManager>.Instance.GetAPIHandlerModule().GetComponent<SRBTAPIHandlerModuleBase>();
         module.SetupChallengeTimes(clock.GetInternetDateTime(), true);
-        Assert.Equal("SRBT_DAILY_202435_2", module.GetDailyLeaderboardName(2));
-        Assert.Equal("SRBT_WEEKLY_202434_1", module.GetWeeklyLeaderboardName(1));
+        Assert.Equal("SRBT_DAILY_20240305_2", module.GetDailyLeaderboardName(2));
+        Assert.Equal("SRBT_WEEKLY_20240304_1", module.GetWeeklyLeaderboardName(1));
         RandomSeedManager seeds = Singleton<RandomSeedManager>.Instance;
         static int Shop() => RandomSeedManager.GetRandomInt(RandomSeedOffsetType.Shop, 0, 1000000);
         try
@@ -277,7 +277,7 @@ public class EconomyTests : GameTest
             Singleton<OptionsManager>.Instance.SetRunModType(RunModType.Daily);
             seeds.SetBaseRandomSeed();
             int[] alone = { Shop(), Shop(), Shop() };
-            Random.InitState(202435 + 1);
+            Random.InitState(20240305 + 1);
             Assert.Equal(Random.Range(0, 1000000), alone[0]);
 
             seeds.SetBaseRandomSeed();

@@ -473,7 +473,7 @@ public class ServicesRunTests : GameTest
             Assert.True(FramesUntil(() => game.GetGameOver()));
             Frames(2);
 
-            foreach (string board in new[] { "SRBT_DAILY_202435_1", "SRBT_DAILY_202435_0" })
+            foreach (string board in new[] { "SRBT_DAILY_20240305_1", "SRBT_DAILY_20240305_0" })
             {
                 Steamworks.SteamUserStats.Entry entry = Assert.Single(Steamworks.SteamUserStats.s_Boards.Find(b => b.Name == board).Entries);
                 Assert.Equal(0, entry.Score);

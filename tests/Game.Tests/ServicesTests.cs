@@ -339,12 +339,12 @@ public class ServicesTests : GameTest
             SteamModule.UploadChallengeScore(Score(300));
             Frames(1);
 
-            SteamUserStats.Entry entry = Assert.Single(Board("SRBT_DAILY_202435_2").Entries);
+            SteamUserStats.Entry entry = Assert.Single(Board("SRBT_DAILY_20240305_2").Entries);
             Assert.Equal(SteamUser.GetSteamID(), entry.User);
             Assert.Equal(500, entry.Score);
             Assert.Equal(new[] { 2, 3, 4, 5, 1, 2, 1, 7, 9 }, entry.Details);
             SteamModule.UploadChallengeScore(Score(800));
-            Assert.Equal(800, Board("SRBT_DAILY_202435_2").Entries[0].Score);
+            Assert.Equal(800, Board("SRBT_DAILY_20240305_2").Entries[0].Score);
         }
     }
 
@@ -355,7 +355,7 @@ public class ServicesTests : GameTest
         using (LocalServer server = new LocalServer())
         {
             BootSteamOnline(server);
-            SteamUserStats.GetBoard("SRBT_DAILY_202435_1").Set((CSteamID)42UL, 900, new int[9]);
+            SteamUserStats.GetBoard("SRBT_DAILY_20240305_1").Set((CSteamID)42UL, 900, new int[9]);
 
             SteamModule.CallDisplayChallengeLeaderboards(ChallengeType.Daily, 1);
             Frames(1);
